@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class ActionsList : MonoBehaviour
+{
+    public PlayerAction[] Actions;
+
+    void Update()
+    {
+    }
+}

@@ -1,0 +1,43 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+[AddComponentMenu("UI/Closeable Window")]
+public class CloseableWindow : MonoBehaviour
+{
+	public UnityEvent OnEscape;
+
+	[SerializeField]
+	private bool m_BlockSceneUI;
+
+	public bool BlockSceneUi => m_BlockSceneUI;
+
+	void Awake()
+	{
+		if (OnEscape == null)
+			OnEscape = new UnityEvent();
+	}
+
+	public void AddToStack()
+	{
+		BehaviourSingleton<CloseableWindowsStack>.instance.Add(this);
+		EventSystem.current.SetSelectedGameObject(null);
+
+		if (InputService.IsGamepad())
+		{
+			Selectable b = GetComponentsInChildren<Selectable>()
+				.Where(s => s.IsInteractable() && !s.CompareTag("Unselectable"))
+				.FirstOrDefault();
+			if (b != null)
+				EventSystem.current.SetSelectedGameObject(b.gameObject);
+		}
+	}
+
+	public void RemoveFromStack()
+	{
+		EventSystem.current.SetSelectedGameObject(null);
+		BehaviourSingleton<CloseableWindowsStack>.instance.Remove(this);
+	}
+}

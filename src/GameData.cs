@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class  GameData : ScriptableObject
+{
+	public GameData()
+	{
+
+	}
+}

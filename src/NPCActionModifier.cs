@@ -1,0 +1,4 @@
+public class NPCActionModifier {
+	public NPCType.NPCTypes Id;
+	public NPCStats Stats;
+}

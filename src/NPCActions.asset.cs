@@ -1,0 +1,7 @@
+using UnityEngine;
+
+
+public class NPCActionsData : BalanceObject {
+    public NPCAction[] UsualActions;
+    public NPCSocialAction[] SocialActions;
+}

@@ -1,0 +1,7 @@
+using FullInspector;
+using UnityEngine;
+
+public class NPCTypesSettings : BalanceObject
+{
+    public NPCType[] Types;
+}

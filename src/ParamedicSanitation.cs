@@ -1,0 +1,54 @@
+/*
+ * Sends a paramedic to sanitise a rented apartment. After the door opens, the paramedic finds
+ * waypoints under the apartment's parent whose names match the action's WayPoints. It takes the
+ * nearest valid one and runs the sanitation action there, and the action's completion completes
+ * the call.
+ */
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+public class ParamedicSanitation : ParamedicCall
+{
+  private Apartment m_Apartment;
+  private NPCAction m_Action;
+
+  public ParamedicSanitation(Apartment apartment)
+  {
+    this.m_Apartment = apartment;
+    this.m_Action = BehaviourSingleton<Paramedic>.instance.SanitationAction;
+  }
+
+  protected override void OnRun()
+  {
+    this.TryOpenDoor(this.m_Apartment, (System.Action) (() =>
+    {
+      IEnumerable<string> actionWaysNames = this.m_Action.WayPoints.Select<GameObject, string>((System.Func<GameObject, string>) (w => w.name));
+      // Waypoints are matched by GameObject name only. Any WayPoint under the apartment's parent
+      // with a matching name qualifies.
+      WayPoint[] array = this.m_Apartment.transform.parent.GetComponentsInChildren<WayPoint>().Where<WayPoint>((System.Func<WayPoint, bool>) (wp => actionWaysNames.Contains<string>(wp.name))).ToArray<WayPoint>();
+      WayPoint nearest = Misc.GetNearestValid((IEnumerable<WayPoint>) array, this.Cop.transform.position, -1);
+      // When no matching valid waypoint exists, no action is applied, and Complete is not called
+      // from here.
+      if (!((Object) nearest != (Object) null))
+        return;
+      this.Cop.ApplyAction(this.m_Action, nearest.transform, (Npc) null, (UnityEngine.Events.UnityAction) (() => this.Complete()));
+    }));
+  }
+
+  public override void Update()
+  {
+    this.OnDoorUpdate();
+  }
+
+  public override bool IsAvailable()
+  {
+    return true;
+  }
+
+  protected override bool ShouldBeCancelled()
+  {
+    // The call is cancelled as soon as the apartment stops being rented.
+    return !this.m_Apartment.rented;
+  }
+}

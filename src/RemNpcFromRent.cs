@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class RemNpcFromRent : QuestAction
+{
+	public Npc[] Npc;
+
+	public override void Run()
+	{
+		BehaviourSingleton<NPCRespawnController>.instance.RemFromList(Npc);
+	}
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.EventSystems;
+
+public class SelectableGuide : GamepadGuide
+{
+
+    protected override bool IsSelectable()
+    {
+        return true;
+    }
+}

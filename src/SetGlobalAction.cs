@@ -1,0 +1,20 @@
+using System.Linq;
+using UnityEngine;
+
+public class SetGlobalAction : QuestAction
+{
+	public NPCAction Action;
+
+	public NPCData[] ExcludedNpcs;
+
+	public override void Run()
+	{
+		Npc.GetAllNpcs().Modify(delegate(Npc n)
+		{
+			if (n.Settler && ((bool)n.apartment || (bool)n.CurrentApatment) && n.CompareTag("NPC") && (ExcludedNpcs == null || !ExcludedNpcs.Contains(n.Data)))
+			{
+				n.ForceApplyAction(Action);
+			}
+		});
+	}
+}

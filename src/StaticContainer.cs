@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class StaticContainer
+{
+	public static float RunningTime = 0f;
+}
