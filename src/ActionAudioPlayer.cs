@@ -5,7 +5,6 @@
  * missing settings object or an unmatched variant stops the source instead of playing anything.
  */
 using UnityEngine;
-using UnityEngine.Audio;
 
 public static class ActionAudioPlayer
 {

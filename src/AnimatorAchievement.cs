@@ -1,4 +1,3 @@
-using ImageEffects;
 using System;
 using UnityEngine;
 

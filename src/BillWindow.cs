@@ -14,7 +14,7 @@ public class BillWindow : MonoBehaviour
 
 	void Awake()
 	{
-		Receiver.text = BalanceSingleton<ChaptersSettings>.instance.CurrentChapter == BalanceChapter.Main ? ReceiverTextMain : ReceiverTextBlissfulDream;
+		Receiver.text = BalanceSingleton<ChaptersSettings>.instance.CurrentChapter == ChaptersSettings.Chapters.Main ? ReceiverTextMain : ReceiverTextBlissfulDream;
 	}
 
 	void Update()

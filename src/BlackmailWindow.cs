@@ -1,4 +1,3 @@
-using DG.Tweening;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -42,7 +41,7 @@ public class BlackmailWindow : DropHandler<DossierItem>
 		foreach (Directive d in BehaviourSingleton<Directives>.instance.publishedDirectives)
 		{
 			m_DirectivesList.options.Add(new DropdownEx.OptionData(d.number.ToString()));
-			DropdownEx.OptionData date = new DropdownEx.OptionData(Misc.ToString(d.Date));
+			DropdownEx.OptionData date = new DropdownEx.OptionData(Misc.ToString(d.Date, false));
 			if (!m_DatesList.options.Contains(date))
 				m_DatesList.options.Add(date);
 		}
@@ -51,7 +50,7 @@ public class BlackmailWindow : DropHandler<DossierItem>
 		m_PlaceText.localizeAllMatches = false;
 		m_PlaceText.text = settings_test;
 
-		m_ItemsList.SetDataSource<DossierForbiddenItemView, DossierItem>(m_Items, view: (DossierForbiddenItemView view, DossierItem item) => { view.Init(item, true); }, pooling: false);
+		m_ItemsList.SetDataSource<DossierForbiddenItemView, DossierItem>(m_Items, (DossierForbiddenItemView view, DossierItem item) => { view.Init(item, true); });
 
 		var npcs = GetNpcs();
 
@@ -145,7 +144,7 @@ public class BlackmailWindow : DropHandler<DossierItem>
 
 		Directive real_directive = BehaviourSingleton<Directives>.instance.publishedDirectives.FirstOrDefault(d => d.number == directive);
 
-		if (real_directive == null || !Misc.ToString (real_directive.Date).Equals (date)) {
+		if (real_directive == null || !Misc.ToString (real_directive.Date, false).Equals (date)) {
 			return false;
 		}
 

@@ -4,7 +4,6 @@
  */
 using UnityEngine;
 using UnityEngine.UI;
-using LITJson;
 
 public class BuildVersionInfo : MonoBehaviour
 {

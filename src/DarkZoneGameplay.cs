@@ -54,7 +54,7 @@ public class DarkZoneGameplay : MonoBehaviour
 	void OnTriggerStay(Collider _collider)
 	{
 		Npc npc = _collider.GetComponent<Npc>();
-		if(_collider.CompareTag("Player") || _collider.CompareTag("Cop") || _collider.CompareTag("Paramedic") || (npc && npc.CurrentAction && npc.CurrentAction.Priority > (int)NpcActions.ActionPriority.HIGH))
+		if(_collider.CompareTag("Player") || _collider.CompareTag("Cop") || _collider.CompareTag("Paramedic") || (npc && npc.CurrentAction && npc.CurrentAction.IsImportant()))
 		{
 			// Called again on every physics step while someone stays inside, so the zone reappears
 			// only five seconds after the last qualifying collider leaves or stops counting.

@@ -11,7 +11,7 @@ public static class DateTimeExtensions
         return DateTime.SpecifyKind(_this, DateTimeKind.Utc).ToBinary();
     }
 
-    public static DateTime FromUtcBinary(long _this)
+    public static DateTime FromUtcBinary(this long _this)
     {
         var result = DateTime.FromBinary(_this);
         return DateTime.SpecifyKind(result, DateTimeKind.Local);

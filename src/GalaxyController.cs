@@ -1,7 +1,6 @@
 using UnityEngine;
 using Galaxy.Api;
 using System;
-using UnityEngine.PostProcessing;
 
 public class StatsRequestListener : IUserStatsAndAchievementsRetrieveListener
 {

@@ -6,8 +6,6 @@ using UnityEngine;
 using UnityEngine.Serialization;
 using UnityEngine.UI;
 using InspectorField = FullInspector.InspectorNameAttribute;
-using InspectorHeader = FullInspector.InspectorHeaderAttribute;
-using InspectorMargin = FullInspector.InspectorMarginAttribute;
 
 public class GameSettings : BalanceSingleton<GameSettings>
 {

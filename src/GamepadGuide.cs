@@ -61,7 +61,7 @@ public class GamepadGuide : MonoBehaviour
 
         typeCallback = (BindingSourceType t) => updateScheme();
         deviceCallback = (InputDevice d) => updateScheme();
-        actionCallback = (PlayerAction a) => hideAndUpdateScheme();
+        actionCallback = (InControl.PlayerAction a) => hideAndUpdateScheme();
 
         InputService.action.OnLastInputTypeChanged += typeCallback;
         InControl.InputManager.OnActiveDeviceChanged += deviceCallback;

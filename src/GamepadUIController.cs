@@ -6,7 +6,7 @@ using System.Linq;
 
 public class GamepadUIController : BehaviourSingleton<GamepadUIController>
 {
-    public event Action<PlayerAction> OnButtonPressed = (action) => { };
+    public event Action<InControl.PlayerAction> OnButtonPressed = (action) => { };
 
     public bool IsSceneUIBlocked()
     {

@@ -189,7 +189,7 @@ public class InteractionArea : MonoBehaviour
             var behaviour = m_Current.gameObject.GetComponent<SearchableProps>();
             if (behaviour)
             {
-                m_ObjectName.text = behaviour.GetName().T();
+                m_ObjectName.text = LC.T(behaviour.GetName());
             }
         }
     }

@@ -7,7 +7,7 @@ public class Log : BehaviourSingleton<Log> {
 
     void Start() {
         var viewsController = GetComponent<GroupedQuestViewsController>();
-        ActiveQuestsList.SetDataSource(BehaviourSingleton<QuestManager>.instance.activeQuests, (questView, quest) => {
+        ActiveQuestsList.SetDataSource(BehaviourSingleton<QuestManager>.instance.activeQuests, (QuestViewLog questView, Quest quest) => {
             viewsController.CreateOrUpdateQuestView(questView, quest, quest.ShowInLog);
         }, true);
     }

@@ -4,7 +4,6 @@
  */
 using UnityEngine;
 using UnityEngine.Audio;
-using LITJson;
 
 
 public class MixersSettingsUpdater : MonoBehaviour

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using ModestTree;
 using UnityEngine;
 
 public class NPCRespawnController : BehaviourSingleton<NPCRespawnController>, SaveLoadHandler

@@ -58,17 +58,17 @@ public class NPCSocialAction : NPCAction
         {
             if (SocialAction.Priority > _partner.CurrentAction.Priority)
             {
-                return _partner.ForceApplyAction(SocialAction, partner: _this);
+                return _partner.ForceApplyAction(SocialAction, null, _this);
 
             }
             else if (!_partner.IsKeepGoing())
             {
-                return _partner.ApplyAction(SocialAction, partner: _this);
+                return _partner.ApplyAction(SocialAction, _this);
             }
         }
         else
         {
-            return _partner.ApplyAction(SocialAction, partner: _this);
+            return _partner.ApplyAction(SocialAction, _this);
         }
 
         return false;

@@ -24,8 +24,8 @@ public class NPCFindTarget : NPCTarget
 
         Npc[] npcs = npc.CurrentApatment.GetBoundedNpcs().Where(n => n != npc && n.IsAvailable())
                                                          .Where(n => !Family || npc.apartment.roomers.Contains(n))
-                                                         .Where(n => ((Man && n.Data.NpcKind == NPCData.NPCKind.People && n.Data.Gender == NPCData.NPCGender.Man) ||
-                                                                      (Woman && n.Data.NpcKind == NPCData.NPCKind.People && n.Data.Gender == NPCData.NPCGender.Woman) ||
+                                                         .Where(n => ((Man && n.Data.NpcKind == NPCData.NPCKind.Adult && n.Data.Gender == NPCData.NPCGender.Man) ||
+                                                                      (Woman && n.Data.NpcKind == NPCData.NPCKind.Adult && n.Data.Gender == NPCData.NPCGender.Woman) ||
                                                                       (Child && n.Data.NpcKind == NPCData.NPCKind.Child) ||
                                                                       (Animal && n.Data.NpcKind == NPCData.NPCKind.Animal)))
                                                          .ToArray();

@@ -1811,7 +1811,7 @@ IPointerClickHandler, IPointerEnterHandler, IPointerExitHandler, SaveLoadHandler
         if (m_SkeletonAnimator != null)
         {
             data.Enqueue(m_SkeletonAnimator.loop);
-            data.Enqueue(m_SkeletonAnimator.GetLastAnimtaion());
+            data.Enqueue(m_SkeletonAnimator.AnimationName);
 
             var animationTime = m_SkeletonAnimator.skeleton.Time;
             if ((m_SkeletonAnimator).state != null && (m_SkeletonAnimator).state.GetCurrent(0) != null) {

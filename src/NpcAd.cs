@@ -1,4 +1,3 @@
-using Npc_Config;
 using UnityEngine;
 
 /// <summary>

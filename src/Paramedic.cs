@@ -1,4 +1,3 @@
-using Apartments;
 using System;
 using UnityEngine;
 using UnityEngine.Events;
@@ -7,8 +6,6 @@ using Yarn.Unity.Example;
 using System.Collections.Generic;
 using System.Linq;
 
-using Npc_Config;
-using Ex;
 
 public class Paramedic : BehaviourSingleton<Paramedic>, SaveLoadHandler
 {

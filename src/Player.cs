@@ -3,8 +3,8 @@ using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using Yarn.Unity;
 using Yarn.Unity.Example;
-using Spine.Unity;
 using UnityEngine.AI;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
@@ -826,7 +826,7 @@ public class Player : BehaviourSingleton<Player>, SaveLoadHandler
                 Flip(m_NavAgent.velocity.x);
                 m_IsFollow = true;
 
-                InteractionArea.instance.ManualSelection();
+                InteractionArea.instance.ManualSelection(false);
             }
             // info message or action
             else if (InputService.action.Action1.WasPressed &&

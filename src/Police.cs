@@ -4,9 +4,7 @@ using System;
 using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
-using SFB;
 using Yarn.Unity.Example;
-using Rewired;
 using FullSerializer;
 using Random = UnityEngine.Random;
 
@@ -263,7 +261,7 @@ public class Police : BehaviourSingleton<Police>, SaveLoadHandler
                 if (remove_items.Count>0)
                 {
                     PoliceCall punish;
-                    if (npc.Data.NpcKind == NPCKind.Npc)
+                    if (npc.Data.NpcKind == NPCData.NPCKind.Adult)
                     punish = new PoliceArrest(npc);
                     else
                     punish = new PoliceArrestOnly(npc);

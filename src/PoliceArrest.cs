@@ -95,7 +95,7 @@ public class PoliceArrest : PoliceCall
           // the decay cycle.
           this.m_NpcAgent.speed = 0.0f;
           this.m_Escort = false;
-          this.m_Npc.SetAnimatorState((AnimatorState) 19);
+          this.m_Npc.SetAnimatorState((int)Npc.NPCActions.Cry);
           this.Cop.ApplyAction(this.m_Kick, Misc.GetNearestValid((IEnumerable<WayPoint>) this.m_NpcAgent.GetComponentsInChildren<WayPoint>(), this.Cop.transform.position, -1).transform, (Npc) null, (UnityEngine.Events.UnityAction) (() =>
           {
             this.m_NpcAgent.speed = this.m_NpcSpeed;

@@ -82,7 +82,7 @@ public class PoliceArrestPlayer : PoliceCall
       PlayerAction escortAction = this.m_PlayerEscort;
       System.Action breakFreeAction = (System.Action) (() =>
       {
-        RTSCameraController.instance.SetTarget((Anchor) null);
+        RTSCameraController.instance.SetTarget((Transform) null);
         RTSCameraController.instance.LockDrag = false;
       });
       // Escort order: the waypoint comes first, then the escort action, then the break-free

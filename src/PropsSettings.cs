@@ -1,6 +1,4 @@
 using System.Runtime.CompilerServices;
-using I2.Loc;
-using Rewired;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

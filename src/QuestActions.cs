@@ -138,7 +138,7 @@ public class ArrestPlayer : QuestAction
 {
     public override void Run()
     {
-        BehaviourSingleton<Police>.instance.StartArrestPlayer();
+        BehaviourSingleton<Police>.instance.StartArrestPlayer(BehaviourSingleton<Player>.instance.CurrentApartment);
     }
 }
 
@@ -300,7 +300,7 @@ public class MoveinNpc : QuestAction
         }
         else
         {
-            rent.Rent(candidate);
+            rent.Rent(new[] { candidate });
         }
     }
 }

@@ -88,7 +88,7 @@ public class QuestCompletion
 			{
 				if (questCondition.Callback != null)
 				{
-					questCondition.Callback();
+					questCondition.Callback.Invoke();
 				}
 			}
 			else

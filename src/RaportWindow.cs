@@ -41,7 +41,7 @@ public class RaportWindow : DropHandler<DossierItem>
         foreach (var directive in BehaviourSingleton<Directives>.instance.publishedDirectives)
         {
             m_DirectivesList.options.Add(new DropdownEx.OptionData(directive.number.ToString()));
-            var item = new DropdownEx.OptionData(Misc.ToString(directive.Date));
+            var item = new DropdownEx.OptionData(Misc.ToString(directive.Date, false));
             if(!m_DatesList.options.Contains(item))
             {
                 m_DatesList.options.Add(item);

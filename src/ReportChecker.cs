@@ -172,7 +172,7 @@ public class ReportChecker : BehaviourSingleton<ReportChecker>, SaveLoadHandler
                             {
                                 BehaviourSingleton<QuestManager>.instance.InvokeCondition<SendReportCondition>(new object[] { reportResult2.npc, reportResult2.evidences, SendReportCondition.ReportState.Send });
 
-                                var policeCall = reportResult2.npc.Data.NpcKind == NpcData.Kind.Criminal ? BehaviourSingleton<Police>.instance.StartArrest(reportResult2.npc) : BehaviourSingleton<Police>.instance.StartArrestOnly(reportResult2.npc);
+                                PoliceCall policeCall = reportResult2.npc.Data.NpcKind == NPCData.NPCKind.Adult ? (PoliceCall)BehaviourSingleton<Police>.instance.StartArrest(reportResult2.npc) : BehaviourSingleton<Police>.instance.StartArrestOnly(reportResult2.npc);
                                 policeCall.CompleteCallback += c =>
                                 {
                       reportResult2.Success = !c.Cancelled;

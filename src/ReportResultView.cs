@@ -46,7 +46,7 @@ public class ReportResultView : MonoBehaviour
         }
         else
         {
-            if(m_Result.Type == ReportResult.RaportType.Case)
+            if(m_Result.Type == ReportResult.RaportType.Raport)
             {
                 EnableText(false);
                 m_Title.text = string.Format(LC.T(605), m_Result.Number);

@@ -70,8 +70,8 @@ public class SaveLoadData
         if (meta.Length >= 5 && Int32.TryParse(meta[4].ToString(), out md))
             mode = md;
         else
-            mode = (int)Misc.GameMode.Normal;
-        chapter = Array.IndexOf(VALID_VERSIONS, version) >= Array.IndexOf(VALID_VERSIONS, VERSION_CHAPTERS) ? (ChaptersSettings.Chapters)Convert.ToInt32(meta[5]) : ChaptersSettings.Chapters.One;
+            mode = 0;
+        chapter = Array.IndexOf(VALID_VERSIONS, version) >= Array.IndexOf(VALID_VERSIONS, VERSION_CHAPTERS) ? (ChaptersSettings.Chapters)Convert.ToInt32(meta[5]) : ChaptersSettings.Chapters.Main;
         if (meta.Length > 6)
             dateTime = (long)meta[6];
         else

@@ -203,7 +203,7 @@ public class SceneGui : BehaviourSingleton<SceneGui>
 	public void ShowWorktable()
 	{
 		AccelerationOff();
-		m_Worktable.Show();
+		m_Worktable.Show(true);
 	}
 
 	int m_MoneyValue;

@@ -5,7 +5,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.UI;
-using KB = GameKeyboard;
 
 public class SettingsWindow : MonoBehaviour
 {

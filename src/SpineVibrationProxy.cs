@@ -1,6 +1,5 @@
 using UnityEngine;
 using Spine;
-using Spine.Unity;
 
 [RequireComponent(typeof(SkeletonAnimation))]
 [RequireComponent(typeof(GamepadVibration))]

@@ -111,7 +111,7 @@ public class SteamController : BaseBehavior, IServiceController, IAchievementsCo
 		bool pbAchieved = default(bool);
 		foreach (ServicesSettings.MappingId item in m_Settings.AutoUnlockedMap)
 		{
-			if (SteamUserStats.GetAchievement(item.Key, ref pbAchieved) && pbAchieved)
+			if (SteamUserStats.GetAchievement(item.Key, out pbAchieved) && pbAchieved)
 			{
 				UnlockAchievement(item.Value);
 			}
@@ -177,12 +177,12 @@ public class SteamController : BaseBehavior, IServiceController, IAchievementsCo
 	public bool IsDlcInstalled(ChaptersSettings.Chapters chapter)
 	{
 		// Original short-circuits without calling Steam.
-		return chapter == ChaptersSettings.Chapters.Original || SteamApps.BIsDlcInstalled(ChapterToAppId(chapter));
+		return chapter == ChaptersSettings.Chapters.Main || SteamApps.BIsDlcInstalled(ChapterToAppId(chapter));
 	}
 
 	public void InstallDlc(ChaptersSettings.Chapters chapter)
 	{
-		if (chapter != ChaptersSettings.Chapters.Original)
+		if (chapter != ChaptersSettings.Chapters.Main)
 		{
 			AppId_t chapterToAppId = ChapterToAppId(chapter);
 			SteamApps.InstallDLC(chapterToAppId);
@@ -191,7 +191,7 @@ public class SteamController : BaseBehavior, IServiceController, IAchievementsCo
 
 	public void PurchaseDlc(ChaptersSettings.Chapters chapter)
 	{
-		if (chapter != ChaptersSettings.Chapters.Original)
+		if (chapter != ChaptersSettings.Chapters.Main)
 		{
 			string text = "steam://store/" + ChapterToAppId(chapter);
 			Application.OpenURL(text);
@@ -200,7 +200,7 @@ public class SteamController : BaseBehavior, IServiceController, IAchievementsCo
 
 	public float GetDlcDownloadProgress(ChaptersSettings.Chapters chapter)
 	{
-		if (chapter == ChaptersSettings.Chapters.Original)
+		if (chapter == ChaptersSettings.Chapters.Main)
 		{
 			return 100f;
 		}

@@ -1,8 +1,8 @@
 using UnityEngine;
-using InControl;
 
 namespace Controller
 {
+    using InControl;
 
     public class PlayerActions : PlayerActionSet
     {

@@ -1,0 +1,39 @@
+/*
+ * Owns the game's one action set. Input starts as mouse and keyboard; whenever the last input
+ * source changes, a device binding switches to the pad (PlayStation or other by the device name)
+ * and a key or mouse binding switches back to the mouse.
+ */
+using Controller;
+using InControl;
+
+public static class InputService
+{
+    public enum InputTypes
+    {
+        Mouse,
+        PSController,
+        XBoxController
+    }
+
+    public static readonly PlayerActions action = PlayerActions.CreateWithDefaultBindings();
+
+    public static InputTypes inputType { get; private set; }
+
+    static InputService()
+    {
+        // Registered before any caller's handler, so those handlers already see the new type.
+        action.OnLastInputTypeChanged += type =>
+            inputType = type != BindingSourceType.DeviceBindingSource ? InputTypes.Mouse
+                : InputManager.ActiveDevice.Name.ToLower().Contains("playstation") ? InputTypes.PSController : InputTypes.XBoxController;
+    }
+
+    public static bool IsGamepad()
+    {
+        return inputType != InputTypes.Mouse;
+    }
+
+    public static bool IsMouse()
+    {
+        return inputType == InputTypes.Mouse;
+    }
+}

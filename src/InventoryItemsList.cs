@@ -1,0 +1,4 @@
+public class InventoryItemsList : BalanceObject
+{
+	public InventoryItem[] Items;
+}
