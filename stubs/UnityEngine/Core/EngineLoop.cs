@@ -34,11 +34,17 @@ namespace UnityEngine
         public static Type FindType(string name)
         {
             if (s_TypeCache.TryGetValue(name, out var t)) return t;
-            foreach (var a in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                t = a.GetType(name, false);
-                if (t != null) break;
-            }
+            // Unity loads every script assembly at start; here the ones not yet touched are loaded on a miss.
+            for (int pass = 0; pass < 2 && t == null; pass++)
+                foreach (var a in AppDomain.CurrentDomain.GetAssemblies())
+                {
+                    if (pass == 1)
+                        foreach (var r in a.GetReferencedAssemblies())
+                            try { Assembly.Load(r); } catch (System.IO.IOException) { }
+                    t = a.GetType(name, false);
+                    if (t != null) break;
+                }
+            if (t == null) t = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name, false)).FirstOrDefault(x => x != null);
             return s_TypeCache[name] = t;
         }
 

@@ -86,6 +86,7 @@ namespace UnityEngine
                 foreach (var t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
                     if (t != null && GetComponent(t) == null) AddComponent(t);
             var c = (Component)Activator.CreateInstance(type, true);
+            Serialized.FillDefaults(c);
             Attach(c);
             EngineLoop.ComponentAdded(c);
             return c;

@@ -93,6 +93,7 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type type)
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            Serialized.FillDefaults(so);
             so.Awaken();
             return so;
         }

@@ -73,6 +73,27 @@ namespace UnityEngine
             return n;
         }
 
+        /// <summary>
+        /// Unity's serializer never leaves a serialized string, array, list or plain serializable object null:
+        /// a freshly loaded or added object gets "", empty collections and new instances (to a depth of 7).
+        /// </summary>
+        public static void FillDefaults(object o, int depth = 0)
+        {
+            if (depth > 7) return;
+            foreach (var f in Fields(o.GetType()))
+            {
+                if (f.GetValue(o) != null) continue;
+                var t = f.FieldType;
+                object v = null;
+                if (t == typeof(string)) v = "";
+                else if (t.IsArray) v = Array.CreateInstance(t.GetElementType(), 0);
+                else if (t.IsGenericType && (typeof(IList).IsAssignableFrom(t) || typeof(IDictionary).IsAssignableFrom(t))) v = Activator.CreateInstance(t);
+                else if (t.IsClass && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t) && t.Namespace?.StartsWith("System") != true)
+                    FillDefaults(v = New(t), depth + 1);
+                if (v != null) f.SetValue(o, v);
+            }
+        }
+
         public static void CopyFields(object from, object to, Dictionary<object, object> map)
         {
             foreach (var f in Fields(from.GetType())) f.SetValue(to, Copy(f.GetValue(from), map));
@@ -253,7 +274,7 @@ namespace UnityEngine
             {
                 Root = Root ?? Path.Combine(Application.dataPath, "Resources");
                 if (!Directory.Exists(Root)) return;
-                var pending = new List<(ScriptableObject asset, JObject json)>();
+                var pending = new List<(Object asset, JObject json)>();
                 foreach (var file in Directory.GetFiles(Root, "*", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal))
                 {
                     var rel = Path.GetRelativePath(Root, file).Replace('\\', '/');
@@ -273,14 +294,18 @@ namespace UnityEngine
                         var asset = (Object)Activator.CreateInstance(type, true);
                         asset.name = name;
                         Register(Full(name), asset);
-                        if (asset is ScriptableObject so) pending.Add((so, j));
+                        if (!(asset is Component) && !(asset is GameObject)) pending.Add((asset, j));
                     }
                 }
                 s_Loaded = true;
                 var serializer = AssetJson.Serializer();
                 foreach (var (asset, json) in pending)
+                {
+                    json.Remove("$type"); json.Remove("name");
                     using (var reader = json.CreateReader()) serializer.Populate(reader, asset);
-                foreach (var (asset, _) in pending) asset.Awaken();
+                    Serialized.FillDefaults(asset);
+                }
+                foreach (var (asset, _) in pending) (asset as ScriptableObject)?.Awaken();
             }
             finally { s_Loading = false; s_Loaded = true; }
         }
@@ -301,6 +326,7 @@ namespace UnityEngine
         {
             protected override List<MemberInfo> GetSerializableMembers(Type objectType) =>
                 Serialized.Fields(objectType).Cast<MemberInfo>().ToList();
+            protected override IValueProvider CreateMemberValueProvider(MemberInfo member) => new ReflectionValueProvider(member);
             protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization ms)
             {
                 var p = base.CreateProperty(member, ms);
@@ -334,9 +360,14 @@ namespace UnityEngine
                 }
                 var j = JObject.Load(reader);
                 var type = j["$type"] != null ? EngineLoop.FindType((string)j["$type"]) : t;
+                var name = (string)j["name"];
+                j.Remove("$type");
+                if (typeof(Object).IsAssignableFrom(type)) j.Remove("name");
                 var inst = Serialized.New(type);
                 using (var r = j.CreateReader()) s.Populate(r, inst);
-                if (inst is ScriptableObject so) { so.name = (string)j["name"] ?? so.name; so.Awaken(); }
+                Serialized.FillDefaults(inst);
+                if (inst is Object uo && name != null) uo.name = name;
+                (inst as ScriptableObject)?.Awaken();
                 return inst;
             }
         }

@@ -1,0 +1,129 @@
+// The host's side of the Unity player: boot, the scene builder for each scene the game loads, and the typed
+// commands a player uses (see README: click, press, hold, pad, drag, set, wait, show, quit).
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using InControl;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+public static class Host
+{
+    public static readonly string[] Scenes = { "Logo", "MainMenu", "Cutscene", "Game", "FinalComics", "credits" };
+
+    /// <summary>Starts the player: a fresh engine, the balance assets loaded, the first scene (the logo) built.</summary>
+    public static void Boot(string home = null)
+    {
+        CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+        if (home != null)
+        {
+            Environment.SetEnvironmentVariable("HOME", home);
+            Application.persistentDataPath = Path.Combine(home, ".local", "share", Application.companyName, Application.productName);
+        }
+        Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.DoNotVerify));
+        EngineLoop.Reset();
+        EngineLoop.BuildScenes = Scenes;
+        EngineLoop.SceneBuilder = Build;
+        Resources.Provider = Prefabs.Make;
+        Resources.EnsureLoaded();
+        SceneManager.LoadNow(Scenes[0]);
+    }
+
+    static void Build(string scene)
+    {
+        switch (scene)
+        {
+            case "Logo": MenuScenes.Logo(); break;
+            case "MainMenu": MenuScenes.MainMenu(); break;
+            case "Cutscene": MenuScenes.Cutscene(); break;
+            case "Game": GameScene.Build(); break;
+            case "FinalComics": MenuScenes.FinalComics(); break;
+            case "credits": MenuScenes.Credits(); break;
+            default: Debug.LogError("No scene named " + scene); break;
+        }
+    }
+
+    public static GameObject Find(string path) =>
+        GameObject.Find(path) ?? throw new ArgumentException("nothing active at " + path);
+
+    /// <summary>Runs one typed command and returns what it shows.</summary>
+    public static string Run(string line)
+    {
+        var args = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        if (args.Length == 0 || args[0].StartsWith("#")) return "";
+        string scene = SceneManager.GetActiveScene().name, shown = "";
+        switch (args[0])
+        {
+            case "click": Click(Find(args[1]), args.Length > 2 && args[2] == "right"); break;
+            case "press": Input.Tap(Key(args[1])); EngineLoop.Step(); break;
+            case "hold":
+                Input.SetKey(Key(args[1]), true);
+                EngineLoop.RunSeconds(float.Parse(args[2]));
+                Input.SetKey(Key(args[1]), false);
+                EngineLoop.Step();
+                break;
+            case "pad":
+                var control = Enum.Parse<InputControlType>(args[1], true);
+                if (InputManager.ActiveDevice.Name == "None") HostPad.Connect("Xbox One Controller");
+                HostPad.Set(control, args.Length > 2 ? float.Parse(args[2]) : 1f);
+                EngineLoop.Step(); EngineLoop.Step();
+                if (args.Length <= 2) { HostPad.Set(control, 0); EngineLoop.Step(); }
+                break;
+            case "drag": PointerInput.Drag(Find(args[1]), Find(args[2])); break;
+            case "set": Set(Find(args[1]), string.Join(" ", args.Skip(2))); EngineLoop.Step(); break;
+            case "wait": EngineLoop.RunSeconds(args.Length > 1 ? float.Parse(args[1]) : 0); break;
+            case "show": shown = Show(args.Length > 1 ? args[1] : null); break;
+            case "quit": Application.Quit(); break;
+            default: throw new ArgumentException("unknown command " + args[0]);
+        }
+        var now = SceneManager.GetActiveScene().name;
+        return shown + (now != scene ? "Scene: " + now + "\n" : "");
+    }
+
+    static KeyCode Key(string name) => name.Length == 1 && char.IsDigit(name[0]) ? KeyCode.Alpha0 + (name[0] - '0') : Enum.Parse<KeyCode>(name, true);
+
+    /// <summary>
+    /// A UI object gets the pointer's enter/down/up/click; a world object is clicked where the camera sees it:
+    /// the pointer moves there, the mouse button goes down for a frame and the object gets the pointer events.
+    /// </summary>
+    static void Click(GameObject go, bool right)
+    {
+        var button = right ? PointerEventData.InputButton.Right : PointerEventData.InputButton.Left;
+        if (go.transform is RectTransform)
+        {
+            PointerInput.Click(go, button);
+            EngineLoop.Step();
+            return;
+        }
+        if (Camera.main) Input.mousePosition = Camera.main.WorldToScreenPoint(go.transform.position);
+        Input.Tap(right ? KeyCode.Mouse1 : KeyCode.Mouse0);
+        EngineLoop.Step();
+        PointerInput.Click(go, button);
+        EngineLoop.Step();
+    }
+
+    static void Set(GameObject go, string value)
+    {
+        if (go.GetComponent<Dropdown>() is Dropdown d) d.value = int.Parse(value);
+        else if (go.GetComponent<Slider>() is Slider s) s.value = float.Parse(value);
+        else if (go.GetComponent<Toggle>() is Toggle t) t.isOn = bool.Parse(value);
+        else throw new ArgumentException(go.name + " takes no value");
+    }
+
+    static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+
+    /// <summary>The stand-in screen: each visible text (under path, if given) with its object's path.</summary>
+    public static string Show(string path = null)
+    {
+        var root = path == null ? null : Find(path).transform;
+        var sb = new StringBuilder();
+        foreach (var t in PointerInput.VisibleTexts().Where(t => root == null || t.transform.IsChildOf(root)).OrderBy(t => PathOf(t.transform), StringComparer.Ordinal))
+            sb.Append(PathOf(t.transform)).Append(": ").Append(t.text.Replace("\n", " / ")).Append('\n');
+        foreach (var s in GUI.Drawn) sb.Append("gui: ").Append(s).Append('\n');
+        return sb.ToString();
+    }
+}

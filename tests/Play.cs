@@ -1,0 +1,29 @@
+// Test helpers: a fresh player per test, booted through the host with its own personal folder.
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public abstract class Play : IDisposable
+{
+    protected readonly string Home = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+
+    protected Play()
+    {
+        Debug.Output = null;
+        Debug.Messages.Clear();
+        Host.Boot(Home);
+    }
+
+    public void Dispose()
+    {
+        try { Directory.Delete(Home, true); } catch (IOException) { }
+    }
+
+    protected string Run(params string[] lines) => string.Concat(lines.Select(Host.Run));
+    protected static string Scene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
+    protected static string[] Errors => Debug.Messages.Where(m => m.type == LogType.Error || m.type == LogType.Exception).Select(m => m.message).ToArray();
+}
