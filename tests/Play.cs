@@ -9,19 +9,18 @@ using Xunit;
 
 public abstract class Play : IDisposable
 {
-    protected readonly string Home = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+    // The game keeps its personal folder for the process' lifetime, so the tests share one and empty it each time.
+    protected static readonly string Home = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 
     protected Play()
     {
+        if (Directory.Exists(Home)) Directory.Delete(Home, true);
         Debug.Output = null;
         Debug.Messages.Clear();
         Host.Boot(Home);
     }
 
-    public void Dispose()
-    {
-        try { Directory.Delete(Home, true); } catch (IOException) { }
-    }
+    public void Dispose() => UnityEngine.EngineLoop.Reset();
 
     protected string Run(params string[] lines) => string.Concat(lines.Select(Host.Run));
     protected static string Scene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;

@@ -1,0 +1,94 @@
+using System.IO;
+using UnityEngine;
+using UnityEngine.Audio;
+using Xunit;
+
+public class MenuTests : Play
+{
+    public MenuTests() => Run("wait 5");
+
+    static float Volume(string mixer) { Resources.Load<AudioMixer>(mixer).GetFloat("Volume", out var v); return v; }
+
+    [Fact]
+    public void NewGamePerDifficultyPlaysTheCutsceneThenLoadsTheGame()
+    {
+        Assert.Equal("Scene: Cutscene\n", Run("click Menu/MainMenu/NewGameEasy", "wait 1"));
+        Assert.Equal(1, BalanceSingleton<GameSettings>.instance.CURRENT_MODE);
+        Assert.Equal("Scene: Game\n", Run("wait 31"));
+    }
+
+    [Fact]
+    public void HoldingAKeySkipsTheCutsceneButAShortPressDoesNot()
+    {
+        Run("click Menu/MainMenu/NewGame", "wait 1");
+        Assert.Equal(0, BalanceSingleton<GameSettings>.instance.CURRENT_MODE);
+        Run("hold Space 1.5", "wait 1");
+        Assert.Equal("Cutscene", Scene);
+        Assert.Equal("Scene: Game\n", Run("hold Space 4", "wait 2"));
+    }
+
+    [Fact]
+    public void WithoutSavesContinueAndLoadAreHidden()
+    {
+        var screen = Run("show");
+        Assert.DoesNotContain("MainMenu/Continue", screen);
+        Assert.DoesNotContain("MainMenu/Load", screen);
+    }
+
+    [Fact]
+    public void CreditsReturnToTheMenuAndExitQuits()
+    {
+        Assert.Equal("Scene: credits\n", Run("click Menu/MainMenu/Credits", "wait 1"));
+        Assert.Equal("Scene: MainMenu\n", Run("wait 12"));
+        Run("wait 1", "click Menu/MainMenu/Exit");
+        Assert.True(EngineLoop.QuitRequested);
+    }
+
+    [Fact]
+    public void AppliedSettingsAreSavedAndComeBackAtTheNextStart()
+    {
+        Run("click Menu/MainMenu/Settings", "click Menu/Settings/Quality/Previous", "set Menu/Settings/MusicVolume 20",
+            "click Menu/Settings/VSync/Next", "click Menu/Settings/Apply");
+        Assert.Contains("\"quality\"", File.ReadAllText(Path.Combine(Home, "Documents/DefaultCompany/Game/GameSettings.ini")));
+        QualitySettings.SetQualityLevel(5);
+        Host.Boot(Home);
+        Run("wait 5");
+        Assert.Equal(2, QualitySettings.GetQualityLevel());
+        Assert.True(QualityManager.vSync);
+        Assert.Equal(6.02f, Volume("MusicMixer"), 2);
+    }
+
+    [Fact]
+    public void ClosingSettingsWithoutApplyRevertsTheVolumeAndKeys()
+    {
+        var before = Volume("SoundMixer");
+        Run("click Menu/MainMenu/Settings", "set Menu/Settings/SoundVolume 5");
+        Assert.NotEqual(before, Volume("SoundMixer"));
+        Run("click Menu/Settings/KeyCameraUp", "press Q");
+        Assert.Equal(KeyCode.Q, KB.KC(KB.KeyTypes.CameraUp));
+        Run("click Menu/Settings/Close");
+        Assert.Equal(before, Volume("SoundMixer"));
+        Assert.Equal(KeyCode.W, KB.KC(KB.KeyTypes.CameraUp));
+        Assert.False(File.Exists(Path.Combine(Home, "Documents/DefaultCompany/Game/GameSettings.ini")));
+    }
+
+    [Fact]
+    public void AKeyBoundToAnotherActionIsRefused()
+    {
+        Run("click Menu/MainMenu/Settings", "click Menu/Settings/KeyCameraUp", "press S");
+        Assert.Equal(KeyCode.W, KB.KC(KB.KeyTypes.CameraUp));
+        Run("click Menu/Settings/Close");
+    }
+
+    [Fact]
+    public void ChoosingALanguageRelocalizesTheTextsAndTheDates()
+    {
+        Run("set Menu/MainMenu/Language 1");
+        Assert.Contains("Menu/MainMenu/NewGame/Text: Новая игра", Run("show"));
+        Assert.Equal("Март", Misc.MonthToString(3));
+        Assert.Equal("01.03.1984", new System.DateTime(1984, 3, 1).ToString(false));
+        Run("set Menu/MainMenu/Language 0");
+        Assert.Contains("Menu/MainMenu/NewGame/Text: New game", Run("show"));
+        Assert.Equal("3/1/1984", new System.DateTime(1984, 3, 1).ToString(false));
+    }
+}
