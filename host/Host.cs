@@ -15,8 +15,9 @@ public static class Host
 {
     public static readonly string[] Scenes = { "Logo", "MainMenu", "Cutscene", "Game", "FinalComics", "credits" };
 
-    /// <summary>Starts the player: a fresh engine, the balance assets loaded, the first scene (the logo) built.</summary>
-    public static void Boot(string home = null)
+    /// <summary>Starts the player: a fresh engine, the balance assets loaded, the first scene (the logo) built.
+    /// A store build's own first scene (PlatformScenes), when named, comes before the logo.</summary>
+    public static void Boot(string home = null, string first = null)
     {
         CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         if (home != null)
@@ -26,11 +27,11 @@ public static class Host
         }
         Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.DoNotVerify));
         EngineLoop.Reset();
-        EngineLoop.BuildScenes = Scenes;
+        EngineLoop.BuildScenes = first == null ? Scenes : Scenes.Prepend(first).ToArray();
         EngineLoop.SceneBuilder = Build;
         Resources.Provider = Prefabs.Make;
         Resources.EnsureLoaded();
-        SceneManager.LoadNow(Scenes[0]);
+        SceneManager.LoadNow(EngineLoop.BuildScenes[0]);
     }
 
     static void Build(string scene)
@@ -43,6 +44,9 @@ public static class Host
             case "Game": GameScene.Build(); break;
             case "FinalComics": MenuScenes.FinalComics(); break;
             case "credits": MenuScenes.Credits(); break;
+            case "SteamLaunch": PlatformScenes.SteamLaunch(); break;
+            case "Banner": PlatformScenes.Banner(); break;
+            case "TheAbyss": PlatformScenes.TheAbyss(); break;
             default: Debug.LogError("No scene named " + scene); break;
         }
     }
@@ -99,7 +103,7 @@ public static class Host
             EngineLoop.Step();
             return;
         }
-        if (Camera.main) Input.mousePosition = Camera.main.WorldToScreenPoint(go.transform.position);
+        if (Camera.main) Input.mousePosition = (Vector2)Camera.main.WorldToScreenPoint(go.transform.position); // z = 0, as Unity's
         Input.Tap(right ? KeyCode.Mouse1 : KeyCode.Mouse0);
         EngineLoop.Step();
         PointerInput.Click(go, button);

@@ -1,5 +1,6 @@
-// The start: plays the Unity player's part. It loads the balance assets, builds the first scene (the logo),
-// runs the frame loop and reads typed input, one command a line, from a file or standard input.
+// The start: plays the Unity player's part. It loads the balance assets, builds the first scene (the logo, or
+// the store build's first scene that a third argument names: SteamLaunch, Banner, TheAbyss), runs the frame
+// loop and reads typed input, one command a line, from a file or standard input.
 using System;
 using System.IO;
 
@@ -7,7 +8,7 @@ public static class Program
 {
     public static int Main(string[] args)
     {
-        Host.Boot(args.Length > 1 ? args[1] : null);
+        Host.Boot(args.Length > 1 ? args[1] : null, args.Length > 2 ? args[2] : null);
         var input = args.Length > 0 && args[0] != "-" ? new StreamReader(args[0]) : Console.In;
         Console.WriteLine("Scene: " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
         string line;
@@ -16,6 +17,8 @@ public static class Program
             try { Console.Out.Write(Host.Run(line)); }
             catch (Exception e) { Console.WriteLine("error: " + e.Message); }
         }
+        // The player's end stops the game's threads too (the save thread never ends by itself).
+        Environment.Exit(0);
         return 0;
     }
 }

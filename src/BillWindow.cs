@@ -35,8 +35,7 @@ public class BillWindow : MonoBehaviour
 		GuiManager.instance.FocusCenter(GetComponent<WindowOutline>(), true, true);
 		gameObject.SetActive(true);
 		this.Reason.text = reason;
-		this.Money.text = money.ToString();
-		m_Money = money;
+		this.Money.text = (m_Money += money).ToString();
 	}
 	public void Pay()
 	{
@@ -47,6 +46,7 @@ public class BillWindow : MonoBehaviour
 		}
 		
 		Funds.instance.AddMoney(-m_Money);
+		m_Money = 0;
 		GetComponent<CloseableWindow>().RemoveFromStack();
 		GuiManager.instance.CloseMiddle();
 		gameObject.SetActive(false);

@@ -24,6 +24,7 @@ public class ChinaSteamController : SteamController, ILocalizationController
     protected override void Awake()
     {
         base.Awake();
+        s_instance = this;
         LocalizationSettings = BalanceObject.Find<LocalizationSettings>("ChinaSteamLocalizationSettings");
     }
 

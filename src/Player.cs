@@ -1830,7 +1830,7 @@ public class Player : BehaviourSingleton<Player>, SaveLoadHandler
                 });
 
                 // try to run callback for quest
-                QuestManager.instance.InvokeCondition<TakeObjectCondition>(item);
+                QuestManager.instance.InvokeCondition<TakeObjectCondition>(item, -1);
             }
         }
         else if (command.Equals("money") && args.Length >= 1)

@@ -33,7 +33,7 @@ public class QuestView : GroupedQuestView
 		Quests.Add(quest);
 
 		m_Header.text = LC.T(quest.Header);
-		m_Text.text = string.Format(LC.T(quest.Description), quest.DescriptionVariables.Select((v) => { return BalanceSingleton<GameSettings>.instance.FindDialogueVar(v); }).ToArray());
+		m_Text.text = string.Format(LC.T(quest.Description), quest.DescriptionVariables.Select((v) => { return (object)BalanceSingleton<GameSettings>.instance.FindDialogueVar(v); }).ToArray());
 		m_TimeAnimator.gameObject.SetActive(false);
 
 		if (quest.Giver)

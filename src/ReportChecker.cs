@@ -136,7 +136,7 @@ public class ReportChecker : BehaviourSingleton<ReportChecker>, SaveLoadHandler
         {
             reportResult.OnPoliceChecking(res, np);
             OnCheckComplete(reportResult);
-            BehaviourSingleton<QuestManager>.instance.InvokeCondition<SendReportCondition>(new object[] { reportResult.npc, reportResult.evidences, res ? SendReportCondition.ReportState.Send : SendReportCondition.ReportState.Fail });
+            BehaviourSingleton<QuestManager>.instance.InvokeCondition<SendReportCondition>(new object[] { reportResult.npc, reportResult.evidences, res ? SendReportCondition.ReportState.Success : SendReportCondition.ReportState.Fail });
         });
         using (var enumerator = m_Results.Where(rr => !rr.Processed && !rr.Complete).GetEnumerator())
         {
@@ -177,7 +177,7 @@ public class ReportChecker : BehaviourSingleton<ReportChecker>, SaveLoadHandler
                                 {
                       reportResult2.Success = !c.Cancelled;
                                     OnCheckComplete(reportResult2);
-                                    BehaviourSingleton<QuestManager>.instance.InvokeCondition<SendReportCondition>(new object[] { reportResult2.npc, reportResult2.evidences, reportResult2.Success ? SendReportCondition.ReportState.Send : SendReportCondition.ReportState.Fail });
+                                    BehaviourSingleton<QuestManager>.instance.InvokeCondition<SendReportCondition>(new object[] { reportResult2.npc, reportResult2.evidences, reportResult2.Success ? SendReportCondition.ReportState.Success : SendReportCondition.ReportState.Fail });
                                 };
                             }
                             else

@@ -52,13 +52,13 @@ public static class ServicesController
     public static event Action DlcInstalledEvent = () => { };
 
 #if STONE
-    static readonly IServiceController s_Service = StoneController.Instance;
+    static IServiceController s_Service = StoneController.Instance;
 #elif DMM
-    static readonly IServiceController s_Service = DmmController.Instance;
+    static IServiceController s_Service = DmmController.Instance;
 #elif CHINA_STEAM
-    static readonly IServiceController s_Service = ChinaSteamController.Instance;
+    static IServiceController s_Service = ChinaSteamController.Instance;
 #else
-    static readonly IServiceController s_Service = SteamController.Instance;
+    static IServiceController s_Service = SteamController.Instance;
 #endif
     static readonly ICloudSavesController s_CloudSaves = s_Service is SteamController ? new CloudSavesFolder() : null;
 

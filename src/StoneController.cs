@@ -38,22 +38,25 @@ public class StoneController : MonoBehaviour, IFinalizableServiceController, ISe
 		Debug.Log("Stone init... DEMO");
 		Debug.Log("Loading libraries");
 		E_InitResult_CS e_InitResult_CS = SnailLauncher_CS.LoadLibraries(currentDirectory);
-		// A nonzero result is an error. Application.Quit does not return early, so the later steps
-		// still run this frame.
+		// A nonzero result is an error. Application.Quit does not return early, so each failed step
+		// returns.
 		if (e_InitResult_CS != 0)
 		{
 			OnInitializationError(e_InitResult_CS);
+			return;
 		}
 		Debug.Log("Getting launcher");
 		if (!SnailLauncher_CS.GetLauncher())
 		{
 			OnInitializationError();
+			return;
 		}
 		Debug.Log("Starting launcher");
 		E_StartLauncher_Result_CS e_StartLauncher_Result_CS = SnailLauncher_CS.startLauncherStoneW("DEMO", 1, null, OnStatusCheck);
 		if (e_StartLauncher_Result_CS != 0)
 		{
 			OnInitializationError(e_StartLauncher_Result_CS);
+			return;
 		}
 		StartCoroutine(ReportPlayTime());
 	}

@@ -1,7 +1,9 @@
 // Test helpers: a fresh player per test, booted through the host with its own personal folder.
 using System;
 using System.IO;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -15,6 +17,9 @@ public abstract class Play : IDisposable
     protected Play()
     {
         if (Directory.Exists(Home)) Directory.Delete(Home, true);
+        // What a new process would start with: no settings read yet, the default keys.
+        typeof(SaveLoadManager.UserSettings).GetField("gameSettings", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new Dictionary<string, object>());
+        typeof(KB).TypeInitializer.Invoke(null, null);
         Debug.Output = null;
         Debug.Messages.Clear();
         Host.Boot(Home);

@@ -129,7 +129,7 @@ namespace UnityEngine
         /// <summary>Runs frames until the condition holds or the frames run out; returns whether it holds.</summary>
         public static bool RunUntil(Func<bool> condition, int maxFrames = 3000)
         {
-            for (int i = 0; i < maxFrames; i++)
+            for (int i = 0; i < maxFrames && !QuitRequested; i++)
             {
                 if (condition()) return true;
                 Step();
@@ -140,7 +140,7 @@ namespace UnityEngine
         public static void RunSeconds(float seconds)
         {
             int n = Mathf.CeilToInt(seconds / FrameStep);
-            for (int i = 0; i < n; i++) Step();
+            for (int i = 0; i < n && !QuitRequested; i++) Step();
         }
 
         static void RunInvokes()
@@ -184,6 +184,7 @@ namespace UnityEngine
             Time.Reset();
             Input.Reset();
             PlayerPrefs.DeleteAll();
+            Application.ResetLog();
             QuitRequested = false;
             Frame = 0;
             s_DeferDepth = s_AssetDepth = 0;

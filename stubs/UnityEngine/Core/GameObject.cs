@@ -100,8 +100,9 @@ namespace UnityEngine
         public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
         public Component[] GetComponents(Type type) => m_Components.Where(c => type.IsInstanceOfType(c) && !c.m_Destroyed).ToArray();
 
+        // The object searched from counts even when inactive; below it, only active children unless asked.
         IEnumerable<GameObject> Descendants(bool includeInactive) =>
-            transform.SelfAndDescendants(includeInactive).Select(t => t.gameObject);
+            new[] { this }.Concat(transform.m_Children.ToList().SelectMany(c => c.SelfAndDescendants(includeInactive)).Select(t => t.gameObject));
 
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive)

@@ -78,7 +78,8 @@ namespace UnityEngine
             switch (o)
             {
                 case GameObject go: return go.InLoadedScene && go.activeInHierarchy;
-                case Behaviour b: return b.gameObject.InLoadedScene && b.isActiveAndEnabled;
+                // As in Unity, a loaded object is found before its own Awake has run.
+                case Behaviour b: return b.gameObject.InLoadedScene && b.enabled && b.gameObject.activeInHierarchy;
                 case Component c: return c.gameObject.InLoadedScene && c.gameObject.activeInHierarchy;
                 default: return true;
             }

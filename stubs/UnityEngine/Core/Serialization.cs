@@ -225,7 +225,8 @@ namespace UnityEngine
             if (s_ByPath.TryGetValue(path, out var o) && o && type.IsInstanceOfType(o)) return o;
             if (s_ByPath.TryGetValue(path.Split('/').Last(), out o) && o && type.IsInstanceOfType(o)) return o;
             if (type.IsSubclassOf(typeof(Component)) && Lookup(path, typeof(GameObject)) is GameObject go) return go.GetComponent(type);
-            return null;
+            // Assets of other types may share the name (a dialogue and an NPC, an icon and an action).
+            return s_ByPath.FirstOrDefault(p => p.Key.EndsWith("/" + path) && p.Value && type.IsInstanceOfType(p.Value)).Value;
         }
 
         public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
@@ -314,6 +315,18 @@ namespace UnityEngine
     /// <summary>Newtonsoft settings that read assets the way Unity's serializer sees them.</summary>
     public static class AssetJson
     {
+        // A dictionary keyed by assets (e.g. a job's stock) names each key, as a reference is named.
+        static AssetJson() => System.ComponentModel.TypeDescriptor.AddAttributes(typeof(Object), new System.ComponentModel.TypeConverterAttribute(typeof(KeyConverter)));
+
+        class KeyConverter : System.ComponentModel.TypeConverter
+        {
+            readonly Type m_Type;
+            public KeyConverter(Type type) { m_Type = type; }
+            public override bool CanConvertFrom(System.ComponentModel.ITypeDescriptorContext c, Type t) => t == typeof(string);
+            public override bool CanConvertTo(System.ComponentModel.ITypeDescriptorContext c, Type t) => false;
+            public override object ConvertFrom(System.ComponentModel.ITypeDescriptorContext c, System.Globalization.CultureInfo culture, object v) => Resources.Load((string)v, m_Type);
+        }
+
         public static JsonSerializer Serializer() => JsonSerializer.Create(new JsonSerializerSettings
         {
             ContractResolver = new FieldsResolver(),

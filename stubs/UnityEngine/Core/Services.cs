@@ -60,6 +60,7 @@ namespace UnityEngine
         public static readonly List<string> OpenedUrls = new List<string>();
         public static void Quit() { Debug.Log("Application.Quit"); EngineLoop.Quit(); }
         public static void OpenURL(string url) { OpenedUrls.Add(url); Debug.Log("OpenURL " + url); }
+        internal static void ResetLog() => logMessageReceived = null;
         internal static void RaiseLog(string message, string stack, LogType type) => logMessageReceived?.Invoke(message, stack, type);
     }
 

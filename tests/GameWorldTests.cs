@@ -1,0 +1,32 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class GameWorldTests : Play
+{
+    [Fact]
+    public void ANewGameRunsAMinuteWithTheTenantsLivingInTheirFlats()
+    {
+        Run("wait 5", "click Menu/MainMenu/NewGame", "wait 1", "hold Space 4", "wait 3");
+        Assert.Equal("Game", Scene);
+        var start = TimeManager.instance.DateTime;
+        var tenants = new Dictionary<string, string> { ["tenant_man"] = "flat_01", ["tenant_woman"] = "flat_02" }
+            .ToDictionary(t => GameObject.Find("Building/" + t.Value + "/" + t.Key).GetComponent<Npc>(), t => "apartment_" + t.Value.Substring(5));
+        var done = tenants.Keys.ToDictionary(n => n, n => new HashSet<string>());
+        for (int i = 0; i < 60; i++)
+        {
+            Run("wait 1");
+            foreach (var n in tenants.Keys) if (n.CurrentAction) done[n].Add(n.CurrentAction.name);
+        }
+        Assert.True(TimeManager.instance.DateTime > start.AddHours(2));
+        foreach (var (npc, flat) in tenants)
+        {
+            Assert.Equal(flat, npc.apartment.name);
+            Assert.Same(npc.apartment, npc.CurrentApatment);
+            Assert.Contains(npc, npc.apartment.roomers);
+            Assert.True(done[npc].Count >= 2, npc.name + " did only " + string.Join(", ", done[npc]));
+        }
+        Assert.True(Errors.Length == 0, string.Join("\n", Errors));
+    }
+}
