@@ -1,5 +1,5 @@
 // The host's side of the Unity player: boot, the scene builder for each scene the game loads, and the typed
-// commands a player uses (see README: click, press, hold, pad, drag, set, wait, show, quit).
+// commands a player uses (see README: click, press, hold, pad, drag, scroll, set, wait, show, quit).
 using System;
 using System.Globalization;
 using System.IO;
@@ -16,9 +16,10 @@ public static class Host
     public static readonly string[] Scenes = { "Logo", "MainMenu", "Cutscene", "Game", "FinalComics", "credits" };
 
     /// <summary>Starts the player: a fresh engine, the balance assets loaded, the first scene (the logo) built.
-    /// A store build's own first scene (PlatformScenes), when named, comes before the logo.</summary>
-    public static void Boot(string home = null, string first = null)
+    /// A store build's own first scene (PlatformScenes), when named, comes before the logo; debug makes it a development build.</summary>
+    public static void Boot(string home = null, string first = null, bool debug = false)
     {
+        EngineLoop.DebugBuild = debug;
         CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         if (home != null)
         {
@@ -52,7 +53,19 @@ public static class Host
     }
 
     public static GameObject Find(string path) =>
-        GameObject.Find(path) ?? throw new ArgumentException("nothing active at " + path);
+        (path.Contains('#') ? Pick(path.Split('/')) : GameObject.Find(path)) ?? throw new ArgumentException("nothing active at " + path);
+
+    /// <summary>A step "name#n" picks the n-th active child of that name (a list's or a menu's same-named clones).</summary>
+    static GameObject Pick(string[] steps)
+    {
+        var t = GameObject.Find("/" + steps[0])?.transform;
+        foreach (var s in steps.Skip(1))
+        {
+            var p = s.Split('#');
+            t = t?.Cast<Transform>().Where(c => c.name == p[0] && c.gameObject.activeInHierarchy).ElementAtOrDefault(p.Length > 1 ? int.Parse(p[1]) - 1 : 0);
+        }
+        return t?.gameObject;
+    }
 
     /// <summary>Runs one typed command and returns what it shows.</summary>
     public static string Run(string line)
@@ -63,13 +76,19 @@ public static class Host
         switch (args[0])
         {
             case "click": Click(Find(args[1]), args.Length > 2 && args[2] == "right"); break;
-            case "press": Input.Tap(Key(args[1])); EngineLoop.Step(); break;
+            case "press":
+                var keys = args[1].Split('+').Select(Key).ToArray();
+                if (keys.Any(Input.GetKey)) EngineLoop.Step(); // a key still down from the last press goes up first
+                foreach (var k in keys) Input.Tap(k);
+                EngineLoop.Step();
+                break;
             case "hold":
                 Input.SetKey(Key(args[1]), true);
                 EngineLoop.RunSeconds(float.Parse(args[2]));
                 Input.SetKey(Key(args[1]), false);
                 EngineLoop.Step();
                 break;
+            case "pad" when args[1] == "connect": HostPad.Connect(string.Join(" ", args.Skip(2))); EngineLoop.Step(); break;
             case "pad":
                 var control = Enum.Parse<InputControlType>(args[1], true);
                 if (InputManager.ActiveDevice.Name == "None") HostPad.Connect("Xbox One Controller");
@@ -78,6 +97,7 @@ public static class Host
                 if (args.Length <= 2) { HostPad.Set(control, 0); EngineLoop.Step(); }
                 break;
             case "drag": PointerInput.Drag(Find(args[1]), Find(args[2])); break;
+            case "scroll": Input.mouseScrollDelta = new Vector2(0, float.Parse(args[1])); EngineLoop.Step(); break;
             case "set": Set(Find(args[1]), string.Join(" ", args.Skip(2))); EngineLoop.Step(); break;
             case "wait": EngineLoop.RunSeconds(args.Length > 1 ? float.Parse(args[1]) : 0); break;
             case "show": shown = Show(args.Length > 1 ? args[1] : null); break;
@@ -103,7 +123,7 @@ public static class Host
             EngineLoop.Step();
             return;
         }
-        if (Camera.main) Input.mousePosition = (Vector2)Camera.main.WorldToScreenPoint(go.transform.position); // z = 0, as Unity's
+        if (Camera.main) Input.mousePosition = PointerInput.ScreenPoint(go); // z = 0, as Unity's
         Input.Tap(right ? KeyCode.Mouse1 : KeyCode.Mouse0);
         EngineLoop.Step();
         PointerInput.Click(go, button);

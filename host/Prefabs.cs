@@ -14,7 +14,7 @@ public static class Prefabs
             // A poster's picture, hung under a PosterController's Content.
             case "poster_prefab": return EngineLoop.MakeAsset(path, () => Kit.Go(path));
             // NPC actions' waypoint templates: an NPC goes to a WayPoint of the same name near it.
-            case "wp_sofa": case "wp_wardrobe": case "wp_door": case "bus_stop":
+            case "wp_sofa": case "wp_wardrobe": case "wp_door": case "bus_stop": case "police_car": case "ambulance":
                 return EngineLoop.MakeAsset(path, () =>
                 {
                     var go = Kit.Go(path);

@@ -41,7 +41,7 @@ public class CameraDeviceController : SelectableBehaviour, IPointerEnterHandler,
 	/// </summary>
 	public bool SetCamera(InventoryItemSpyDevice _item)
 	{
-		if(_item.Level < CameraLevels.Length && _item.Level > -1)
+		if(_item != null && _item.Level < CameraLevels.Length && _item.Level > -1)
 		{
 			CameraLevels[_item.Level].SetActive(true);
 			m_Camera = _item;

@@ -38,7 +38,7 @@ public class Characteristic
 	{
 		string text = "$833 ";
 		bool flag = false;
-		DossierInterest[] array = BehaviourSingleton<Dossier>.instance.GetDossier(npc).interests.Intersect(interests).ToArray();
+		DossierInterest[] array = npc == null ? new DossierInterest[0] : BehaviourSingleton<Dossier>.instance.GetDossier(npc).interests.Intersect(interests).ToArray();
 		if (npc == null || !Apartment.GetAllRoomers().Any((Npc n) => n.Data.Equals(npc.Data)))
 		{
 			text += "$13605";

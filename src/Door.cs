@@ -191,6 +191,7 @@ public class Door : SelectableBehaviour, SaveLoadHandler
         if (OpenCounter > 0)
         {
             Open();
+            this.OpenCounter = OpenCounter;
         }
     }
     public string HandlerID()

@@ -25,7 +25,7 @@ public abstract class DraggableDossierView<T> : MonoBehaviour, IBeginDragHandler
 		OnEndDrag(eventData);
 		DestroyImage();
 
-		DropHandler<DossierItem>.draggingItem = null;
+		DropHandler<T>.draggingItem = default(T);
 	}
 
 	void IDragHandler.OnDrag(PointerEventData eventData)

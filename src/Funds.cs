@@ -140,8 +140,8 @@ public class Funds : BehaviourSingleton<Funds>, SaveLoadHandler
         get { return m_StatePoints; }
         private set
         {
-            var change = value - m_StatePoints;
-            m_StatePoints = value >= 0 ? value : 0;
+            var change = (value >= 0 ? value : 0) - m_StatePoints;
+            m_StatePoints += change;
 
             if (change != 0)
                 ChangeStatePointsEvent(change);

@@ -1853,7 +1853,7 @@ IPointerClickHandler, IPointerEnterHandler, IPointerExitHandler, SaveLoadHandler
         }
         else
         {
-            var apart = Apartment.GetAllApartments().FirstOrDefault(a => a.name == apartment_name);
+            var apart = Apartment.GetAllApartments().FirstOrDefault(a => a.m_Settings.name == apartment_name);
             apartment = apart;
             if (apartment != null)
             {

@@ -67,6 +67,7 @@ public class NpcDossier
             else
             {
                 Debug.LogError(string.Format("Unknown interest: {0} {1} {2}", interest_name, action_name, item_name));
+                continue;
             }
             interestData.usedInCharacteristic = usedInCharacteristic;
             m_Interests.Add(interestData);

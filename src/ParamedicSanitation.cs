@@ -28,10 +28,12 @@ public class ParamedicSanitation : ParamedicCall
       // with a matching name qualifies.
       WayPoint[] array = this.m_Apartment.transform.parent.GetComponentsInChildren<WayPoint>().Where<WayPoint>((System.Func<WayPoint, bool>) (wp => actionWaysNames.Contains<string>(wp.name))).ToArray<WayPoint>();
       WayPoint nearest = Misc.GetNearestValid((IEnumerable<WayPoint>) array, this.Cop.transform.position, -1);
-      // When no matching valid waypoint exists, no action is applied, and Complete is not called
-      // from here.
+      // When no matching valid waypoint exists, no action is applied, and the call completes at once.
       if (!((Object) nearest != (Object) null))
+      {
+        this.Complete();
         return;
+      }
       this.Cop.ApplyAction(this.m_Action, nearest.transform, (Npc) null, (UnityEngine.Events.UnityAction) (() => this.Complete()));
     }));
   }

@@ -654,7 +654,7 @@ public class Player : BehaviourSingleton<Player>, SaveLoadHandler
     {
         float playerY = transform.position.y;
 
-        int nearIndex = 4;
+        int nearIndex = 0;
 
         for (int i = 0; i < 4; ++i)
         {
@@ -1469,7 +1469,7 @@ public class Player : BehaviourSingleton<Player>, SaveLoadHandler
                         search.Repair();
 
                         // find npc to speak about repair item
-                        var npcs = _player.m_Apartment.roomers.Where(n => n.CurrentAction == n.apartment);
+                        var npcs = _player.m_Apartment.roomers.Where(n => n.CurrentApatment == n.apartment);
                         var waypoints = search.transform.GetComponentsInChildren<WayPoint>();
 
                         foreach (var npc in npcs)

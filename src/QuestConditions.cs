@@ -101,10 +101,9 @@ public class ApartmentsEmpty : QuestCondition
 }
 
 /// <summary>
-/// Derives from Condition directly, not QuestCondition; true only for the event carrying day number
-/// Day.
+/// True only for the event carrying day number Day.
 /// </summary>
-public class BeginDayCondition : Condition
+public class BeginDayCondition : QuestCondition
 {
     public readonly int Day;
 

@@ -112,7 +112,7 @@ public class QuestView : GroupedQuestView
 	{
 		var tr = m_Conditions.GetItem(_c);
 
-		if (tr)
+		if (tr && tr.gameObject.activeInHierarchy)
 		{
 			tr.GetComponentInChildren<Text>().color = m_CompleteColor;
 			Animator anim = tr.GetComponentInChildren<Animator>();

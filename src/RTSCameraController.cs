@@ -420,6 +420,7 @@ public class RTSCameraController : MonoBehaviour, SaveLoadHandler
 		data.Enqueue(m_CameraY);
 		data.Enqueue(m_LenghY);
 		data.Enqueue(m_CameraZ.x);
+		data.Enqueue(m_CameraZ.y);
 	}
 
 	void SaveLoadHandler.OnLoad( Queue<object> data )
@@ -430,6 +431,7 @@ public class RTSCameraController : MonoBehaviour, SaveLoadHandler
 		m_CameraY = (Vector2)data.Dequeue();
 		m_LenghY = (float)data.Dequeue();
 		m_CameraZ.x = (float)data.Dequeue();
+		m_CameraZ.y = (float)data.Dequeue();
 	}
 
 	string SaveLoadHandler.HandlerID()

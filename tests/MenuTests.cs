@@ -12,7 +12,10 @@ public class MenuTests : Play
     [Fact]
     public void NewGamePerDifficultyPlaysTheCutsceneThenLoadsTheGame()
     {
-        Assert.Equal("Scene: Cutscene\n", Run("click Menu/MainMenu/NewGameEasy", "wait 1"));
+        Run("click Menu/MainMenu/NewGameEasy");
+        Assert.NotNull(GameObject.Find("SaveLoad/LoadingScreen"));
+        Assert.Equal("Scene: Cutscene\n", Run("wait 1"));
+        Assert.Null(GameObject.Find("SaveLoad/LoadingScreen"));
         Assert.Equal(1, BalanceSingleton<GameSettings>.instance.CURRENT_MODE);
         Assert.Equal("Scene: Game\n", Run("wait 31"));
     }
@@ -90,5 +93,29 @@ public class MenuTests : Play
         Run("set Menu/MainMenu/Language 0");
         Assert.Contains("Menu/MainMenu/NewGame/Text: New game", Run("show"));
         Assert.Equal("3/1/1984", new System.DateTime(1984, 3, 1).ToString(false));
+        Assert.Equal("{string 99999 not found}", LC.T(99999));
+    }
+
+    [Fact]
+    public void TheInGameMenuPausesAndItsExitReturnsToTheMainMenu()
+    {
+        NewGame();
+        Run("press Escape", "wait 0.5");
+        Assert.True(TimeManager.instance.paused);
+        var clock = TimeManager.instance.DateTime;
+        Run("wait 2");
+        Assert.Equal(clock, TimeManager.instance.DateTime);
+        Run("click OverlappingWindows/InGameMenu/Exit", "wait 0.2", "press Escape", "wait 0.2");
+        Assert.Contains("OverlappingWindows/InGameMenu/Exit", Run("show"));
+        Assert.DoesNotContain("OverlappingWindows/ExitConfirmation", Run("show"));
+        Run("press Escape", "wait 0.2");
+        Assert.False(TimeManager.instance.paused);
+        Assert.True(TimeManager.instance.DateTime > clock);
+        Run("click SceneGui/hud/menu", "click OverlappingWindows/InGameMenu/Exit");
+        Assert.Equal("Scene: MainMenu\n", Run("click OverlappingWindows/ExitConfirmation/Yes", "wait 3"));
+        Assert.Equal(1f, Time.timeScale);
+        var menu = Run("wait 1", "show Menu/MainMenu");
+        Assert.Contains("MainMenu/Continue", menu);
+        Assert.Contains("MainMenu/Load", menu);
     }
 }

@@ -13,19 +13,34 @@ public abstract class Play : IDisposable
 {
     // The game keeps its personal folder for the process' lifetime, so the tests share one and empty it each time.
     protected static readonly string Home = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+    // The keys as the game starts with them (a type's initializer can't be run again on .NET 10).
+    static readonly Dictionary<KB.KeyTypes, KeyCode> DefaultKeys = new Dictionary<KB.KeyTypes, KeyCode>(KB.keys);
 
     protected Play()
     {
         if (Directory.Exists(Home)) Directory.Delete(Home, true);
         // What a new process would start with: no settings read yet, the default keys.
         typeof(SaveLoadManager.UserSettings).GetField("gameSettings", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new Dictionary<string, object>());
-        typeof(KB).TypeInitializer.Invoke(null, null);
+        KB.keys.Clear();
+        foreach (var k in DefaultKeys) KB.keys.Add(k.Key, k.Value);
+        // No pad, and nothing pressed yet: the mouse's side.
+        InControl.HostPad.Connect("None");
+        typeof(InControl.PlayerActionSet).GetProperty("LastInputType").SetValue(InputService.action, InControl.BindingSourceType.None);
+        typeof(InputService).GetProperty("inputType").SetValue(null, InputService.InputTypes.Mouse);
+        NPCData.AllNpcData = null; NPCAction.AllNpcActions = null; // their caches hold the last test's assets
         Debug.Output = null;
         Debug.Messages.Clear();
         Host.Boot(Home);
     }
 
     public void Dispose() => UnityEngine.EngineLoop.Reset();
+
+    /// <summary>From the logo to the Game scene through the menu, as a player starts a new game.</summary>
+    protected void NewGame(bool easy = false)
+    {
+        Run("wait 5", easy ? "click Menu/MainMenu/NewGameEasy" : "click Menu/MainMenu/NewGame", "wait 1", "hold Space 4", "wait 3");
+        Assert.Equal("Game", Scene);
+    }
 
     protected string Run(params string[] lines) => string.Concat(lines.Select(Host.Run));
     protected static string Scene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;

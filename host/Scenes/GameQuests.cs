@@ -25,7 +25,6 @@ public static class GameQuests
         {"$type": "Quest", "stateName": "dossier", "Header": "$25020", "Description": "$25021", "StateReward": 20, "Completions": [
           {"ChangeStatePoints": 20, "CompleteConditions": [{"$type": "FindInfoCondition", "DataU": "tenant_man", "ItemU": "vodka", "Description": "$25022"}]},
           {"ChangeStatePoints": 20, "CompleteConditions": [{"$type": "FindInfoCondition", "DataU": "tenant_man", "ActionU": "drink", "Description": "$25023"}]}]},
-        {"$type": "AutoInvoke", "stateName": "tutorial"},
         {"$type": "Quest", "stateName": "report", "Header": "$25030", "Description": "$25031", "MoneyReward": 200, "Completions": [
           {"ChangeMoney": 200, "ChangeEndings": [{"Id": 1, "Value": 1}], "CompleteConditions": [{"$type": "SendReportCondition", "NpcDataU": "tenant_man", "ItemU": "vodka", "State": "Success", "Description": "$25032"}]},
           {"CompleteConditions": [{"$type": "SendReportCondition", "NpcDataU": "tenant_man", "State": "Fail", "Description": "$25033"}]},
@@ -38,6 +37,10 @@ public static class GameQuests
         {"$type": "Quest", "stateName": "verdict", "Header": "$25050", "Description": "$25051",
          "Completions": [{"CompleteConditions": [{"$type": "TimedOutCondition", "m_Time": {"seconds": 86400}, "Description": "$25052"}]}]},
         {"$type": "Quest", "stateName": "retire", "ActivateActions": [{"$type": "EndGameAction"}]}
+      ],
+      "days": [
+        {"$type": "Quest", "stateName": "first_day", "Savable": false, "Header": "$27000", "Description": "$27001", "MoneyReward": 50,
+         "Completions": [{"ChangeMoney": 50, "CompleteConditions": [{"$type": "BeginDayCondition", "Day": 2, "Description": "$27002"}]}]}
       ],
       "rules": [
         {"$type": "Directive", "stateName": "dir_1", "Text": "$25040", "MoneyPenalty": 50, "TrustPenalty": 0.1,
@@ -78,23 +81,23 @@ public static class GameQuests
          "ActivateActions": [{"$type": "SetNpcDialog", "NpcData": "phone", "DialogId": "phone_call"}],
          "Completions": [{"CompleteConditions": [{"$type": "AnswerPhoneCondition", "Description": "$25102"}]}],
          "CompleteActions": [{"$type": "SetNpcDialog", "NpcData": "phone", "DialogId": "phone_orders"}]},
-        {"$type": "Quest", "stateName": "orders", "Savable": false, "Completions": "order_raid order_arrest order_basement order_evict order_return order_curfew order_informer order_health order_plant order_break order_family order_telegrams order_parade order_flee order_confess order_bomb order_contract"},
-        {"$type": "Quest", "stateName": "order_raid", "ActivateActions": [{"$type": "StartGlobalSearch"},
+        {"$type": "Quest", "stateName": "orders", "Savable": false, "Completions": "order_raid order_arrest order_basement order_evict order_return order_curfew order_informer order_health order_plant order_break order_family order_telegrams order_parade order_flee order_confess order_bomb order_contract order_poison"},
+        {"$type": "Quest", "stateName": "order_raid", "next": ["orders"], "ActivateActions": [{"$type": "StartGlobalSearch"},
           {"$type": "PoliceRemovePropsAction", "ApartmentSettings": "apartment_01", "PropsSettings": "wardrobe"}], "Completions": 3600},
-        {"$type": "Quest", "stateName": "order_arrest", "ActivateActions": [{"$type": "ArrestNpc", "NpcData": "tenant_man"}, {"$type": "PenaltyNpc", "Data": "tenant_woman", "Anim": "Kick"}],
+        {"$type": "Quest", "stateName": "order_arrest", "next": ["orders"], "ActivateActions": [{"$type": "ArrestNpc", "NpcData": "tenant_man"}, {"$type": "PenaltyNpc", "Data": "tenant_woman", "Anim": "Kick"}],
          "Completions": [{"CompleteConditions": [{"$type": "ApartmentEmpty", "ApartmentSettings": "apartment_01"}]},
            {"CompleteConditions": [{"$type": "NpcDisabled", "NpcData": "tenant_man"}]}, {"CompleteConditions": [{"$type": "NpcDead", "NpcData": "tenant_man"}]},
            {"CompleteConditions": [{"$type": "TimedOutCondition", "m_Time": {"seconds": 86400}}]}]},
-        {"$type": "Quest", "stateName": "order_basement", "ActivateActions": [{"$type": "BasementLock"}], "Completions": 3600, "CompleteActions": [{"$type": "BasementUnlock"}]},
-        {"$type": "Quest", "stateName": "order_evict", "ActivateActions": [{"$type": "MoveoutApartment", "apartment": "apartment_02"}],
+        {"$type": "Quest", "stateName": "order_basement", "next": ["orders"], "ActivateActions": [{"$type": "BasementLock"}], "Completions": 3600, "CompleteActions": [{"$type": "BasementUnlock"}]},
+        {"$type": "Quest", "stateName": "order_evict", "next": ["orders"], "ActivateActions": [{"$type": "MoveoutApartment", "apartment": "apartment_02"}],
          "Completions": [{"CompleteConditions": [{"$type": "ApartmentEmpty", "ApartmentSettings": "apartment_02", "Description": "$25111"}]}]},
-        {"$type": "Quest", "stateName": "order_return", "ActivateActions": [{"$type": "MoveinNpc", "Candidate": "tenant_woman", "ApartmentU": "apartment_02", "Force": true}], "Completions": 600},
-        {"$type": "Quest", "stateName": "order_curfew", "ActivateActions": [{"$type": "SetGlobalAction", "Action": "go_home", "ExcludedNpcs": ["tenant_man"]},
+        {"$type": "Quest", "stateName": "order_return", "next": ["orders"], "ActivateActions": [{"$type": "MoveinNpc", "Candidate": "tenant_woman", "ApartmentU": "apartment_02", "Force": true}], "Completions": 600},
+        {"$type": "Quest", "stateName": "order_curfew", "next": ["orders"], "ActivateActions": [{"$type": "SetGlobalAction", "Action": "go_home", "ExcludedNpcs": ["tenant_man"]},
           {"$type": "SetNpcAction", "NpcData": "tenant_man", "Action": "drink"}, {"$type": "HandleNpcAction", "Data": "tenant_woman", "Type": "Pause"}],
          "Completions": 7200, "CompleteActions": [{"$type": "HandleNpcAction", "Data": "tenant_woman", "Type": "Resume"}]},
-        {"$type": "Quest", "stateName": "order_informer", "ActivateActions": [{"$type": "ChangeNpcData", "From": "tenant_woman", "To": "tenant_woman_informer"}],
+        {"$type": "Quest", "stateName": "order_informer", "next": ["orders"], "ActivateActions": [{"$type": "ChangeNpcData", "From": "tenant_woman", "To": "tenant_woman_informer"}],
          "Completions": 86400, "CompleteActions": [{"$type": "ChangeNpcData", "From": "tenant_woman_informer", "To": "tenant_woman"}]},
-        {"$type": "Quest", "stateName": "order_health", "ActivateActions": [{"$type": "ParamedicSanitationAction"}, {"$type": "StartBloodTest"}],
+        {"$type": "Quest", "stateName": "order_health", "Header": "$27815", "Description": "$27816", "next": ["orders"], "ActivateActions": [{"$type": "ParamedicSanitationAction"}, {"$type": "StartBloodTest"}],
          "Completions": [{"CompleteConditions": [{"$type": "BloodTestCondition", "Description": "$25110"}]}]},
         {"$type": "Quest", "stateName": "order_plant", "ActivateActions": [{"$type": "AddItemToInventory", "Item": "vodka"}], "next": ["order_find"],
          "Completions": [{"CompleteConditions": [{"$type": "PutItemToApartment", "ApartmentU": "apartment_02", "Item": "vodka", "Description": "$25112"}]}]},
@@ -102,23 +105,31 @@ public static class GameQuests
           {"$type": "AddItemsToNpcApartment", "Npc": "tenant_man", "Items": ["vodka"]}, {"$type": "AddItemToProps", "Item": "vodka"}], "next": ["order_seize"],
          "Completions": [{"CompleteConditions": [{"$type": "SearchApartmentCondition", "ApartmentU": "apartment_02", "Description": "$25113"},
            {"$type": "FindObjectCondition", "Item": "vodka", "Description": "$25114"}]}]},
-        {"$type": "Quest", "stateName": "order_seize", "Completions": [{"CompleteConditions": [{"$type": "TakeObjectCondition", "ItemU": "vodka", "Description": "$25115"}]}],
+        {"$type": "Quest", "stateName": "order_seize", "next": ["orders"], "Completions": [{"CompleteConditions": [{"$type": "TakeObjectCondition", "ItemU": "vodka", "Description": "$25115"}]}],
          "CompleteActions": [{"$type": "RemoveItemFromInventory", "Item": "vodka"}, {"$type": "RemoveItemFromApartment", "ApartmentSettings": "apartment_02", "Item": "vodka"},
            {"$type": "RemoveItemFromNpcApartment", "Npc": "tenant_man", "Item": "vodka"}]},
-        {"$type": "Quest", "stateName": "order_break", "ActivateActions": [{"$type": "BokeProps", "apartment": "apartment_01", "props": "wardrobe"}],
+        {"$type": "Quest", "stateName": "order_break", "next": ["orders"], "ActivateActions": [{"$type": "BokeProps", "apartment": "apartment_01", "props": "wardrobe"}],
          "Completions": [{"CompleteConditions": [{"$type": "RepairPropsCondition", "ApartmentU": "apartment_01", "Description": "$25116"}]}]},
         {"$type": "Quest", "stateName": "order_family", "Header": "$25120", "Description": "$25121", "Savable": false, "next": ["orders", "order_death"], "Completions": [
           {"ChangeMoney": -1500, "ChangeEndings": [{"Id": 0, "Value": 1}], "CompleteConditions": [{"$type": "MoneyCondition", "VariableName": "family_debt", "Description": "$25122"}]},
-          {"CompleteConditions": [{"$type": "TimedOutCondition", "m_Time": {"seconds": 86400}, "Description": "$25123"}]}]},
-        {"$type": "Quest", "stateName": "order_death", "ActivateActions": [{"$type": "FamilyDeath", "Member": "Son"}], "Completions": 60},
-        {"$type": "AutoInvoke", "stateName": "order_telegrams"},
-        {"$type": "Quest", "stateName": "order_parade", "ActivateActions": [{"$type": "SetAnimatorParams", "Params": {"on": "true"}}, {"$type": "PlaySoundAction"},
+          {"CompleteConditions": [{"$type": "TimedOutCondition", "m_Time": {"seconds": 43200}, "Description": "$25123"}]}]},
+        {"$type": "Quest", "stateName": "order_death", "next": ["orders"], "ActivateActions": [{"$type": "FamilyDeath", "Member": "Son"}], "Completions": 60},
+        {"$type": "AutoInvoke", "stateName": "order_telegrams", "next": ["orders"]},
+        {"$type": "Quest", "stateName": "order_parade", "next": ["orders"], "ActivateActions": [{"$type": "SetAnimatorParams", "Params": {"on": "true"}}, {"$type": "PlaySoundAction"},
           {"$type": "SetPlayerAction", "Action": "salute"}, {"$type": "SetSkeletonData", "Data": "player_uniform"}],
          "Completions": 3600, "CompleteActions": [{"$type": "SetAnimatorParams", "Params": {"on": "false"}}, {"$type": "SetSkeletonData", "Data": "player"}]},
         {"$type": "Quest", "stateName": "order_flee", "ActivateActions": [{"$type": "NoMansSkyEnd"}]},
         {"$type": "Quest", "stateName": "order_confess", "ActivateActions": [{"$type": "ArrestPlayer"}]},
         {"$type": "Quest", "stateName": "order_bomb", "ActivateActions": [{"$type": "EndGameExplosion"}]},
-        {"$type": "Quest", "stateName": "order_contract", "ActivateActions": [{"$type": "EndGameDlc", "Type": "Contract"}]}
+        {"$type": "Quest", "stateName": "order_contract", "ActivateActions": [{"$type": "EndGameDlc", "Type": "Contract"}]},
+        {"$type": "Quest", "stateName": "order_poison", "next": ["orders"], "ActivateActions": [{"$type": "SetNpcAction", "NpcData": "tenant_woman", "Action": "die"}], "Completions": 600}
+      ],
+      "ministry": [
+        {"$type": "AutoInvoke", "stateName": "worktable"},
+        {"$type": "Quest", "stateName": "duty", "Savable": false, "Header": "$27810", "Description": "$27811", "Completions": [
+          {"CompleteConditions": [{"$type": "SendReportCondition", "State": "Success", "Description": "$27812"}]},
+          {"CompleteConditions": [{"$type": "SendCharacteristicCondition", "Description": "$27813"}]},
+          {"CompleteConditions": [{"$type": "SendBlackmailCondition", "Description": "$27814"}]}]}
       ]
     }
     """;
@@ -200,12 +211,17 @@ public static class GameQuests
         var skeleton = refs.Player.GetComponentInChildren<SkeletonAnimation>(true);
         foreach (var a in Actions<SetSkeletonData>()) a.Animation = skeleton;
 
-        Kit.On(((AutoInvoke)states["tutorial"]).Callback, refs.WorktableTutorial.StartTutorial);
-        foreach (var c in ((Quest)states["report"]).Completions.Take(2)) Kit.On(c.CompleteConditions[0].Callback, refs.WorktableTutorial.EndTutorial);
+        // The Ministry's standing duty: the worktable's tutorial from the start, ended by the first confirmed report.
+        Kit.On(((AutoInvoke)states["worktable"]).Callback, refs.WorktableTutorial.StartTutorial);
+        Kit.On(((Quest)states["duty"]).Completions[0].CompleteConditions[0].Callback, refs.WorktableTutorial.EndTutorial);
         var news = ((AutoInvoke)states["news"]).Callback;
         Kit.On(news, refs.MailPage.SetTitleFace, "$25090");
         Kit.On(news, refs.MailPage.SetTextFace, "$25091");
         Kit.On(news, refs.Mailbox.NewMail);
+        Kit.On(news, refs.MailPage.SetTitleBack, "$27600");
+        Kit.On(news, refs.MailPage.SetTextBack, "$27601");
+        // The day's newspaper: the Image.overrideSprite setter with a sprite argument, as the editor offers it.
+        UnityEditor.Events.UnityEventTools.AddObjectPersistentListener(news, (UnityEngine.Events.UnityAction<Sprite>)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction<Sprite>), refs.MailWindow.NewspaperImage, "set_overrideSprite"), Resources.Load<Sprite>("Newspapers/newspaper_1"));
         typeof(ReadMailCondition).GetField("Page").SetValue(((Quest)states["letter"]).Completions[0].CompleteConditions[0], refs.MailPage.gameObject);
         Kit.On(((AutoInvoke)states["order_telegrams"]).Callback, refs.Telegrams.Init);
         UnityEditor.Events.UnityEventTools.AddFloatPersistentListener(((Quest)states["order_family"]).Completions[1].CompleteConditions[0].Callback, refs.Music.MusicShift, 2f);

@@ -153,6 +153,7 @@ public static partial class GameUi
         var floors = U(root, "floor_selector").With<FloorSelector>();
         var container = U(floors.transform, "container", false);
         refs.FloorButtons = Enumerable.Range(0, 5).Select(i => Btn(container.transform, "floor" + i, (i + 1).ToString(), null)).ToArray();
+        for (int i = 0; i < 5; i++) refs.FloorButtons[i].transform.localPosition = new Vector3(0, 40 * i, 0); // stacked as the floors: the stick steps by height
         Private(floors, "m_Container", container);
         Private(floors, "m_Buttons", refs.FloorButtons);
         Private(floors, "m_Images", refs.FloorButtons.Select(b => I(b.transform, "current", false)).ToArray());

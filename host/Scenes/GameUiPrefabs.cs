@@ -276,6 +276,7 @@ public static partial class GameUi
     static ShopCell ShopCellTpl()
     {
         var c = Tpl("ShopCell").With<ShopCell>();
+        c.gameObject.With<GamepadSelectable>(); // the pad's focus: Action1 buys
         var t = c.transform;
         c.m_Texture = U(t, "preview").With<RawImage>();
         c.m_SelectButton = Kit.Toggle(t, "select");

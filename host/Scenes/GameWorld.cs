@@ -26,6 +26,11 @@ public static class GameWorld
             // The walkable floor slab a click lands on.
             Box(At("ground" + i, floors, new Vector3(-2, 4 * i - 0.05f, 0)), Vector3.zero, new Vector3(40, 0.1f, 6));
         }
+        // The foot of the stairs: walking into it with a pad offers the floors.
+        var stairs = At("stairs", floors, new Vector3(-2, 1, 0));
+        stairs.layer = Ignore;
+        Box(stairs, Vector3.zero, new Vector3(1, 2, 4), true);
+        stairs.With<FloorChangeArea>();
 
         var building = Kit.Go("Building").transform;
         var home = Flat(refs, building, "apartment_00", 0, 1, false);
@@ -117,7 +122,7 @@ public static class GameWorld
 
     static SearchableProps Prop(GameRefs refs, Transform parent, string flat, string settings, Vector3 local, Vector3 size, string waypoint, params string[] actions)
     {
-        var go = Saved(At(settings, parent, local), flat + "_" + settings);
+        var go = Saved(At(settings, parent, local, "Props"), flat + "_" + settings); // the tag a pad's InteractionArea looks for
         Box(go, Vector3.zero, size);
         Actions(go, actions);
         At("gui_point", go.transform, new Vector3(0, size.y / 2 + 0.3f, 0));
@@ -126,15 +131,15 @@ public static class GameWorld
         return refs.Props[flat + "/" + settings] = p;
     }
 
-    /// <summary>A dark zone: the renderer's box mesh, its material, and the "light_zone" a spy camera lights.</summary>
+    /// <summary>A dark zone: the renderer's box mesh and its material; its "light_zone" children are the lit parts.</summary>
     static GameObject DarkZone(string name, Transform parent, Vector3 local, Vector3 size)
     {
         var go = At(name, parent, local);
+        go.layer = Ignore; // a veil over the flat, not a thing to click (a door's zone sets its own layer)
         Box(go, Vector3.zero, size, true);
         go.With<MeshFilter>(f => f.sharedMesh = Resources.Load<Mesh>("cube"));
         go.With<MeshRenderer>(r => r.sharedMaterial = Resources.Load<Material>("dark_zone"));
         go.With<DarkZoneController>();
-        At("light_zone", go.transform, Vector3.zero).With<MeshRenderer>();
         return go;
     }
 
@@ -208,7 +213,8 @@ public static class GameWorld
         var group = At("flat_0" + settings.m_Number, building, new Vector3(side > 0 ? 4 : -8, 4 * floor, 0));
         var go = Saved(At(name, group.transform, Vector3.zero, "Apartment"), name);
         float wall = -4 * side;
-        Box(go, new Vector3(0, 2, 0.75f), new Vector3(7, 4, 4.5f), true);
+        // Low enough that a body (1.8 high) walking the straight line between floors is never in two flats at once.
+        Box(go, new Vector3(0, 1.05f, 0.75f), new Vector3(7, 2.1f, 4.5f), true);
         var t = go.transform;
         var props = At("Props", t, Vector3.zero);
         var flat = go.With<Apartment>(a =>
@@ -219,7 +225,6 @@ public static class GameWorld
             a.AlwaysRented = a.AlwaysOpen = !tenants;
         });
         refs.Apartments.Add(flat);
-        Wp(t, "outside_way_point", new Vector3(wall * 1.25f, 0, 0));
         Wp(t, "wp_door", new Vector3(wall * 0.8f, 0, 0));
 
         // The door on the stairwell's wall: it swings open for whoever walks through.
@@ -231,6 +236,8 @@ public static class GameWorld
         var peep = At("PeepCone", doorGo.transform, new Vector3(side * 1.5f, 0, 0));
         peep.SetActive(false);
         Wp(doorGo.transform, "door_out", new Vector3(-side * 0.8f, -1, -0.5f));
+        // Outside the door, under it: a cop waits there until the door he opens swings open (PoliceCall.OnDoorUpdate).
+        Wp(doorGo.transform, "outside_way_point", new Vector3(wall * 0.25f, -1, 0));
         var door = doorGo.With<Door>(d => { d.DoorMesh = mesh.transform; d.PeepCone = peep; d.NavigationMask = 3 + settings.m_Number; });
 
         var labels = Kit.Canvas("labels", t).transform;
@@ -247,7 +254,7 @@ public static class GameWorld
         }
         Actions(doorGo, "unlock_door", "knock", "peep");
         door.DarkZone = DarkZone("DoorZone", t, new Vector3(wall * 0.8f, 1.5f, 1), new Vector3(1.2f, 3, 4)).With<DarkZoneGameplay>();
-        DarkZone("DarkZone", t, new Vector3(side * 0.5f, 2, 1), new Vector3(6.4f, 4, 4));
+        var zone = DarkZone("DarkZone", t, new Vector3(side * 0.5f, 2, 1), new Vector3(6.4f, 4, 4));
         Prop(refs, props.transform, name, "sofa", new Vector3(side * 2, 0.5f, 0), new Vector3(2, 1, 2.4f), "wp_sofa", "search", "repair", "install_tap");
         Prop(refs, props.transform, name, "wardrobe", new Vector3(-side * 1, 1.25f, 0), new Vector3(1.2f, 2.5f, 2.4f), "wp_wardrobe", "search", "repair", "install_tap");
         var box = Prop(refs, t, name, "box", new Vector3(wall * 0.6f, 0.5f, 0), new Vector3(0.8f, 1, 2.4f), null, "search", "remove_box");
@@ -257,14 +264,16 @@ public static class GameWorld
         Wp(flat.m_Blackmail.transform, "wp_blackmail", Vector3.zero);
         flat.m_Blackmail.SetActive(false);
 
-        // A spy camera's place under the ceiling; its level 0 sees the whole flat.
-        var spot = Saved(At("CameraSpot", t, new Vector3(side * 3, 3.5f, 0)), name + "_camera");
+        // A spy camera's place under the ceiling; its level 0 lights the flat's dark zone and sees who is in it.
+        var spot = Saved(At("CameraSpot", t, new Vector3(side * 3, 3.5f, 0), "Camera"), name + "_camera");
         Box(spot, Vector3.zero, new Vector3(0.5f, 0.5f, 2.6f));
         spot.With<AudioSource>(s => s.playOnAwake = false);
         Actions(spot, "install_camera", "uninstall_camera");
-        var level = At("level0", spot.transform, new Vector3(-side * 3, -1.5f, 0.75f), "SpyCamera");
+        Wp(spot.transform, "wp_camera", new Vector3(0, -3.5f, -0.6f)); // where the player stands to reach it
+        var level = At("light_zone", zone.transform, Vector3.zero, "SpyCamera");
+        level.With<MeshRenderer>();
         level.layer = Ignore;
-        Box(level, Vector3.zero, new Vector3(7.4f, 4, 4.5f), true);
+        Box(level, Vector3.zero, new Vector3(6.4f, 4, 4), true);
         level.SetActive(false);
         spot.With<CameraDeviceController>(c => c.CameraLevels = new[] { level });
         return t;
@@ -273,7 +282,7 @@ public static class GameWorld
     /// <summary>The player's own things: the worktable and the phone in the flat, the mailbox and a poster slot on the stairs.</summary>
     static void PlayerHome(GameRefs refs, Transform home)
     {
-        var worktable = refs.Worktable = At("worktable", home, new Vector3(-1, 0.75f, 0));
+        var worktable = refs.Worktable = At("worktable", home, new Vector3(-1, 0.75f, 0), "Props");
         Box(worktable, Vector3.zero, new Vector3(1.5f, 1.5f, 2.4f));
         Actions(worktable, "open_worktable");
 
@@ -285,7 +294,7 @@ public static class GameWorld
         Kit.Animator(phone.transform.Find("visual").gameObject, "state:i");
         refs.Phone = phone.gameObject;
 
-        var mailbox = At("Mailbox", null, new Vector3(-3.5f, 1, 0));
+        var mailbox = At("Mailbox", null, new Vector3(-3.5f, 1, 0), "Props");
         Box(mailbox, Vector3.zero, new Vector3(0.6f, 0.6f, 0.6f));
         Actions(mailbox, "open_mailbox");
         var indicator = At("new_mail", mailbox.transform, new Vector3(0, 0.6f, 0));
@@ -328,6 +337,8 @@ public static class GameWorld
             p.AchievementThief = "THIEF"; p.AchievementDeadMan = "DEAD_MAN";
         });
         for (int i = 0; i < refs.FloorButtons.Length; i++) Kit.On(refs.FloorButtons[i].onClick, refs.Player.MoveToFloor, i);
+        // The D-pad picks the next object from the player's own place on.
+        GameObject.Find("GamepadCameraController").GetComponent<GamepadCameraController>().m_SelectedObject = go.transform;
     }
 
     // ---------- the street ----------
@@ -369,6 +380,9 @@ public static class GameWorld
         var dealer = Person(refs, "Fat_Dealer", street, new Vector3(-9, 0, -0.5f), "no_actions", settler: false);
         dealer.gameObject.With<Dealer>();
 
+        // Where the cops and the doctor get back into their cars, and where an arrested tenant is led.
+        foreach (var x in new[] { -18.5f, -17.5f }) Wp(global, "police_car", new Vector3(x, 0, -1.5f));
+        Wp(global, "ambulance", new Vector3(-21, 0, -1.5f));
         var police = Saved(Kit.Go("Police"), "police");
         var cops = new[] { "cop_1", "cop_2" }.Select(c => Person(refs, c, police.transform, new Vector3(-17, 0, -1), "no_actions", "Cop", true, true)).ToArray();
         police.With<Police>(p =>

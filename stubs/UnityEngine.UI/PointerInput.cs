@@ -17,10 +17,11 @@ namespace UnityEngine.EventSystems
         public static IEnumerable<Text> VisibleTexts() =>
             Object.FindObjectsOfType<Text>().Where(t => t.canvas && t.canvasRenderer.GetAlpha() > 0 && t.text.Length > 0);
 
-        /// <summary>The centre of a UI object's rect on screen; for other objects the current mouse position.</summary>
+        /// <summary>The centre of a UI object's rect on screen; for other objects where the main camera sees them (their collider's centre).</summary>
         public static Vector2 ScreenPoint(GameObject go)
         {
-            if (!(go.transform is RectTransform rt)) return Input.mousePosition;
+            var at = go.GetComponent<Collider>() is Collider body && body.enabled ? body.bounds.center : go.transform.position;
+            if (!(go.transform is RectTransform rt)) return Camera.main ? (Vector2)Camera.main.WorldToScreenPoint(at) : Input.mousePosition;
             var c = new Vector3[4];
             rt.GetWorldCorners(c);
             return (c[0] + c[2]) / 2;

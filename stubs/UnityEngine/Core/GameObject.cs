@@ -100,9 +100,10 @@ namespace UnityEngine
         public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
         public Component[] GetComponents(Type type) => m_Components.Where(c => type.IsInstanceOfType(c) && !c.m_Destroyed).ToArray();
 
-        // The object searched from counts even when inactive; below it, only active children unless asked.
+        // The object searched from counts even when inactive; below it, only children active themselves unless asked
+        // (a hidden template's clone finds its label before it is shown).
         IEnumerable<GameObject> Descendants(bool includeInactive) =>
-            new[] { this }.Concat(transform.m_Children.ToList().SelectMany(c => c.SelfAndDescendants(includeInactive)).Select(t => t.gameObject));
+            new[] { this }.Concat(transform.m_Children.ToList().Where(c => includeInactive || c.gameObject.activeSelf).SelectMany(c => c.gameObject.Descendants(includeInactive)));
 
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive)

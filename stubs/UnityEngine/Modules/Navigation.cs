@@ -52,7 +52,7 @@ namespace UnityEngine.AI
             corners = hasPath ? new[] { transform.position, destination } : new Vector3[0],
             status = NavMeshPathStatus.PathComplete,
         };
-        /// <summary>Set by hand with no path, the agent moves by it in the next frame.</summary>
+        /// <summary>Set by hand with no path, the agent moves by it in the next frame, along its floor (the mesh keeps its height).</summary>
         public Vector3 velocity { get => m_Velocity; set { m_Velocity = value; m_VelocitySet = true; } }
 
         NavMeshAgent() { s_All.Add(this); }
@@ -93,7 +93,7 @@ namespace UnityEngine.AI
             if (isStopped) { m_Velocity = Vector3.zero; return; }
             if (!hasPath)
             {
-                if (m_VelocitySet) transform.position += m_Velocity * dt; else m_Velocity = Vector3.zero;
+                if (m_VelocitySet) transform.position += new Vector3(m_Velocity.x, 0, m_Velocity.z) * dt; else m_Velocity = Vector3.zero;
                 m_VelocitySet = false;
                 return;
             }

@@ -135,7 +135,7 @@ namespace UnityEngine
             return Query(layerMask, q).Where(c => Overlap(box, c.World())).ToArray();
         }
 
-        /// <summary>Slab test in the box's frame; a ray starting inside the box does not hit it, as in Unity.</summary>
+        /// <summary>Slab test in the box's frame; a ray starting inside the box or on its face does not hit it, as in Unity.</summary>
         static bool RayBox(Collider.Box b, Vector3 o, Vector3 dir, out float dist)
         {
             dist = 0;
@@ -151,7 +151,7 @@ namespace UnityEngine
                 tmax = Mathf.Min(tmax, t2);
                 if (tmin > tmax) return false;
             }
-            if (tmin < 0) return false;
+            if (tmin <= 0) return false;
             dist = tmin;
             return true;
         }

@@ -1,0 +1,91 @@
+// Jobs J18–J21: the dossier, the player and the context menu, props, the inventory — played from a new game.
+using System;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+public class SpyingTests : Play
+{
+    const string Menu = "click SceneGui/player_actions/ActionButton(Clone)#"; // + n: the context menu's n-th button
+    const string Door1 = "Building/flat_01/apartment_01/Door", Flat1Props = "Building/flat_01/apartment_01/Props/";
+    const string Props = "SceneGui/props_inventory/", Option = "click SceneGui/dialogue/container/options_right/option(Clone)#";
+    static Npc Tenant(string name) => UnityEngine.Object.FindObjectsOfType<Npc>().First(n => n.Data.name == name);
+    static Npc Man => Tenant("tenant_man");
+    static Apartment Flat(int n) => GameObject.Find($"Building/flat_0{n}/apartment_0{n}").GetComponent<Apartment>();
+    static NpcDossier Dossier(Npc npc) => global::Dossier.instance.GetDossier(npc);
+    static Quest Quest(string name) => QuestManager.instance.GetComponentsInChildren<Quest>(true).First(q => q.fullStateName == name);
+    static int Count(string item) => Player.instance.inventory.Find(item)?.count ?? 0;
+    static bool Active(string path) => GameObject.Find(path) != null;
+    static string Path(Transform t) => t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
+
+    /// <summary>The context menu as the player sees it: each button's icon, "(x)" when it can't be pressed.</summary>
+    static string MenuIcons() => string.Join(" ", PlayerActionsUI.instance.GetComponentsInChildren<UnityEngine.UI.Button>()
+        .Select(b => b.transform.Find("image").GetComponent<UnityEngine.UI.Image>().overrideSprite.name + (b.interactable ? "" : "(x)")));
+
+    /// <summary>Runs the game until the condition holds (at most the given seconds).</summary>
+    void Until(Func<bool> done, float seconds = 30)
+    {
+        for (float t = 0; t < seconds && !done(); t += 0.25f) Run("wait 0.25");
+        Assert.True(done(), "still waiting at " + TimeManager.instance.DateTime + "\n" + string.Join("\n", Run("show").Split('\n').Where(l => !l.Contains("/quests/") && !l.Contains("/tab/"))));
+    }
+
+    /// <summary>Knocks at a flat's door: the tenant opens it and lets the landlord in.</summary>
+    void Knock(int flat)
+    {
+        Run("click Floors/ground1", "wait 5", $"click Building/flat_0{flat}/apartment_0{flat}/Door", "wait 0.5", Menu + "2");
+        Until(() => Flat(flat).FullAccess);
+    }
+
+    /// <summary>Speeds the clock up to the evening, when the tenant of flat 1 goes out.</summary>
+    void EveningOut()
+    {
+        Run("click Floors/ground1", "wait 5", "click SceneGui/hud/speed_up");
+        Until(() => Man.CurrentAction?.name == "go_out" && Flat(1).GetBoundedNpcs().Count == 0);
+    }
+
+    [Fact]
+    public void ABubbleOfAForbiddenActionOrAnInterestGoesIntoTheDossierOnceAndPays()
+    {
+        NewGame();
+        // The intro quest gives a spy camera; the spy quest wants it in flat 1, which is done while the tenant is out.
+        Knock(1);
+        Run("click Building/flat_01/tenant_man", "wait 4", "press Space", "wait 1", "press Space", "wait 1", "press Space", "wait 1");
+        Assert.Equal(1, Count("camera_lvl0"));
+        EveningOut();
+        Run("click " + Door1, "wait 0.5");
+        Assert.Equal("icon_unlock_door icon_knock icon_peep", MenuIcons());
+        Run(Menu + "1");
+        Until(() => Flat(1).Access);
+        Run("click Building/flat_01/apartment_01/CameraSpot", "wait 0.5", Menu + "1");
+        Until(() => Quest("main.spy").complete);
+        Run("click Floors/ground1", "wait 5", "click SceneGui/hud/speed_up");
+
+        // Back home the tenant is seen by the camera: a forbidden action's or an interest's bubble can be clicked.
+        var bubble = (BubbleController)typeof(Npc).GetField("m_Bubble", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Man);
+        var clones = IconsLayer.instance.transform.Cast<Transform>().Where(t => t.name == bubble.name && t.gameObject.activeInHierarchy).ToList();
+        var frame = $"IconsLayer/{bubble.name}#{clones.IndexOf(bubble.transform) + 1}/action/frame";
+        var clicked = new System.Collections.Generic.List<string>();
+        int sp = Funds.instance.statePoints;
+        while (!Dossier(Man).HasAction("drink"))
+        {
+            for (int i = 0; i < 240 && !(bubble.IsInteractive() && Man.CanClickBubble(Vector3.zero) && Active(Path(bubble.transform) + "/action/frame")); i++)
+            {
+                Run("wait 0.25");
+                if (Active("SceneGui/bill")) Run("click SceneGui/bill/Pay", "click SceneGui/hud/speed_up");
+            }
+            var action = Man.CurrentAction.name;
+            Run("click " + frame, "wait 0.5");
+            clicked.Add(action);
+            Assert.True(Dossier(Man).HasAction(action));
+            Assert.False(Man.CanClickBubble(Vector3.zero)); // noted: the bubble no longer takes a click
+            Assert.Contains("SceneGui/book/pages/dossier/back/npc_dossier/name: " + Man.GetName(), Run("show SceneGui/book"));
+            Run("click SceneGui/hud/book", "wait 1", "click SceneGui/hud/speed_up");
+        }
+        // Each note paid the dossier's reward once; the forbidden drinking also completed the dossier quest.
+        Assert.Equal(sp + 10 * clicked.Count + 20, Funds.instance.statePoints);
+        Assert.True(Quest("main.dossier").complete);
+        Assert.Equal(clicked.Contains("read_book") ? 1 : 0, Dossier(Man).interests.Count());
+        Assert.True(Errors.Length == 0, string.Join("\n", Errors));
+    }
+}
