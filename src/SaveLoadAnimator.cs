@@ -19,6 +19,8 @@ public class SaveLoadAnimator : MonoBehaviour, SaveLoadHandler
                  data.Enqueue(anim.GetInteger(p.name));
             else if (p.type == AnimatorControllerParameterType.Bool)
                  data.Enqueue(anim.GetBool(p.name));
+            else
+                 data.Enqueue(null);
         }
     }
 

@@ -268,7 +268,10 @@ public static class SaveLoadManager
     public static IEnumerator LoadAsync(SaveLoadData meta, System.Action<AsyncSceneLoadOperation> progressCallback = null, System.Action finishCallback = null)
     {
         if (!File.Exists(meta.file))
+        {
+            if (finishCallback != null) finishCallback();
             yield break;
+        }
 
         SaveLoadData.VERSION = meta.version;
 

@@ -1,9 +1,33 @@
 using System.IO;
 using System.Linq;
+using UnityEngine;
 using Xunit;
 
 public class GameQuestsTests : Play
 {
+    const string Phone = "click Building/flat_00/PlayerStuff/phone", Menu = "click SceneGui/player_actions/ActionButton(Clone)#",
+        Option = "click SceneGui/dialogue/container/options_right/option(Clone)#", Book = "SceneGui/book/pages/";
+    static Quest Quest(string name) => QuestManager.instance.GetComponentsInChildren<Quest>(true).First(q => q.fullStateName == name);
+    static Npc Tenant(string name) => Npc.GetAllNpcs().First(n => n.Data.name == name);
+    void NoErrors() => Assert.True(Errors.Length == 0, string.Join("\n", Errors));
+
+    /// <summary>Calls the Ministry and picks, by number, an option of each menu that follows (the first call only answers).</summary>
+    void Call(params int[] options)
+    {
+        Run(Phone, "wait 0.5", Menu + "1", "wait 4", "press Space", "wait 1");
+        foreach (var o in options) Run(Option + o, "wait 1");
+        Run("press Space", "wait 1");
+    }
+
+    /// <summary>Runs the game sped up until the condition holds.</summary>
+    void Fast(System.Func<bool> done)
+    {
+        Run("set SceneGui/hud/speed_up true");
+        for (int i = 0; i < 300 && !done(); i++) Run("wait 0.1");
+        Run("set SceneGui/hud/speed_up false");
+        Assert.True(done(), "not done at " + TimeManager.instance.DateTime);
+    }
+
     [Fact]
     public void ANewGameActivatesTheFirstQuestWhichAutosavesAndPublishesTheDirective()
     {
@@ -20,5 +44,128 @@ public class GameQuestsTests : Play
         Assert.True(Directives.instance.IsItemForbidden(InventoryItemBase.FindItem("vodka")));
         Assert.True(Directives.instance.IsActionForbidden(NPCAction.AllNpcActions.First(a => a.name == "drink")));
         Assert.True(Errors.Length == 0, string.Join("\n", Errors));
+    }
+
+    // ---------- J11 quests ----------
+
+    [Fact]
+    public void TalkingToTheTenantEndsTheIntroWhichPaysGivesACameraAndMovesTheLineOnToTheSpyQuest()
+    {
+        NewGame();
+        var money = Funds.instance.money;
+        Run("click Floors/ground1", "wait 5", "click Building/flat_01/apartment_01/Door", "wait 0.5", Menu + "2", "wait 8");
+        Assert.Contains("QuestViewLog(Clone)/text: A new home", Run("show SceneGui/log"));
+        Run("click Building/flat_01/tenant_man", "wait 4", "press Space", "wait 1", "press Space", "wait 1", "press Space", "wait 1");
+        Assert.True(Quest("main.intro").complete);
+        Assert.True(Quest("main.spy").active);
+        Assert.Equal(money + 100, Funds.instance.money);
+        Assert.Equal(1, Player.instance.inventory.Find("camera_lvl0").count);
+        Assert.Equal("tenant_man", Tenant("tenant_man").DialogId); // the complete action gave him his own talk back
+        Assert.Equal("$25010", QuestManager.ActiveQuest); // the spy quest saved under its name
+        var book = Run("show " + Book + "quests");
+        Assert.Contains("list/inactive/QuestView(Clone)/header: A new home\n", book);
+        Assert.Contains("list/active/QuestView(Clone)/header: Eyes everywhere\n", book);
+        Run("wait 5");
+        var log = Run("show SceneGui/log");
+        Assert.Contains("QuestViewLog(Clone)/text: Eyes everywhere", log);
+        Assert.DoesNotContain("A new home", log);
+        NoErrors();
+    }
+
+    [Fact]
+    public void AnUnpaidFamilyDebtCountsItsHoursDownThenExpiresAndTheSonDies()
+    {
+        NewGame();
+        Call();
+        Call(4, 1);
+        Assert.True(Quest("phone.order_family").active);
+        Assert.Contains("active/QuestView(Clone)/timer/time: 12\n", Run("show " + Book + "quests"));
+        Run("set SceneGui/hud/speed_up true", "wait 3", "set SceneGui/hud/speed_up false");
+        Assert.Contains("active/QuestView(Clone)/timer/time: 8\n", Run("show " + Book + "quests"));
+        Fast(() => Quest("phone.order_family").complete);
+        Assert.Contains("inactive/QuestView(Clone)/timer/time: 0\n", Run("show " + Book + "quests"));
+        Assert.NotNull(GameObject.Find(Book + "quests/scroll/list/inactive/QuestView(Clone)/expired"));
+        Assert.True(Quest("phone.order_death").active);
+        Assert.Equal(1, EndGameController.instance.FamilyDeathAnimator.GetInteger("Member")); // the son's cutscene, the clock held
+        Assert.True(TimeManager.instance.paused);
+        Assert.Equal(1000, Funds.instance.money); // the debt's completion takes money only when paid
+        NoErrors();
+    }
+
+    // ---------- J12 quest actions ----------
+
+    [Fact]
+    public void TheParadeLightsTheLoudspeakerPlaysTheAnthemAndDressesThePlayerUntilItEndsAndTheLightIsSaved()
+    {
+        Host.Boot(Home, null, true); // a development build, whose I+O+P saves
+        NewGame();
+        Call();
+        var speaker = GameObject.Find("Loudspeaker");
+        var skeleton = Player.instance.GetComponentInChildren<SkeletonAnimation>(true);
+        Call(5, 1);
+        Assert.True(speaker.GetComponent<Animator>().GetBool("on"));
+        Assert.True(speaker.GetComponent<AudioSource>().isPlaying);
+        Assert.Equal("player_uniform", skeleton.skeletonDataAsset.name);
+        Run("press I+O+P", "wait 1");
+        Fast(() => Quest("phone.order_parade").complete);
+        Assert.False(speaker.GetComponent<Animator>().GetBool("on"));
+        Assert.Equal("player", skeleton.skeletonDataAsset.name);
+
+        Run("click SceneGui/hud/menu", "click OverlappingWindows/InGameMenu/Load", "click OverlappingWindows/Saves/List0/LoadButtonTemplate(Clone)", "wait 2");
+        Assert.True(GameObject.Find("Loudspeaker").GetComponent<Animator>().GetBool("on"));
+        Assert.True(Quest("phone.order_parade").active);
+        NoErrors();
+    }
+
+    [Fact]
+    public void TheCurfewPausesAnnasLifeUntilItEndsAndTheInformerOrderSwapsHerData()
+    {
+        NewGame();
+        Call();
+        var woman = Tenant("tenant_woman");
+        Call(2, 3); // her own life stops while the curfew lasts (go_home and Ivan's drink take a game second or so: not seen)
+        Assert.False(woman.Settler);
+        Fast(() => Quest("phone.order_curfew").complete);
+        Assert.True(woman.Settler);
+        Call(2, 4);
+        Assert.Equal("tenant_woman_informer", woman.Data.name);
+        NoErrors();
+    }
+
+    // ---------- J13 directives ----------
+
+    [Fact]
+    public void TheSecondDirectiveIsNumberedNextCancelsTheFirstForbidsMoreAndChangesTheTenantsMood()
+    {
+        NewGame();
+        var dirs = Directives.instance;
+        var book = InventoryItemBase.FindItem("book");
+        Assert.False(dirs.IsItemForbidden(book));
+        var (man, woman) = (Tenant("tenant_man"), Tenant("tenant_woman"));
+        var before = (man.Stats.Mood, man.Stats.Patriotism, woman.Stats.Mood, woman.Stats.Patriotism);
+
+        // The main line to its report, whose failure publishes the second directive.
+        var quests = QuestManager.instance;
+        quests.InvokeCondition<DialogueCondition>("intro_done");
+        Run("wait 0.2");
+        quests.InvokeCondition<InstallSpyDeviceCondition>(InventoryItemBase.FindItem("camera_lvl0"), man.apartment, -1); // as the camera is put up
+        Run("wait 0.2");
+        quests.InvokeCondition<FindInfoCondition>(man.Data, InventoryItemBase.FindItem("vodka"));
+        Run("wait 0.2");
+        quests.InvokeCondition<SendReportCondition>(man, new[] { "vodka" }, SendReportCondition.ReportState.Fail);
+        Run("wait 0.2");
+        Assert.Equal(new[] { "dir_2 2", "dir_1 1" }, dirs.publishedDirectives.Select(d => d.stateName + " " + d.number));
+        Assert.Equal(new[] { "dir_2" }, dirs.activeDirectives.Select(d => d.stateName));
+        Assert.True(dirs.directives.First(d => d.stateName == "dir_1").canceled);
+        Assert.True(dirs.IsItemForbidden(book));
+        Assert.True(dirs.IsActionForbidden(NPCAction.AllNpcActions.First(a => a.name == "drink")));
+        // Holeric Ivan: mood -10; phlegmatic Anna: mood -5, patriotism +10 (each kept within 0..100).
+        Assert.Equal((Mathf.Max(0, before.Item1 - 10), before.Item2, Mathf.Max(0, before.Item3 - 5), before.Item4 + 10), (man.Stats.Mood, man.Stats.Patriotism, woman.Stats.Mood, woman.Stats.Patriotism));
+        // The Book lists the newest first, each with its number and the day it was issued.
+        Run("click SceneGui/hud/book", "wait 1", "click " + Book + "directives/tab");
+        Assert.Equal(new[] { "Directive No. 2 Issued 1 January 1984", "Directive No. 1 Issued 1 January 1984" },
+            GameObject.Find(Book + "directives/content/list").transform.Cast<Transform>().Where(t => t.gameObject.activeSelf)
+                .Select(t => t.Find("number").GetComponent<UnityEngine.UI.Text>().text + " " + t.Find("date").GetComponent<UnityEngine.UI.Text>().text));
+        NoErrors();
     }
 }

@@ -1,17 +1,10 @@
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 public class TenantsTests : Play
 {
-    readonly ITestOutputHelper o;
-    public TenantsTests(ITestOutputHelper o) { this.o = o; }
-
-    const string Row3 = "SceneGui/book/pages/dossier/back/index/apartments/DossierApartmentInfo(Clone)#4";
-
-    static string Ag(Npc n) { var a = n.GetComponent<UnityEngine.AI.NavMeshAgent>(); return a.enabled + "/" + a.isStopped + "/" + a.hasPath + "/" + a.destination + " busy " + typeof(Npc).GetField("m_Busy", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(n); }
-
     const string Flats = "SceneGui/book/pages/dossier/back/index/apartments/DossierApartmentInfo(Clone)#";
     static Apartment Flat(int n) => GameObject.Find("Building/flat_0" + n + "/apartment_0" + n).GetComponent<Apartment>();
     static Npc Person(string data) => Npc.GetAllNpcs().First(n => n.Data.name == data);
@@ -68,31 +61,94 @@ public class TenantsTests : Play
     const string Options = "SceneGui/dialogue/container/options_right/option(Clone)#";
 
     /// <summary>Takes the phone in the player's flat and picks the Ministry's orders by their option numbers.</summary>
-    string Phone(params int[] options) =>
-        Run("click Building/flat_00/PlayerStuff/phone", "wait 0.5", "click " + Actions + "1", Fast, "wait 2", "press Space", "wait 0.5")
-        + string.Concat(options.Select(n => Run("click " + Options + n, "wait 0.5"))) + Run("show SceneGui/dialogue", "press Space", "wait 0.5");
+    void Phone(params int[] options) =>
+        Run(new[] { "click Building/flat_00/PlayerStuff/phone", "wait 0.5", "click " + Actions + "1", Fast, "wait 2", "press Space", "wait 0.5" }
+            .Concat(options.SelectMany(n => new[] { "click " + Options + n, "wait 0.5" })).Concat(new[] { "press Space", "wait 0.5" }).ToArray());
 
     // ---------- J16 move out ----------
+
+    static string SaveFile => Directory.GetFiles(Path.Combine(Home, "Documents", "DefaultCompany", "Game", "Saves"), "*.data").Single();
 
     [Fact]
     public void EvictedTenantsLeaveTheirThingsInTheOutBoxAndTheCamerasGoBackToThePlayer()
     {
         NewGame();
+        // A save with a spy camera up in flat 2 (she never goes out, so it can only have gone up earlier).
+        var save = File.ReadAllText(SaveFile);
+        const string NoCamera = "\"apartment_02_camera\":[{\"$type\":\"System.Boolean\",\"$content\":true},{\"$type\":\"System.String\",\"$content\":\"null\"}";
+        Assert.Contains(NoCamera, save);
+        File.WriteAllText(SaveFile, save.Replace(NoCamera, NoCamera.Replace("\"null\"", "\"camera_lvl0\"")));
+        Run("click SceneGui/hud/menu", "click OverlappingWindows/InGameMenu/Exit", "click OverlappingWindows/ExitConfirmation/Yes", "wait 3", "click Menu/MainMenu/Continue", "wait 5");
         var flat = Flat(2);
         var woman = Person("tenant_woman");
         var spot = flat.GetComponentInChildren<CameraDeviceController>();
-        Run("click SceneGui/hud/shop", "click SceneGui/shop/items/ShopCell(Clone)#1/buy", "click SceneGui/shop/Close");
-        Run("click Building/flat_02/apartment_02/Door", "wait 0.5", "click " + Actions + "2", Fast, "wait 1", Fast, "wait 1"); // knock: she opens
-        o.WriteLine("fa " + flat.FullAccess + " " + woman.CurrentAction + " " + Errors.Length);
-        Run("click Building/flat_02/apartment_02/CameraSpot", "wait 0.5", "click " + Actions + "1", Fast, "wait 1", Fast, "wait 0.5");
-        o.WriteLine("level " + spot.CurrentLevel() + " inv " + string.Join(",", Player.instance.inventory.sourceList.Select(i => i.name + ":" + i.count)) + " " + Run("show SceneGui/dialogue"));
+        Assert.Equal((0, 1), (spot.CurrentLevel(), flat.GetProps().Sum(p => p.Inventory.Count()))); // her book on a shelf
         Phone(); // the first call: the Ministry introduces itself
-        o.WriteLine(Phone(2, 1)); // about the tenants: evict flat 2
-        o.WriteLine(string.Join(",", Quests));
-        Run(Fast, "wait 1");
-        o.WriteLine("w " + woman.transform.position + " " + woman.CurrentAction + " ap " + woman.apartment + " roomers " + flat.roomers.Length + " box " + flat.m_OutBox.gameObject.activeSelf + " inv " + string.Join(",", flat.m_OutBox.Inventory.Select(i => i.name + ":" + i.count)) + " broken " + flat.IsBroken() + " level " + spot.CurrentLevel() + " pinv " + string.Join(",", Player.instance.inventory.sourceList.Select(i => i.name + ":" + i.count)));
-        o.WriteLine(string.Join(",", Quests));
-        o.WriteLine(string.Join("\n", Errors));
+        Phone(2, 1); // about the tenants: evict flat 2
+        Assert.Contains("phone.order_evict", Quests);
+        Assert.Equal("move_out", woman.CurrentAction?.name);
+        for (int i = 0; i < 20 && woman.apartment; i++) Run("wait 0.5"); // off to the bus stop with her bag
+
+        Assert.Equal("RecentNpcs", woman.transform.parent.name);
+        Assert.Empty(flat.roomers);
+        Assert.Equal(new[] { "book" }, flat.m_OutBox.Inventory.Select(i => i.name));
+        Assert.Empty(flat.GetProps().SelectMany(p => p.Inventory));
+        Assert.False(flat.m_OutBox.gameObject.activeSelf); // shown only when a tenant is dead or arrested
+        Assert.Equal((-1, 1), (spot.CurrentLevel(), Player.instance.inventory.Find("camera_lvl0")?.count));
+        Assert.True(flat.IsBroken());
+        Assert.Contains("phone.orders", Quests); // ApartmentEmpty ended the order
+        Assert.True(Errors.Length == 0, string.Join("\n", Errors));
+
+        // Evicting the empty flat again: the order finds no one to send away.
+        Phone(2, 1);
+        Assert.Equal(new[] { "Apartment has no roomers" }, Errors);
+        Assert.Contains("phone.order_evict", Quests);
     }
 
+    // ---------- J17 tenants' life ----------
+
+    /// <summary>Runs the game (ten times as fast, unless told not to) until the condition holds, in steps of a quarter second.</summary>
+    void Until(System.Func<bool> done, int steps = 60, bool fast = true)
+    {
+        for (int i = 0; i < steps && !done(); i++) Run(fast ? Fast : "", "wait 0.25");
+        Assert.True(done(), "still waiting at " + TimeManager.instance.DateTime);
+    }
+
+    [Fact]
+    public void ATenantCatchesTheLandlordPuttingACameraUpInHerFlatAndTakesABribe()
+    {
+        NewGame();
+        var flat = Flat(2);
+        var woman = Person("tenant_woman");
+        Run("click SceneGui/hud/shop", "click SceneGui/shop/items/ShopCell(Clone)#1/buy", "click SceneGui/shop/Close");
+        int money = Funds.instance.money;
+
+        // A knock: she walks to the door and opens it, which lets the landlord in.
+        Run("click Floors/ground1", "wait 5", "click Building/flat_02/apartment_02/Door", "wait 0.5", "click " + Actions + "2");
+        var seen = new System.Collections.Generic.List<string>();
+        Until(() => { seen.Add(woman.CurrentAction?.name); return flat.FullAccess; }, 80, false);
+        Assert.Contains("open_door", seen);
+        Assert.True(flat.Access);
+
+        // With her at home the camera can't go up: the landlord has no business there any more, and she catches him.
+        Run("click Building/flat_02/apartment_02/CameraSpot", "wait 0.5", "click " + Actions + "1");
+        seen.Clear();
+        Until(() => { seen.Add(woman.CurrentAction?.name); return GameObject.Find("SceneGui/dialogue/container/bubble_right"); });
+        Assert.Contains("offence", seen);
+        Assert.Equal("SceneGui/dialogue/container/bubble_right/text: What are you doing in my flat?!\n", Run("show SceneGui/dialogue"));
+        Assert.False(flat.FullAccess);
+        Assert.Same(flat, Player.instance.CurrentApartment);
+        Assert.True(Player.instance.IsLocked);
+        Assert.Equal((-1, 1), (flat.GetComponentInChildren<CameraDeviceController>().CurrentLevel(), Player.instance.inventory.Find("camera_lvl0")?.count));
+
+        // The bribe: 50 paid, and she sees him out.
+        Assert.Contains("option(Clone)/Text: Take this and forget you saw me.\n", Run("press Space", "wait 0.5", "show SceneGui/dialogue"));
+        Assert.Contains("bubble_right/text: Fine. I saw nothing.\n", Run("click SceneGui/dialogue/container/options_left/option(Clone)#2", "wait 0.5", "show SceneGui/dialogue"));
+        Assert.Equal(-50, Funds.instance.money - money);
+        Run("press Space", "wait 0.5");
+        // <<action angry>> once the talk is over; the landlord is led out and free to move again.
+        Until(() => { seen.Add(woman.CurrentAction?.name); return !Player.instance.CurrentApartment && !Player.instance.IsLocked && seen.Contains("get_angry"); });
+        Assert.False(flat.Access);
+        Assert.True(Errors.Length == 0, string.Join("\n", Errors));
+    }
 }

@@ -112,10 +112,10 @@ public static class GameQuests
          "Completions": [{"CompleteConditions": [{"$type": "RepairPropsCondition", "ApartmentU": "apartment_01", "Description": "$25116"}]}]},
         {"$type": "Quest", "stateName": "order_family", "Header": "$25120", "Description": "$25121", "Savable": false, "next": ["orders", "order_death"], "Completions": [
           {"ChangeMoney": -1500, "ChangeEndings": [{"Id": 0, "Value": 1}], "CompleteConditions": [{"$type": "MoneyCondition", "VariableName": "family_debt", "Description": "$25122"}]},
-          {"CompleteConditions": [{"$type": "TimedOutCondition", "m_Time": {"seconds": 43200}, "Description": "$25123"}]}]},
+          {"ChangeEndings": [{"Id": 2, "Value": 1}], "CompleteConditions": [{"$type": "TimedOutCondition", "m_Time": {"seconds": 43200}, "Description": "$25123"}]}]},
         {"$type": "Quest", "stateName": "order_death", "next": ["orders"], "ActivateActions": [{"$type": "FamilyDeath", "Member": "Son"}], "Completions": 60},
         {"$type": "AutoInvoke", "stateName": "order_telegrams", "next": ["orders"]},
-        {"$type": "Quest", "stateName": "order_parade", "next": ["orders"], "ActivateActions": [{"$type": "SetAnimatorParams", "Params": {"on": "true"}}, {"$type": "PlaySoundAction"},
+        {"$type": "Quest", "stateName": "order_parade", "next": ["orders"], "ActivateActions": [{"$type": "SetAnimatorParams", "Params": {"crackle": "", "on": "true"}}, {"$type": "PlaySoundAction"},
           {"$type": "SetPlayerAction", "Action": "salute"}, {"$type": "SetSkeletonData", "Data": "player_uniform"}],
          "Completions": 3600, "CompleteActions": [{"$type": "SetAnimatorParams", "Params": {"on": "false"}}, {"$type": "SetSkeletonData", "Data": "player"}]},
         {"$type": "Quest", "stateName": "order_flee", "ActivateActions": [{"$type": "NoMansSkyEnd"}]},
@@ -201,11 +201,13 @@ public static class GameQuests
         foreach (var a in Actions<RemNpcFromRent>()) a.Npc = candidates;
         foreach (var a in Actions<AddItemToProps>()) a.Props = refs.Wardrobe;
 
-        // A loudspeaker on the street for the parade: its light (animator "on") and its anthem.
+        // A loudspeaker on the street for the parade: its light (animator "on", a "crackle" as it goes on; saved) and its anthem.
         var speaker = Kit.Go("Loudspeaker");
         speaker.transform.position = new Vector3(-6, 2, 0);
         var anthem = speaker.With<AudioSource>(s => { s.clip = Resources.Load<AudioClip>("anthem"); s.enabled = false; });
-        var light = Kit.Animator(speaker, "on:b");
+        var light = Kit.Animator(speaker, "crackle", "on:b");
+        speaker.With<UniqueId>(u => u.UID = "loudspeaker");
+        speaker.With<SaveLoadAnimator>();
         foreach (var a in Actions<SetAnimatorParams>()) a.Animator = light;
         foreach (var a in Actions<PlaySoundAction>()) a.Audio = anthem;
         var skeleton = refs.Player.GetComponentInChildren<SkeletonAnimation>(true);

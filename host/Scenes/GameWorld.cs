@@ -163,6 +163,8 @@ public static class GameWorld
         var fade = Kit.Animator(Kit.Image(canvas.transform, "fade_image").gameObject, "fade_in", "fade_out");
         fade.runtimeAnimatorController.states.Add(new RuntimeAnimatorController.State { name = "FadeIn", motion = new AnimationClip { name = "FadeIn", length = 1f } });
         var family = Kit.Animator(Kit.Ui("family_death", canvas.transform, false), "Member:i");
+        family.updateMode = AnimatorUpdateMode.UnscaledTime; // the cutscene plays while the clock is stopped; its clip's end event closes it
+        family.gameObject.With<ClipEvent>(c => { c.Method = "FamilyMemberDeathFinish"; c.Argument = ""; c.Delay = 5f; c.Unscaled = true; });
         end.With<EndGameController>(e =>
         {
             e.FadeInAnimator = fade;
@@ -170,7 +172,7 @@ public static class GameWorld
             e.FamilyDeathCutscene = Kit.Ui("family_cutscene", canvas.transform, false).With<RawImage>();
             e.Endings = new System.Collections.Generic.List<EndGame>
             {
-                new EndGame { Name = "Family", Values = { new EndGame.EndGameValue { Id = 0 } } },
+                new EndGame { Name = "Family", Values = { new EndGame.EndGameValue { Id = 0 }, new EndGame.EndGameValue { Id = (EndGame.EndGameIds)2 } } },
                 new EndGame { Name = "Career", Values = { new EndGame.EndGameValue { Id = (EndGame.EndGameIds)1 } } },
             };
         });

@@ -165,7 +165,7 @@ public static class MenuScenes
         Common.Basics();
         var go = Kit.Go("EndGameSequence");
         PlayThenMenu(go, 10f, new[] { "Death", "Arrest", "NoMansSky", "Explosion", "Blackmail", "Contract", "EscapeMoney", "EscapeNoMoney", "Euthanasia" }
-            .Select(p => p + ":b").ToArray());
+            .Select(p => p + ":b").Concat(new[] { "Family:i", "Career:i" }).ToArray());
     }
 
     public static void Credits()
