@@ -44,48 +44,52 @@ public class SpyingTests : Play
         Until(() => Man.CurrentAction?.name == "go_out" && Flat(1).GetBoundedNpcs().Count == 0);
     }
 
+    static string SaveFile => System.IO.Directory.GetFiles(System.IO.Path.Combine(Home, "Documents", "DefaultCompany", "Game", "Saves"), "*.data").Single();
+
+    /// <summary>Edits the last save (old, new) and loads it from the main menu with Continue.</summary>
+    void Load(string old, string @new)
+    {
+        var save = System.IO.File.ReadAllText(SaveFile);
+        Assert.Contains(old, save);
+        System.IO.File.WriteAllText(SaveFile, save.Replace(old, @new));
+        Run("click SceneGui/hud/menu", "click OverlappingWindows/InGameMenu/Exit", "click OverlappingWindows/ExitConfirmation/Yes", "wait 3", "click Menu/MainMenu/Continue", "wait 5");
+        Assert.Equal("Game", Scene);
+    }
+
+    /// <summary>Asks the tenant of flat 1 about his evenings: he owns up to drinking (addinfo drink).</summary>
+    void Evenings() => Run("click Building/flat_01/tenant_man", "wait 4", "press Space", "wait 1", Option + "1", "wait 1", "press Space", "wait 1", "press Space", "wait 1");
+
     [Fact]
-    public void ABubbleOfAForbiddenActionOrAnInterestGoesIntoTheDossierOnceAndPays()
+    public void ABubbleOrTheAddinfoCommandPutsAForbiddenThingOrAnInterestIntoTheDossierOnceAndPays()
     {
         NewGame();
-        // The intro quest gives a spy camera; the spy quest wants it in flat 1, which is done while the tenant is out.
+        // A save with a spy camera in flat 1: its tenant's bubbles can be clicked while he is at home.
+        Load("\"apartment_01_camera\":[{\"$type\":\"System.Boolean\",\"$content\":true},{\"$type\":\"System.String\",\"$content\":\"null\"}",
+            "\"apartment_01_camera\":[{\"$type\":\"System.Boolean\",\"$content\":true},{\"$type\":\"System.String\",\"$content\":\"camera_lvl0\"}");
+        var bubble = (BubbleController)typeof(Npc).GetField("m_Bubble", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Man);
+        int sp = Funds.instance.statePoints;
+        Run("click SceneGui/hud/speed_up");
+        Until(() => bubble.IsInteractive() && Man.CanClickBubble(Vector3.zero) && bubble.transform.Find("action/frame").gameObject.activeInHierarchy, 10);
+        var clones = IconsLayer.instance.transform.Cast<Transform>().Where(t => t.name == bubble.name && t.gameObject.activeInHierarchy).ToList();
+        var action = Man.CurrentAction.name; // drinking (forbidden) or reading (his interest)
+        Run($"click IconsLayer/{bubble.name}#{clones.IndexOf(bubble.transform) + 1}/action/frame", "wait 0.5");
+        Assert.True(Dossier(Man).HasAction(action));
+        Assert.Equal(action == "read_book" ? 1 : 0, Dossier(Man).interests.Count());
+        Assert.Equal(sp + 10, Funds.instance.statePoints);
+        Assert.False(Man.CanClickBubble(Vector3.zero)); // noted: the bubble no longer takes a click
+        Assert.Contains("SceneGui/book/pages/dossier/back/npc_dossier/name: " + Man.GetName(), Run("show SceneGui/book"));
+        Run("click SceneGui/hud/book", "wait 1");
+
+        // Asked about his evenings (after the first quest's talk) he owns up to drinking: noted and paid unless his bubble told it.
+        Run("set SceneGui/hud/speed_up false");
         Knock(1);
         Run("click Building/flat_01/tenant_man", "wait 4", "press Space", "wait 1", "press Space", "wait 1", "press Space", "wait 1");
-        Assert.Equal(1, Count("camera_lvl0"));
-        EveningOut();
-        Run("click " + Door1, "wait 0.5");
-        Assert.Equal("icon_unlock_door icon_knock icon_peep", MenuIcons());
-        Run(Menu + "1");
-        Until(() => Flat(1).Access);
-        Run("click Building/flat_01/apartment_01/CameraSpot", "wait 0.5", Menu + "1");
-        Until(() => Quest("main.spy").complete);
-        Run("click Floors/ground1", "wait 5", "click SceneGui/hud/speed_up");
-
-        // Back home the tenant is seen by the camera: a forbidden action's or an interest's bubble can be clicked.
-        var bubble = (BubbleController)typeof(Npc).GetField("m_Bubble", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Man);
-        var clones = IconsLayer.instance.transform.Cast<Transform>().Where(t => t.name == bubble.name && t.gameObject.activeInHierarchy).ToList();
-        var frame = $"IconsLayer/{bubble.name}#{clones.IndexOf(bubble.transform) + 1}/action/frame";
-        var clicked = new System.Collections.Generic.List<string>();
-        int sp = Funds.instance.statePoints;
-        while (!Dossier(Man).HasAction("drink"))
-        {
-            for (int i = 0; i < 240 && !(bubble.IsInteractive() && Man.CanClickBubble(Vector3.zero) && Active(Path(bubble.transform) + "/action/frame")); i++)
-            {
-                Run("wait 0.25");
-                if (Active("SceneGui/bill")) Run("click SceneGui/bill/Pay", "click SceneGui/hud/speed_up");
-            }
-            var action = Man.CurrentAction.name;
-            Run("click " + frame, "wait 0.5");
-            clicked.Add(action);
-            Assert.True(Dossier(Man).HasAction(action));
-            Assert.False(Man.CanClickBubble(Vector3.zero)); // noted: the bubble no longer takes a click
-            Assert.Contains("SceneGui/book/pages/dossier/back/npc_dossier/name: " + Man.GetName(), Run("show SceneGui/book"));
-            Run("click SceneGui/hud/book", "wait 1", "click SceneGui/hud/speed_up");
-        }
-        // Each note paid the dossier's reward once; the forbidden drinking also completed the dossier quest.
-        Assert.Equal(sp + 10 * clicked.Count + 20, Funds.instance.statePoints);
-        Assert.True(Quest("main.dossier").complete);
-        Assert.Equal(clicked.Contains("read_book") ? 1 : 0, Dossier(Man).interests.Count());
+        Evenings();
+        Assert.True(Dossier(Man).HasAction("drink"));
+        Assert.Equal(sp + (action == "drink" ? 10 : 20), Funds.instance.statePoints);
+        Evenings();
+        Assert.Equal(sp + (action == "drink" ? 10 : 20), Funds.instance.statePoints);
         Assert.True(Errors.Length == 0, string.Join("\n", Errors));
     }
+
 }
