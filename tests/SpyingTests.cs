@@ -8,20 +8,14 @@ using Xunit;
 public class SpyingTests : Play
 {
     const string Menu = "click SceneGui/player_actions/ActionButton(Clone)#"; // + n: the context menu's n-th button
-    const string Door1 = "Building/flat_01/apartment_01/Door", Flat1Props = "Building/flat_01/apartment_01/Props/";
+    const string Flat1Props = "Building/flat_01/apartment_01/Props/";
     const string Props = "SceneGui/props_inventory/", Option = "click SceneGui/dialogue/container/options_right/option(Clone)#";
     static Npc Tenant(string name) => UnityEngine.Object.FindObjectsOfType<Npc>().First(n => n.Data.name == name);
     static Npc Man => Tenant("tenant_man");
     static Apartment Flat(int n) => GameObject.Find($"Building/flat_0{n}/apartment_0{n}").GetComponent<Apartment>();
     static NpcDossier Dossier(Npc npc) => global::Dossier.instance.GetDossier(npc);
-    static Quest Quest(string name) => QuestManager.instance.GetComponentsInChildren<Quest>(true).First(q => q.fullStateName == name);
     static int Count(string item) => Player.instance.inventory.Find(item)?.count ?? 0;
     static bool Active(string path) => GameObject.Find(path) != null;
-    static string Path(Transform t) => t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
-
-    /// <summary>The context menu as the player sees it: each button's icon, "(x)" when it can't be pressed.</summary>
-    static string MenuIcons() => string.Join(" ", PlayerActionsUI.instance.GetComponentsInChildren<UnityEngine.UI.Button>()
-        .Select(b => b.transform.Find("image").GetComponent<UnityEngine.UI.Image>().overrideSprite.name + (b.interactable ? "" : "(x)")));
 
     /// <summary>Runs the game until the condition holds (at most the given seconds).</summary>
     void Until(Func<bool> done, float seconds = 30)
@@ -92,4 +86,62 @@ public class SpyingTests : Play
         Assert.True(Errors.Length == 0, string.Join("\n", Errors));
     }
 
+    /// <summary>Searches the props from its context menu: the player walks up to it and opens its window.</summary>
+    void Search(string props)
+    {
+        Run($"click {props}", "wait 1", Menu + "1");
+        Until(() => Active(Props), 20);
+    }
+
+    /// <summary>Selects the item in the open props window.</summary>
+    void Pick(string item)
+    {
+        int n = Host.Find(Props + "items").GetComponentsInChildren<PropsInventoryItemView>().ToList().FindIndex(v => v.item.name == item) + 1;
+        Run($"click {Props}items/PropsInventoryItemView(Clone)#{n}/toggle", "wait 0.5");
+    }
+
+    [Fact]
+    public void SearchedPropsLetTakeStealNoteAndDropItemsAndTheStealLimitCallsThePolice()
+    {
+        NewGame();
+        Knock(1);
+        EveningOut();
+        Run("set SceneGui/hud/speed_up false", "click Floors/ground1", "wait 3");
+        // The tenant's things lie in his sofa or wardrobe at random.
+        string Holder(string item) => Flat(1).GetComponentsInChildren<SearchableProps>().First(p => p.Inventory.Any(i => i.name == item)).name;
+        string vodkaIn = Holder("vodka"), bookIn = Holder("book"), moneyIn = Holder("money_100");
+        Search(Flat1Props + vodkaIn);
+        Pick("vodka");
+        Assert.Contains(Props + "description/info: Forbidden! Note it in the dossier\n", Run("show " + Props));
+        Run($"click {Props}description/info", "wait 1");
+        Assert.True(Dossier(Man).HasItem(Resources.Load<InventoryItem>("vodka")));
+        Assert.True(Active("SceneGui/book/pages/dossier/back/npc_dossier"));
+        Run("click SceneGui/hud/book", "wait 1");
+        // The first steal only warns; the next one takes the vodka.
+        Run($"click {Props}description/steal/Steal", "wait 0.5");
+        Assert.Contains("SceneGui/message_box/Text: Taking the tenants' things is theft.", Run("show SceneGui/message_box"));
+        Assert.Equal(0, Count("vodka"));
+        Run("click SceneGui/message_box/Ok", $"click {Props}description/steal/Steal", "wait 0.5");
+        Assert.Equal(1, Count("vodka"));
+        Run($"click {Props}Close", "wait 0.5");
+        // Money is taken freely, the book's steal is over the limit (2 x 2 > 3): the police come.
+        Search(Flat1Props + moneyIn);
+        Pick("money_100");
+        Run($"click {Props}description/take/Take", "wait 0.5");
+        Assert.Equal(1100, Funds.instance.money);
+        Assert.Equal(0, Player.instance.GlobalPenalties);
+        Assert.False(Active(Props + "take_all")); // no taking all in a tenant's flat
+        // The vodka dropped back in from the inventory.
+        Run($"drag SceneGui/inventory/items/InventoryItemView(Clone) {Props}items", "wait 0.5");
+        Assert.Equal(0, Count("vodka"));
+        Assert.Contains(Props + "items/PropsInventoryItemView(Clone)/name: Vodka\n", Run("show " + Props));
+        if (bookIn != moneyIn) Run($"click {Props}Close", "wait 0.5");
+        if (bookIn != moneyIn) Search(Flat1Props + bookIn);
+        Pick("book");
+        Run($"click {Props}description/steal/Steal", "wait 0.5");
+        Assert.Equal(1, Count("book"));
+        Assert.Equal(1, Player.instance.GlobalPenalties);
+        Assert.False(Active(Props));
+        Assert.True(Errors.Length == 0, string.Join("\n", Errors));
+    }
 }

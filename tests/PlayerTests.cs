@@ -1,0 +1,94 @@
+// Jobs J19 and J21: click-to-move, floors and the context menu; the inventory window and money items — from a new game.
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class PlayerTests : Play
+{
+    const string Menu = "click SceneGui/player_actions/ActionButton(Clone)#", Door1 = "Building/flat_01/apartment_01/Door";
+    static Vector3 At => Player.instance.transform.position;
+    static Apartment Flat(int n) => GameObject.Find($"Building/flat_0{n}/apartment_0{n}").GetComponent<Apartment>();
+    /// <summary>The context menu's buttons by icon, "(x)" when disabled.</summary>
+    static string MenuIcons() => string.Join(" ", PlayerActionsUI.instance.GetComponentsInChildren<Button>()
+        .Select(b => b.transform.Find("image").GetComponent<Image>().overrideSprite.name + (b.interactable ? "" : "(x)")));
+    void NoErrors() => Assert.True(Errors.Length == 0, string.Join("\n", Errors));
+
+    // ---------- J19 click-to-move, floors, the context menu ----------
+
+    /// <summary>Runs the game until the condition holds (at most the given seconds).</summary>
+    void Until(System.Func<bool> done, float seconds = 30)
+    {
+        for (float t = 0; t < seconds && !done(); t += 0.25f) Run("wait 0.25");
+        Assert.True(done(), "still waiting at " + TimeManager.instance.DateTime);
+    }
+
+    [Fact]
+    public void ClicksWalkToAFloorSpotAndOtherFloorsAndTheDoorsMenuRunsItsActionsByAccess()
+    {
+        NewGame();
+        Assert.Equal(0, Player.instance.GetFloorNumber());
+        // Clicked floors: the player walks there by the stairs; with the mouse in use the floor selector stays hidden.
+        Run("click Floors/ground1", "wait 5");
+        Assert.Equal((1, -1.8f, false), (Player.instance.GetFloorNumber(), Mathf.Round(At.x * 10) / 10, FloorSelector.instance.Shown));
+        // Flat 3 stands empty: nothing to unlock, nobody to knock, and no peeping there.
+        Run("click Floors/ground2", "wait 5", "click Building/flat_03/apartment_03/Door", "wait 0.5");
+        Assert.Equal((2, "icon_unlock_door(x) icon_knock(x) icon_peep(x)"), (Player.instance.GetFloorNumber(), MenuIcons()));
+        Run("click Floors/ground0", "wait 8");
+        Assert.Equal(0, Player.instance.GetFloorNumber());
+
+        // Flat 1 with its tenant at home: all three; peeping shows the cone until the player walks off.
+        Run("click Floors/ground1", "wait 5", $"click {Door1}", "wait 0.5");
+        Assert.Equal("icon_unlock_door icon_knock icon_peep", MenuIcons());
+        var door = Host.Find(Door1).GetComponent<Door>();
+        Run(Menu + "3", "wait 3");
+        Assert.True(door.PeepCone.activeSelf);
+        Run("click Floors/ground1", "wait 2");
+        Assert.False(door.PeepCone.activeSelf);
+        // Unlocking runs its callback: the door lets him through (until he walks off without going in).
+        Run($"click {Door1}", "wait 0.5", Menu + "1");
+        bool unlocked = false;
+        for (int i = 0; i < 90 && !unlocked; i++) { Run("wait 0.034"); unlocked = door.FullPermission && Flat(1).Access; }
+        Assert.True(unlocked);
+        Run("wait 1");
+        // A knock: the tenant lets him in, and with the door open there is nothing to unlock.
+        Run($"click {Door1}", "wait 0.5", Menu + "2");
+        Until(() => Flat(1).FullAccess);
+        Run($"click {Door1}", "wait 0.5");
+        Assert.Equal("icon_unlock_door(x) icon_knock icon_peep", MenuIcons());
+        NoErrors();
+    }
+
+    // ---------- J21 the inventory window ----------
+
+    static string Listed() => string.Join(" ", InventoryWindow.instance.InventoryItems.Select(v => v.item.name + ":" + v.item.count).OrderBy(x => x));
+
+    [Fact]
+    public void TheInventoryListsBoughtItemsWithCountsAndATakenMoneyItemTurnsIntoMoney()
+    {
+        NewGame();
+        Run("click SceneGui/hud/shop", "click SceneGui/shop/items/ShopCell(Clone)#1/buy", "click SceneGui/shop/items/ShopCell(Clone)#1/buy", "click SceneGui/shop/items/ShopCell(Clone)#2/buy", "click SceneGui/shop/Close");
+        Assert.Contains("SceneGui/inventory/items/InventoryItemView(Clone)/count/value: 2\n", Run("click SceneGui/hud/inventory", "wait 1", "show SceneGui/inventory"));
+        Assert.Equal("camera_lvl0:2 tap_lvl0:1", Listed());
+        Run("click SceneGui/hud/inventory", "wait 1");
+
+        // In the evening flat 1 stands empty; the money in its furniture, taken, is money half a second later.
+        Run("click Floors/ground1", "wait 5", $"click {Door1}", "wait 0.5", Menu + "2");
+        Until(() => Flat(1).FullAccess);
+        Run("click Floors/ground1", "wait 5", "click SceneGui/hud/speed_up");
+        var man = Flat(1).roomers.Single();
+        Until(() => man.CurrentAction?.name == "go_out" && Flat(1).GetBoundedNpcs().Count == 0);
+        // The tenant's things lie in his sofa or wardrobe at random.
+        var holder = Flat(1).GetComponentsInChildren<SearchableProps>().First(p => p.Inventory.Any(i => i.name == "money_100"));
+        Run("set SceneGui/hud/speed_up false", "click Floors/ground1", "wait 3", "click Building/flat_01/apartment_01/Props/" + holder.name, "wait 1", Menu + "1");
+        Until(() => GameObject.Find("SceneGui/props_inventory/") != null, 10);
+        Assert.Contains("PropsInventoryItemView(Clone)/name: Money\n", Run("show SceneGui/props_inventory"));
+        int money = Funds.instance.money;
+        int n = Host.Find("SceneGui/props_inventory/items").GetComponentsInChildren<PropsInventoryItemView>().ToList().FindIndex(v => v.item.name == "money_100") + 1;
+        Run($"click SceneGui/props_inventory/items/PropsInventoryItemView(Clone)#{n}/toggle", "wait 0.5", "click SceneGui/props_inventory/description/take/Take");
+        Assert.Equal((money, "camera_lvl0:2 money_100:1 tap_lvl0:1"), (Funds.instance.money, Listed()));
+        Run("wait 0.6");
+        Assert.Equal((money + 100, "camera_lvl0:2 tap_lvl0:1"), (Funds.instance.money, Listed()));
+        NoErrors();
+    }
+}
