@@ -15,7 +15,6 @@ public class DevicesTests : Play
     static int Count(string item) => Player.instance.inventory.sourceList.Where(i => i.name == item).Sum(i => i.count);
     static bool Interactable(string path) => Host.Find(path).GetComponent<Selectable>().interactable;
     static bool Active(string quest) => QuestManager.instance.activeQuests.Cast<Quest>().Any(q => q.fullStateName == quest);
-    void NoErrors() => Assert.True(Errors.Length == 0, string.Join("\n", Errors));
 
     /// <summary>Runs the game sped up until the condition holds (at most the given seconds of frames).</summary>
     void FastUntil(System.Func<bool> done, int seconds = 60)
@@ -35,7 +34,6 @@ public class DevicesTests : Play
         Assert.Equal("Game", Scene);
     }
 
-    static string SaveFile => Directory.GetFiles(Path.Combine(Home, "Documents", "DefaultCompany", "Game", "Saves"), "*.data").Single();
 
     // ---------- J22 shop ----------
 

@@ -8,11 +8,9 @@ using Yarn.Unity;
 public class DialogueTests : Play
 {
     const string Menu = "click SceneGui/player_actions/ActionButton(Clone)#", Option = "click SceneGui/dialogue/container/options_right/option(Clone)#";
-    static Npc Tenant(string name) => Npc.GetAllNpcs().First(n => n.Data.name == name);
     static Quest Quest(string name) => QuestManager.instance.GetComponentsInChildren<Quest>(true).First(q => q.stateName == name);
     static Animator Comics => GameObject.Find("EndGameSequence").GetComponent<Animator>();
     static readonly string[] Flags = { "Death", "Arrest", "NoMansSky", "Explosion", "Blackmail", "Contract", "EscapeMoney", "EscapeNoMoney", "Euthanasia" };
-    void NoErrors() => Assert.True(Errors.Length == 0, string.Join("\n", Errors));
 
     /// <summary>Runs the game until the condition holds (at most the given seconds).</summary>
     void Until(Func<bool> done, float seconds = 30)

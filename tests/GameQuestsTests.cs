@@ -8,8 +8,6 @@ public class GameQuestsTests : Play
     const string Phone = "click Building/flat_00/PlayerStuff/phone", Menu = "click SceneGui/player_actions/ActionButton(Clone)#",
         Option = "click SceneGui/dialogue/container/options_right/option(Clone)#", Book = "SceneGui/book/pages/";
     static Quest Quest(string name) => QuestManager.instance.GetComponentsInChildren<Quest>(true).First(q => q.fullStateName == name);
-    static Npc Tenant(string name) => Npc.GetAllNpcs().First(n => n.Data.name == name);
-    void NoErrors() => Assert.True(Errors.Length == 0, string.Join("\n", Errors));
 
     /// <summary>Calls the Ministry and picks, by number, an option of each menu that follows (the first call only answers).</summary>
     void Call(params int[] options)

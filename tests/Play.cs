@@ -45,4 +45,9 @@ public abstract class Play : IDisposable
     protected string Run(params string[] lines) => string.Concat(lines.Select(Host.Run));
     protected static string Scene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
     protected static string[] Errors => Debug.Messages.Where(m => m.type == LogType.Error || m.type == LogType.Exception).Select(m => m.message).ToArray();
+    protected static void NoErrors() => Assert.True(Errors.Length == 0, string.Join("\n", Errors));
+    protected static Apartment Flat(int n) => GameObject.Find($"Building/flat_0{n}/apartment_0{n}").GetComponent<Apartment>();
+    protected static Npc Tenant(string name) => Npc.GetAllNpcs().First(n => n.Data.name == name);
+    /// <summary>The one save's data file in the personal folder.</summary>
+    protected static string SaveFile => Directory.GetFiles(Path.Combine(Home, "Documents", "DefaultCompany", "Game", "Saves"), "*.data").Single();
 }

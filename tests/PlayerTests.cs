@@ -8,11 +8,9 @@ public class PlayerTests : Play
 {
     const string Menu = "click SceneGui/player_actions/ActionButton(Clone)#", Door1 = "Building/flat_01/apartment_01/Door";
     static Vector3 At => Player.instance.transform.position;
-    static Apartment Flat(int n) => GameObject.Find($"Building/flat_0{n}/apartment_0{n}").GetComponent<Apartment>();
     /// <summary>The context menu's buttons by icon, "(x)" when disabled.</summary>
     static string MenuIcons() => string.Join(" ", PlayerActionsUI.instance.GetComponentsInChildren<Button>()
         .Select(b => b.transform.Find("image").GetComponent<Image>().overrideSprite.name + (b.interactable ? "" : "(x)")));
-    void NoErrors() => Assert.True(Errors.Length == 0, string.Join("\n", Errors));
 
     // ---------- J19 click-to-move, floors, the context menu ----------
 

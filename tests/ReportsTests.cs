@@ -327,5 +327,4 @@ public class ReportsTests : Play
 
     static int Money100 => Wardrobe.Inventory.Find("money_100")?.count ?? 0;
 
-    void NoErrors() => Assert.True(Errors.Length == 0, string.Join("\n", Errors));
 }

@@ -12,7 +12,6 @@ public class SaveLoadTests : Play
     static bool Marked => GameObject.Find("SaveLoad/AutoSave/Mark").GetComponent<Animator>().GetBool("play");
     static string Round(Vector3 v) => $"({v.x:F0},{v.y:F0})";
     static bool Loading => GameObject.Find("SaveLoad/LoadingScreen") != null;
-    void NoErrors() => Assert.True(Errors.Length == 0, string.Join("\n", Errors));
 
     void ToMenu()
     {

@@ -10,9 +10,7 @@ public class SpyingTests : Play
     const string Menu = "click SceneGui/player_actions/ActionButton(Clone)#"; // + n: the context menu's n-th button
     const string Flat1Props = "Building/flat_01/apartment_01/Props/";
     const string Props = "SceneGui/props_inventory/", Option = "click SceneGui/dialogue/container/options_right/option(Clone)#";
-    static Npc Tenant(string name) => UnityEngine.Object.FindObjectsOfType<Npc>().First(n => n.Data.name == name);
     static Npc Man => Tenant("tenant_man");
-    static Apartment Flat(int n) => GameObject.Find($"Building/flat_0{n}/apartment_0{n}").GetComponent<Apartment>();
     static NpcDossier Dossier(Npc npc) => global::Dossier.instance.GetDossier(npc);
     static int Count(string item) => Player.instance.inventory.Find(item)?.count ?? 0;
     static bool Active(string path) => GameObject.Find(path) != null;
@@ -38,7 +36,6 @@ public class SpyingTests : Play
         Until(() => Man.CurrentAction?.name == "go_out" && Flat(1).GetBoundedNpcs().Count == 0);
     }
 
-    static string SaveFile => System.IO.Directory.GetFiles(System.IO.Path.Combine(Home, "Documents", "DefaultCompany", "Game", "Saves"), "*.data").Single();
 
     /// <summary>Edits the last save (old, new) and loads it from the main menu with Continue.</summary>
     void Load(string old, string @new)

@@ -6,8 +6,6 @@ using Xunit;
 public class TenantsTests : Play
 {
     const string Flats = "SceneGui/book/pages/dossier/back/index/apartments/DossierApartmentInfo(Clone)#";
-    static Apartment Flat(int n) => GameObject.Find("Building/flat_0" + n + "/apartment_0" + n).GetComponent<Apartment>();
-    static Npc Person(string data) => Npc.GetAllNpcs().First(n => n.Data.name == data);
     static string[] Quests => QuestManager.instance.activeQuests.Cast<Quest>().Select(q => q.fullStateName).ToArray();
 
     /// <summary>A new game at ten times the speed, the Book open at its dossier page (a row per flat, #1 the player's).</summary>
@@ -24,7 +22,7 @@ public class TenantsTests : Play
     {
         NewGameAtTheDossier();
         var flat = Flat(3);
-        var candidate = Person("candidate");
+        var candidate = Tenant("candidate");
         Assert.Contains("action/price/value: 300\n", Run("show " + Flats + "4"));
         Run("click " + Flats + "4/action", "wait 0.5");
         Assert.Equal(700, Funds.instance.money);
@@ -67,7 +65,6 @@ public class TenantsTests : Play
 
     // ---------- J16 move out ----------
 
-    static string SaveFile => Directory.GetFiles(Path.Combine(Home, "Documents", "DefaultCompany", "Game", "Saves"), "*.data").Single();
 
     [Fact]
     public void EvictedTenantsLeaveTheirThingsInTheOutBoxAndTheCamerasGoBackToThePlayer()
@@ -80,7 +77,7 @@ public class TenantsTests : Play
         File.WriteAllText(SaveFile, save.Replace(NoCamera, NoCamera.Replace("\"null\"", "\"camera_lvl0\"")));
         Run("click SceneGui/hud/menu", "click OverlappingWindows/InGameMenu/Exit", "click OverlappingWindows/ExitConfirmation/Yes", "wait 3", "click Menu/MainMenu/Continue", "wait 5");
         var flat = Flat(2);
-        var woman = Person("tenant_woman");
+        var woman = Tenant("tenant_woman");
         var spot = flat.GetComponentInChildren<CameraDeviceController>();
         Assert.Equal((0, 1), (spot.CurrentLevel(), flat.GetProps().Sum(p => p.Inventory.Count()))); // her book on a shelf
         Phone(); // the first call: the Ministry introduces itself
@@ -119,7 +116,7 @@ public class TenantsTests : Play
     {
         NewGame();
         var flat = Flat(2);
-        var woman = Person("tenant_woman");
+        var woman = Tenant("tenant_woman");
         Run("click SceneGui/hud/shop", "click SceneGui/shop/items/ShopCell(Clone)#1/buy", "click SceneGui/shop/Close");
         int money = Funds.instance.money;
 
