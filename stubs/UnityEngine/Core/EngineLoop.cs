@@ -182,6 +182,7 @@ namespace UnityEngine
             SceneManager.Reset();
             Resources.Reset();
             Time.Reset();
+            QualitySettings.Reset();
             Input.Reset();
             PlayerPrefs.DeleteAll();
             Application.ResetLog();

@@ -146,6 +146,7 @@ namespace UnityEngine
         public static int vSyncCount { get; set; } = 1;
         public static int antiAliasing { get; set; }
         public static int GetQualityLevel() => s_Level;
+        internal static void Reset() { s_Level = 3; vSyncCount = 1; }
         public static void SetQualityLevel(int index) => s_Level = Mathf.Clamp(index, 0, names.Length - 1);
         public static void SetQualityLevel(int index, bool applyExpensiveChanges) => SetQualityLevel(index);
         public static void IncreaseLevel() => SetQualityLevel(s_Level + 1);
