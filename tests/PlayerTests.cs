@@ -57,6 +57,56 @@ public class PlayerTests : Play
         NoErrors();
     }
 
+    /// <summary>Takes the phone in the player's flat and picks the Ministry's orders by their option numbers.</summary>
+    void Phone(params int[] options) => Run(new[] { "click Building/flat_00/PlayerStuff/phone", "wait 0.5", Menu + "1", "wait 4", "press Space", "wait 1" }
+        .Concat(options.SelectMany(n => new[] { "click SceneGui/dialogue/container/options_right/option(Clone)#" + n, "wait 1" })).Concat(new[] { "press Space", "wait 1" }).ToArray());
+
+    [Fact]
+    public void TheMinistrysOrderBreaksAWardrobeThatOnlyToolsRepairAndItsTenantIsGlad()
+    {
+        NewGame();
+        Phone(); // the first call: the Ministry introduces itself
+        Phone(3, 2); // evidence: break the wardrobe in flat 1
+        const string Wardrobe = "Building/flat_01/apartment_01/Props/wardrobe";
+        var wardrobe = Host.Find(Wardrobe).GetComponent<SearchableProps>();
+        Assert.True(wardrobe.Broke);
+        Run("click Floors/ground1", "wait 5", $"click {Door1}", "wait 0.5", Menu + "2");
+        Until(() => Flat(1).FullAccess);
+        // Broken, it can't be searched; repairing it without tools shows the missing tools.
+        Run($"click {Wardrobe}", "wait 0.5");
+        Assert.Equal("icon_search(x) icon_repair", MenuIcons());
+        Run(Menu + "2", "wait 0.5");
+        var bubble = PlayerActionsUI.instance.MissingItemBubble;
+        Assert.Equal((true, "icon_tools"), (bubble.activeInHierarchy, bubble.transform.Find("item").GetComponent<Image>().overrideSprite.name));
+        Run("wait 3");
+        Assert.True(wardrobe.Broke);
+        // With tools bought it is repaired, the tools are used up, the order is done and the tenant at home is glad.
+        Run("click SceneGui/hud/shop", "click SceneGui/shop/items/ShopCell(Clone)#4/buy", "click SceneGui/shop/Close", $"click {Wardrobe}", "wait 0.5", Menu + "2");
+        Until(() => !wardrobe.Broke, 10);
+        Assert.Null(Player.instance.inventory.Find("tools"));
+        Until(() => Tenant("tenant_man").CurrentAction?.name == "repaired", 20); // after what he is doing
+        Assert.Contains(QuestManager.instance.activeQuests.Cast<Quest>(), q => q.fullStateName == "phone.orders");
+        NoErrors();
+    }
+
+    [Fact]
+    public void AnArrestedTenantsThingsWaitInTheOutBoxUntilRemoveBoxClearsIt()
+    {
+        NewGame();
+        Phone();
+        Phone(1, 3); // the police: arrest the tenant of flat 1
+        var box = Flat(1).m_OutBox;
+        Run("set SceneGui/hud/speed_up true");
+        Until(() => box.gameObject.activeSelf, 60);
+        Assert.Equal("book money_100 vodka", string.Join(" ", box.Inventory.Select(i => i.name).OrderBy(x => x)));
+        Run("set SceneGui/hud/speed_up false", "click Floors/ground1", "wait 5", "click Building/flat_01/apartment_01/OutBox", "wait 0.5");
+        Assert.Equal("icon_search icon_remove_box", MenuIcons());
+        Run(Menu + "2", "wait 3");
+        Assert.False(box.gameObject.activeSelf);
+        Assert.Empty(box.Inventory);
+        NoErrors();
+    }
+
     // ---------- J21 the inventory window ----------
 
     static string Listed() => string.Join(" ", InventoryWindow.instance.InventoryItems.Select(v => v.item.name + ":" + v.item.count).OrderBy(x => x));

@@ -141,4 +141,54 @@ public class SpyingTests : Play
         Assert.False(Active(Props));
         Assert.True(Errors.Length == 0, string.Join("\n", Errors));
     }
+
+    static string[] Quests => QuestManager.instance.activeQuests.Cast<Quest>().Select(q => q.fullStateName).ToArray();
+    static string Holder(string item) => Flat(1).GetComponentsInChildren<SearchableProps>().First(p => p.Inventory.Any(i => i.name == item)).name;
+
+    [Fact]
+    public void NotingTheTenantsVodkaFromHisFurnitureCompletesTheDossierQuestButHisBookDoesNot()
+    {
+        NewGame();
+        Knock(1);
+        Run("click Building/flat_01/tenant_man", "wait 4", "press Space", "wait 1", "press Space", "wait 1", "press Space", "wait 1"); // the first quest's talk
+        EveningOut();
+        // The camera he was given, put up in the empty flat: the next quest asks for his vodka or his drinking.
+        Run("set SceneGui/hud/speed_up false", "click Floors/ground1", "wait 3", "click Building/flat_01/apartment_01/CameraSpot", "wait 0.5");
+        Run(Menu + "1");
+        Until(() => Quests.Contains("main.dossier"), 10);
+        int sp = Funds.instance.statePoints;
+        string vodkaIn = Holder("vodka"), bookIn = Holder("book");
+        Search(Flat1Props + bookIn);
+        Pick("book");
+        Run($"click {Props}description/info", "wait 1", "click SceneGui/hud/book", "wait 1");
+        Assert.Single(Dossier(Man).interests); // his interest noted, but the quest asks for something else
+        Assert.Contains("main.dossier", Quests);
+        if (bookIn != vodkaIn) Run($"click {Props}Close", "wait 0.5");
+        if (bookIn != vodkaIn) Search(Flat1Props + vodkaIn);
+        Pick("vodka");
+        Run($"click {Props}description/info", "wait 1");
+        Assert.DoesNotContain("main.dossier", Quests);
+        Assert.Contains("main.report", Quests);
+        Assert.Equal(sp + 10 + 10 + 20, Funds.instance.statePoints); // each note, and the quest's completion
+        NoErrors();
+    }
+
+    [Fact]
+    public void TakeAllTakesBackEverythingThePlayerPutInHisOwnShelf()
+    {
+        NewGame();
+        Run("click SceneGui/hud/shop", "click SceneGui/shop/items/ShopCell(Clone)#1/buy", "click SceneGui/shop/items/ShopCell(Clone)#1/buy", "click SceneGui/shop/items/ShopCell(Clone)#2/buy", "click SceneGui/shop/Close");
+        Search("Building/flat_00/apartment_00/Props/shelf");
+        Assert.False(Active(Props + "take_all")); // an empty shelf: nothing to take
+        // The bought things put in one by one, then taken all at once (the second camera too).
+        for (int i = 0; i < 3; i++) Run($"drag SceneGui/inventory/items/InventoryItemView(Clone) {Props}items", "wait 0.5");
+        var shelf = Host.Find("Building/flat_00/apartment_00/Props/shelf").GetComponent<SearchableProps>();
+        Assert.Equal("camera_lvl0:2 tap_lvl0:1", string.Join(" ", shelf.Inventory.Select(i => i.name + ":" + i.count).OrderBy(x => x)));
+        Assert.Equal(0, Count("camera_lvl0") + Count("tap_lvl0"));
+        Run($"click {Props}take_all/TakeAll", "wait 0.5");
+        Assert.Equal((2, 1), (Count("camera_lvl0"), Count("tap_lvl0")));
+        Assert.Empty(shelf.Inventory);
+        Assert.False(Active(Props + "take_all"));
+        NoErrors();
+    }
 }

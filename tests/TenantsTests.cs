@@ -111,21 +111,38 @@ public class TenantsTests : Play
         Assert.True(done(), "still waiting at " + TimeManager.instance.DateTime);
     }
 
+    /// <summary>Knocks at the door of a flat on the first floor and runs till its tenant has let the landlord in.</summary>
+    void Knock(int flat, System.Collections.Generic.List<string> seen)
+    {
+        var tenant = flat == 1 ? Tenant("tenant_man") : Tenant("tenant_woman");
+        Run("click Floors/ground1", "wait 5", $"click Building/flat_0{flat}/apartment_0{flat}/Door", "wait 0.5", "click " + Actions + "2");
+        Until(() => { seen.Add(tenant.CurrentAction?.name); return Flat(flat).FullAccess; }, 80, false);
+    }
+
     [Fact]
-    public void ATenantCatchesTheLandlordPuttingACameraUpInHerFlatAndTakesABribe()
+    public void ATenantGivesHerBookAwayCatchesTheLandlordPuttingACameraUpInHerFlatAndTakesABribe()
     {
         NewGame();
         var flat = Flat(2);
         var woman = Tenant("tenant_woman");
         Run("click SceneGui/hud/shop", "click SceneGui/shop/items/ShopCell(Clone)#1/buy", "click SceneGui/shop/Close");
-        int money = Funds.instance.money;
 
         // A knock: she walks to the door and opens it, which lets the landlord in.
-        Run("click Floors/ground1", "wait 5", "click Building/flat_02/apartment_02/Door", "wait 0.5", "click " + Actions + "2");
         var seen = new System.Collections.Generic.List<string>();
-        Until(() => { seen.Add(woman.CurrentAction?.name); return flat.FullAccess; }, 80, false);
+        Knock(2, seen);
         Assert.Contains("open_door", seen);
         Assert.True(flat.Access);
+
+        // Asked for a gift, she calms down (mood and loyalty +10 from nothing) and her book leaves her shelf for the landlord.
+        var at = Vector3.zero; // clicked again while he stands still, till he has walked up to her
+        Until(() => { if (Player.instance.transform.position == at) Run("click Building/flat_02/tenant_woman"); at = Player.instance.transform.position; return GameObject.Find("SceneGui/dialogue/container"); }, 60, false);
+        Assert.Contains("bubble_left/text: Here, take this old book.", Run("wait 1", "click " + Options + "2", "wait 1", "show SceneGui/dialogue"));
+        Run("press Space", "wait 1");
+        Until(() => { seen.Add(woman.CurrentAction?.name); return seen.Contains("calm_down") && woman.CurrentAction?.name != "calm_down"; });
+        Assert.Equal((10f, 10f), (woman.Stats.Mood, woman.Stats.Loyalty));
+        Assert.Empty(flat.GetProps().SelectMany(p => p.Inventory));
+        Assert.Equal(1, Player.instance.inventory.Find("book")?.count);
+        int money = Funds.instance.money;
 
         // With her at home the camera can't go up: the landlord has no business there any more, and she catches him.
         Run("click Building/flat_02/apartment_02/CameraSpot", "wait 0.5", "click " + Actions + "1");
@@ -144,8 +161,25 @@ public class TenantsTests : Play
         Assert.Equal(-50, Funds.instance.money - money);
         Run("press Space", "wait 0.5");
         // <<action angry>> once the talk is over; the landlord is led out and free to move again.
-        Until(() => { seen.Add(woman.CurrentAction?.name); return !Player.instance.CurrentApartment && !Player.instance.IsLocked && seen.Contains("get_angry"); });
+        Until(() => { seen.Add(woman.CurrentAction?.name); return !Player.instance.CurrentApartment && !Player.instance.IsLocked && seen.Contains("get_angry") && woman.CurrentAction?.name != "get_angry"; });
         Assert.False(flat.Access);
-        Assert.True(Errors.Length == 0, string.Join("\n", Errors));
+        Assert.Equal((5f, 5f), (woman.Stats.Mood, woman.Stats.Loyalty)); // -20 for a choleric, -5 for the others: she is phlegmatic
+        NoErrors();
+    }
+
+    [Fact]
+    public void ATenantWhoSeesAPosterGoesToLookAtItAndGrowsMorePatriotic()
+    {
+        NewGame();
+        var man = Tenant("tenant_man");
+        Run("click SceneGui/hud/shop", "click SceneGui/shop/items/ShopCell(Clone)#3/buy", "click SceneGui/shop/Close");
+        Run("click PosterSlot", "wait 1", "click " + Actions + "1", "wait 8");
+        // Let in, he sees it on the landing as he walks back in from his door.
+        Knock(1, new System.Collections.Generic.List<string>());
+        Until(() => man.CurrentAction?.name == "see_it", 80);
+        Assert.Equal("wp_poster", man.Target.name);
+        Until(() => man.CurrentAction?.name != "see_it");
+        Assert.Equal((0f, 10f, 0f), (man.Stats.Mood, man.Stats.Patriotism, man.Stats.Loyalty));
+        NoErrors();
     }
 }

@@ -295,6 +295,7 @@ public static partial class GameUi
         Transition(a, "hidden", "shown", "visible");
         Transition(a, "shown", "hidden", "visible", false);
         w.m_ItemsList = List(w.transform, "items", InventoryItemTpl());
+        w.m_ItemsList.gameObject.With<ScrollRect>(s => s.content = (RectTransform)w.m_ItemsList.transform).gameObject.With<MoveableScrollRect>(); // a given item is scrolled to
         w.Description = U(w.transform, "description", false).With<ItemDescription>(d =>
         {
             d.m_ItemName = Loc(d.transform, "name");

@@ -259,8 +259,8 @@ public static class GameWorld
         var zone = DarkZone("DarkZone", t, new Vector3(side * 0.5f, 2, 1), new Vector3(6.4f, 4, 4));
         Prop(refs, props.transform, name, "sofa", new Vector3(side * 2, 0.5f, 0), new Vector3(2, 1, 2.4f), "wp_sofa", "search", "repair", "install_tap");
         Prop(refs, props.transform, name, "wardrobe", new Vector3(-side * 1, 1.25f, 0), new Vector3(1.2f, 2.5f, 2.4f), "wp_wardrobe", "search", "repair", "install_tap");
-        var box = Prop(refs, t, name, "box", new Vector3(wall * 0.6f, 0.5f, 0), new Vector3(0.8f, 1, 2.4f), null, "search", "remove_box");
-        box.name = "OutBox";
+        var box = Prop(refs, t, name, "box", new Vector3(wall * 1.25f, 0.5f, 0), new Vector3(0.8f, 1, 2.4f), null, "search", "remove_box");
+        box.name = "OutBox"; // out on the landing, by the door: a closed empty flat can't be entered
         flat.m_OutBox = box;
         flat.m_Blackmail = At("Blackmail", t, new Vector3(wall * 0.5f, 0, -0.5f));
         Wp(flat.m_Blackmail.transform, "wp_blackmail", Vector3.zero);
@@ -309,7 +309,7 @@ public static class GameWorld
         });
 
         var slot = Saved(At("PosterSlot", null, new Vector3(-2, 6, 1), "Poster"), "poster_slot");
-        Box(slot, Vector3.zero, new Vector3(1.2f, 1.2f, 0.2f));
+        Box(slot, Vector3.zero, new Vector3(1.2f, 1.2f, 0.2f), true); // a trigger: what looks at it is not blocked by it
         Actions(slot, "add_poster", "remove_poster");
         Wp(slot.transform, "wp_poster", new Vector3(0, -2, -1));
         refs.Poster = slot.With<PosterController>(p => p.Content = At("Content", slot.transform, Vector3.zero));

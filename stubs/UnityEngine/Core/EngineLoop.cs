@@ -183,6 +183,7 @@ namespace UnityEngine
             Resources.Reset();
             Time.Reset();
             QualitySettings.Reset();
+            Random.InitState(0); // as at a process start
             Input.Reset();
             PlayerPrefs.DeleteAll();
             Application.ResetLog();

@@ -29,10 +29,16 @@ namespace UnityEngine
             var list = new List<FieldInfo>();
             for (var t = type; t != null && !s_EngineBases.Contains(t) && t != typeof(object) && t != typeof(ValueType); t = t.BaseType)
                 list.InsertRange(0, t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                    .Where(x => (x.IsPublic || x.IsDefined(typeof(SerializeField), true)) && !x.IsNotSerialized
+                    .Where(x => (x.IsPublic || x.IsDefined(typeof(SerializeField), true) || AutoProperty(x)) && !x.IsNotSerialized
                         && !typeof(Delegate).IsAssignableFrom(x.FieldType) && !x.IsLiteral));
             return s_Fields[type] = list.ToArray();
         }
+
+        // FullInspector's asset base also serializes public auto-properties: their backing fields, named as the property.
+        static bool AutoProperty(FieldInfo x) => x.Name.EndsWith(">k__BackingField") && FullInspectorAsset(x.DeclaringType)
+            && x.DeclaringType.GetProperty(MemberName(x), BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly) != null;
+        static bool FullInspectorAsset(Type t) => t != null && (t.FullName == "FullInspector.BaseScriptableObject" || FullInspectorAsset(t.BaseType));
+        public static string MemberName(MemberInfo m) => m.Name.StartsWith("<") ? m.Name.Substring(1, m.Name.IndexOf('>') - 1) : m.Name;
 
         static bool IsPlain(Type t) => t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(decimal) || t == typeof(DateTime) || t == typeof(Type);
 
@@ -344,7 +350,7 @@ namespace UnityEngine
             {
                 var p = base.CreateProperty(member, ms);
                 p.Writable = true; p.Readable = true;
-                p.PropertyName = member.Name;
+                p.PropertyName = Serialized.MemberName(member);
                 return p;
             }
             protected override JsonObjectContract CreateObjectContract(Type objectType)
