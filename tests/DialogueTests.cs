@@ -12,13 +12,6 @@ public class DialogueTests : Play
     static Animator Comics => GameObject.Find("EndGameSequence").GetComponent<Animator>();
     static readonly string[] Flags = { "Death", "Arrest", "NoMansSky", "Explosion", "Blackmail", "Contract", "EscapeMoney", "EscapeNoMoney", "Euthanasia" };
 
-    /// <summary>Runs the game until the condition holds (at most the given seconds).</summary>
-    void Until(Func<bool> done, float seconds = 30)
-    {
-        for (float t = 0; t < seconds && !done(); t += 0.25f) Run("wait 0.25");
-        Assert.True(done(), "still waiting in " + Scene + "\n" + Run("show"));
-    }
-
     /// <summary>Calls the Ministry and picks, by number, an option of each menu that follows.</summary>
     void Call(params int[] options)
     {

@@ -48,6 +48,14 @@ public abstract class Play : IDisposable
     protected static void NoErrors() => Assert.True(Errors.Length == 0, string.Join("\n", Errors));
     protected static Apartment Flat(int n) => GameObject.Find($"Building/flat_0{n}/apartment_0{n}").GetComponent<Apartment>();
     protected static Npc Tenant(string name) => Npc.GetAllNpcs().First(n => n.Data.name == name);
+
+    /// <summary>Runs the game until the condition holds (at most the given seconds).</summary>
+    protected void Until(System.Func<bool> done, float seconds = 30)
+    {
+        for (float t = 0; t < seconds && !done(); t += 0.25f) Run("wait 0.25");
+        Assert.True(done(), "still waiting in " + Scene + "\n" + Run("show"));
+    }
+
     /// <summary>The one save's data file in the personal folder.</summary>
     protected static string SaveFile => Directory.GetFiles(Path.Combine(Home, "Documents", "DefaultCompany", "Game", "Saves"), "*.data").Single();
 }

@@ -14,13 +14,6 @@ public class PlayerTests : Play
 
     // ---------- J19 click-to-move, floors, the context menu ----------
 
-    /// <summary>Runs the game until the condition holds (at most the given seconds).</summary>
-    void Until(System.Func<bool> done, float seconds = 30)
-    {
-        for (float t = 0; t < seconds && !done(); t += 0.25f) Run("wait 0.25");
-        Assert.True(done(), "still waiting at " + TimeManager.instance.DateTime);
-    }
-
     [Fact]
     public void ClicksWalkToAFloorSpotAndOtherFloorsAndTheDoorsMenuRunsItsActionsByAccess()
     {

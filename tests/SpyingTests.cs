@@ -15,13 +15,6 @@ public class SpyingTests : Play
     static int Count(string item) => Player.instance.inventory.Find(item)?.count ?? 0;
     static bool Active(string path) => GameObject.Find(path) != null;
 
-    /// <summary>Runs the game until the condition holds (at most the given seconds).</summary>
-    void Until(Func<bool> done, float seconds = 30)
-    {
-        for (float t = 0; t < seconds && !done(); t += 0.25f) Run("wait 0.25");
-        Assert.True(done(), "still waiting at " + TimeManager.instance.DateTime + "\n" + string.Join("\n", Run("show").Split('\n').Where(l => !l.Contains("/quests/") && !l.Contains("/tab/"))));
-    }
-
     /// <summary>Knocks at a flat's door: the tenant opens it and lets the landlord in.</summary>
     void Knock(int flat)
     {
