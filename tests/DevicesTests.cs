@@ -34,7 +34,6 @@ public class DevicesTests : Play
         Assert.Equal("Game", Scene);
     }
 
-
     // ---------- J22 shop ----------
 
     [Fact]

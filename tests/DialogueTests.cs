@@ -12,21 +12,6 @@ public class DialogueTests : Play
     static Animator Comics => GameObject.Find("EndGameSequence").GetComponent<Animator>();
     static readonly string[] Flags = { "Death", "Arrest", "NoMansSky", "Explosion", "Blackmail", "Contract", "EscapeMoney", "EscapeNoMoney", "Euthanasia" };
 
-    /// <summary>Calls the Ministry and picks, by number, an option of each menu that follows.</summary>
-    void Call(params int[] options)
-    {
-        Run("click Building/flat_00/PlayerStuff/phone", "wait 0.5", Menu + "1", "wait 4", "press Space", "wait 1");
-        foreach (var n in options) Run(Option + n, "wait 1");
-        Run("press Space", "wait 1");
-    }
-
-    /// <summary>Knocks at a flat's door: the tenant opens it and lets the landlord in.</summary>
-    void Knock(int flat, int floor = 1)
-    {
-        Run("click Floors/ground" + floor, "wait 5", $"click Building/flat_0{flat}/apartment_0{flat}/Door", "wait 0.5", Menu + "2");
-        Until(() => GameObject.Find($"Building/flat_0{flat}/apartment_0{flat}").GetComponent<Apartment>().FullAccess);
-    }
-
     /// <summary>Pans the camera with the keys till it faces the thing.</summary>
     void Look(Transform t)
     {

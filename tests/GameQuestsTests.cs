@@ -5,17 +5,8 @@ using Xunit;
 
 public class GameQuestsTests : Play
 {
-    const string Phone = "click Building/flat_00/PlayerStuff/phone", Menu = "click SceneGui/player_actions/ActionButton(Clone)#",
-        Option = "click SceneGui/dialogue/container/options_right/option(Clone)#", Book = "SceneGui/book/pages/";
+    const string Menu = "click SceneGui/player_actions/ActionButton(Clone)#", Book = "SceneGui/book/pages/";
     static Quest Quest(string name) => QuestManager.instance.GetComponentsInChildren<Quest>(true).First(q => q.fullStateName == name);
-
-    /// <summary>Calls the Ministry and picks, by number, an option of each menu that follows (the first call only answers).</summary>
-    void Call(params int[] options)
-    {
-        Run(Phone, "wait 0.5", Menu + "1", "wait 4", "press Space", "wait 1");
-        foreach (var o in options) Run(Option + o, "wait 1");
-        Run("press Space", "wait 1");
-    }
 
     /// <summary>Runs the game sped up until the condition holds.</summary>
     void Fast(System.Func<bool> done)

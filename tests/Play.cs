@@ -56,6 +56,21 @@ public abstract class Play : IDisposable
         Assert.True(done(), "still waiting in " + Scene + "\n" + Run("show"));
     }
 
+    /// <summary>Calls the Ministry and picks, by number, an option of each menu that follows (the first call only answers).</summary>
+    protected void Call(params int[] options)
+    {
+        Run("click Building/flat_00/PlayerStuff/phone", "wait 0.5", "click SceneGui/player_actions/ActionButton(Clone)#1", "wait 4", "press Space", "wait 1");
+        foreach (var n in options) Run("click SceneGui/dialogue/container/options_right/option(Clone)#" + n, "wait 1");
+        Run("press Space", "wait 1");
+    }
+
+    /// <summary>Knocks at a flat's door: the tenant opens it and lets the landlord in.</summary>
+    protected void Knock(int flat, int floor = 1)
+    {
+        Run("click Floors/ground" + floor, "wait 5", $"click Building/flat_0{flat}/apartment_0{flat}/Door", "wait 0.5", "click SceneGui/player_actions/ActionButton(Clone)#2");
+        Until(() => Flat(flat).FullAccess);
+    }
+
     /// <summary>The one save's data file in the personal folder.</summary>
     protected static string SaveFile => Directory.GetFiles(Path.Combine(Home, "Documents", "DefaultCompany", "Game", "Saves"), "*.data").Single();
 }

@@ -50,16 +50,12 @@ public class PlayerTests : Play
         NoErrors();
     }
 
-    /// <summary>Takes the phone in the player's flat and picks the Ministry's orders by their option numbers.</summary>
-    void Phone(params int[] options) => Run(new[] { "click Building/flat_00/PlayerStuff/phone", "wait 0.5", Menu + "1", "wait 4", "press Space", "wait 1" }
-        .Concat(options.SelectMany(n => new[] { "click SceneGui/dialogue/container/options_right/option(Clone)#" + n, "wait 1" })).Concat(new[] { "press Space", "wait 1" }).ToArray());
-
     [Fact]
     public void TheMinistrysOrderBreaksAWardrobeThatOnlyToolsRepairAndItsTenantIsGlad()
     {
         NewGame();
-        Phone(); // the first call: the Ministry introduces itself
-        Phone(3, 2); // evidence: break the wardrobe in flat 1
+        Call(); // the first call: the Ministry introduces itself
+        Call(3, 2); // evidence: break the wardrobe in flat 1
         const string Wardrobe = "Building/flat_01/apartment_01/Props/wardrobe";
         var wardrobe = Host.Find(Wardrobe).GetComponent<SearchableProps>();
         Assert.True(wardrobe.Broke);
@@ -86,8 +82,8 @@ public class PlayerTests : Play
     public void AnArrestedTenantsThingsWaitInTheOutBoxUntilRemoveBoxClearsIt()
     {
         NewGame();
-        Phone();
-        Phone(1, 3); // the police: arrest the tenant of flat 1
+        Call();
+        Call(1, 3); // the police: arrest the tenant of flat 1
         var box = Flat(1).m_OutBox;
         Run("set SceneGui/hud/speed_up true");
         Until(() => box.gameObject.activeSelf, 60);

@@ -8,7 +8,7 @@ using Xunit;
 public class ReportsTests : Play
 {
     const string Phone = "Building/flat_00/PlayerStuff/phone", Worktable = "Building/flat_00/apartment_00/worktable",
-        Menu = "SceneGui/player_actions/ActionButton(Clone)", Option = "SceneGui/dialogue/container/options_right/option(Clone)#",
+        Menu = "SceneGui/player_actions/ActionButton(Clone)",
         Index = "SceneGui/book/pages/dossier/back/index/apartments/DossierApartmentInfo(Clone)#",
         Dossier = "SceneGui/book/pages/dossier/back/npc_dossier/", Results = "SceneGui/book/pages/reports/content/list/ReportResultView(Clone)",
         Quests = "SceneGui/book/pages/quests/scroll/list/";
@@ -22,14 +22,6 @@ public class ReportsTests : Play
     {
         NewGame();
         Run("click " + Phone, "wait 0.5", "click " + Menu, "wait 4", "press Space", "wait 1", "press Space", "wait 1");
-    }
-
-    /// <summary>Calls the Ministry and picks, by number, an option of each menu that follows.</summary>
-    void Call(params int[] options)
-    {
-        Run("click " + Phone, "wait 0.5", "click " + Menu, "wait 4", "press Space", "wait 1");
-        foreach (var o in options) Run("click " + Option + o, "wait 1");
-        Run("press Space", "wait 1");
     }
 
     /// <summary>Opens a worktable form and a flat's first tenant's dossier, drags in evidence, sets the fields (path value) and sends.</summary>

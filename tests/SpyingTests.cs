@@ -15,13 +15,6 @@ public class SpyingTests : Play
     static int Count(string item) => Player.instance.inventory.Find(item)?.count ?? 0;
     static bool Active(string path) => GameObject.Find(path) != null;
 
-    /// <summary>Knocks at a flat's door: the tenant opens it and lets the landlord in.</summary>
-    void Knock(int flat)
-    {
-        Run("click Floors/ground1", "wait 5", $"click Building/flat_0{flat}/apartment_0{flat}/Door", "wait 0.5", Menu + "2");
-        Until(() => Flat(flat).FullAccess);
-    }
-
     /// <summary>Speeds the clock up to the evening, when the tenant of flat 1 goes out.</summary>
     void EveningOut()
     {
