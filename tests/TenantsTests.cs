@@ -182,4 +182,19 @@ public class TenantsTests : Play
         Assert.Equal((0f, 10f, 0f), (man.Stats.Mood, man.Stats.Patriotism, man.Stats.Loyalty));
         NoErrors();
     }
+
+    [Fact]
+    public void ATenantWhoSeesABodyGoesToItAndCries()
+    {
+        NewGame();
+        var (man, woman) = (Tenant("tenant_man"), Tenant("tenant_woman"));
+        Phone(); // the first call: the Ministry introduces itself
+        Phone(2, 7); // about the tenants: poison flat 2
+        // A neighbour in her flat, two steps from where she drinks it.
+        man.GetComponent<UnityEngine.AI.NavMeshAgent>().Warp(woman.transform.position + new Vector3(2, 0, 0));
+        Until(() => man.CurrentAction?.name == "cry");
+        Assert.True(woman.Dead);
+        Assert.Equal("near_tenant_woman", man.Target.name);
+        NoErrors();
+    }
 }

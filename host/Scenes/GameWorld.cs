@@ -23,8 +23,8 @@ public static class GameWorld
         for (int i = 0; i < 5; i++)
         {
             At("Floor" + i, floors, new Vector3(-2, 4 * i, 0), "Floor");
-            // The walkable floor slab a click lands on.
-            Box(At("ground" + i, floors, new Vector3(-2, 4 * i - 0.05f, 0)), Vector3.zero, new Vector3(40, 0.1f, 6));
+            // The walkable floor slab a click lands on; its top lies a hair under the nav mesh, as a baked one lies over the floor.
+            Box(At("ground" + i, floors, new Vector3(-2, 4 * i - 0.06f, 0)), Vector3.zero, new Vector3(40, 0.1f, 6));
         }
         // The foot of the stairs: walking into it with a pad offers the floors.
         var stairs = At("stairs", floors, new Vector3(-2, 1, 0));
@@ -91,12 +91,12 @@ public static class GameWorld
         return a;
     }
 
-    /// <summary>A body that walks the nav mesh and sets off triggers: agent, kinematic body, collider, voice.</summary>
+    /// <summary>A body that walks the nav mesh and sets off triggers: agent, kinematic body, trigger collider (what looks at its feet is not blocked by it), voice.</summary>
     static GameObject Body(GameObject go, float speed)
     {
         go.With<NavMeshAgent>(a => { a.speed = speed; a.stoppingDistance = 0.1f; });
         go.With<Rigidbody>();
-        Box(go, new Vector3(0, 0.9f, 0), new Vector3(0.5f, 1.8f, 0.5f));
+        Box(go, new Vector3(0, 0.9f, 0), new Vector3(0.5f, 1.8f, 0.5f), true);
         go.With<AudioSource>(s => s.playOnAwake = false);
         return go;
     }
@@ -126,7 +126,7 @@ public static class GameWorld
         Box(go, Vector3.zero, size);
         Actions(go, actions);
         At("gui_point", go.transform, new Vector3(0, size.y / 2 + 0.3f, 0));
-        if (waypoint != null) Wp(go.transform, waypoint, new Vector3(0, -local.y, -0.6f));
+        if (waypoint != null) Wp(go.transform, waypoint, new Vector3(0, -local.y, -size.z / 2 - 0.1f)); // in front of it, not inside
         var p = go.With<SearchableProps>(s => s.m_Settings = Asset<PropsSettings>(settings));
         return refs.Props[flat + "/" + settings] = p;
     }
@@ -257,8 +257,8 @@ public static class GameWorld
         Actions(doorGo, "unlock_door", "knock", "peep");
         door.DarkZone = DarkZone("DoorZone", t, new Vector3(wall * 0.8f, 1.5f, 1), new Vector3(1.2f, 3, 4)).With<DarkZoneGameplay>();
         var zone = DarkZone("DarkZone", t, new Vector3(side * 0.5f, 2, 1), new Vector3(6.4f, 4, 4));
-        Prop(refs, props.transform, name, "sofa", new Vector3(side * 2, 0.5f, 0), new Vector3(2, 1, 2.4f), "wp_sofa", "search", "repair", "install_tap");
-        Prop(refs, props.transform, name, "wardrobe", new Vector3(-side * 1, 1.25f, 0), new Vector3(1.2f, 2.5f, 2.4f), "wp_wardrobe", "search", "repair", "install_tap");
+        Prop(refs, props.transform, name, "sofa", new Vector3(side * 2, 0.5f, 0), new Vector3(2, 1, 1.6f), "wp_sofa", "search", "repair", "install_tap");
+        Prop(refs, props.transform, name, "wardrobe", new Vector3(-side * 1, 1.25f, 0), new Vector3(1.2f, 2.5f, 1.6f), "wp_wardrobe", "search", "repair", "install_tap");
         var box = Prop(refs, t, name, "box", new Vector3(wall * 1.25f, 0.5f, 0), new Vector3(0.8f, 1, 2.4f), null, "search", "remove_box");
         box.name = "OutBox"; // out on the landing, by the door: a closed empty flat can't be entered
         flat.m_OutBox = box;
