@@ -44,7 +44,7 @@ public class ControlsTests : Play
         Assert.Equal(before.y, Aim.y);
         Run("hold Q 1");
         Near(before.y + 10, Aim.y);
-        Assert.True(Errors.Length == 0, string.Join("\n", Errors));
+        NoErrors();
     }
 
     [Fact]
@@ -69,7 +69,7 @@ public class ControlsTests : Play
         Assert.Equal(edge, Aim.x, 3);
         Run("hold Minus 1");
         Assert.True(Aim.x < edge - 3, Aim.ToString());
-        Assert.True(Errors.Length == 0, string.Join("\n", Errors));
+        NoErrors();
     }
 
     [Fact]
@@ -84,7 +84,7 @@ public class ControlsTests : Play
         Run("drag Floors/Floor1 Floors/Floor0");
         Assert.True(Aim.y > dragged.y + 0.5f, Aim.ToString());
         Near(dragged.x, Aim.x, 0.1f);
-        Assert.True(Errors.Length == 0, string.Join("\n", Errors));
+        NoErrors();
     }
 
     [Fact]
@@ -102,7 +102,7 @@ public class ControlsTests : Play
         Run("pad LeftStickButton");
         Assert.Equal(anchor.x, Aim.x, 3);
         Assert.Equal(anchor.y, Aim.y, 3);
-        Assert.True(Errors.Length == 0, string.Join("\n", Errors));
+        NoErrors();
     }
 
     [Fact]
@@ -129,7 +129,7 @@ public class ControlsTests : Play
         Assert.Equal(-10, Aim.z, 3);
         Run("hold W 3");
         Assert.InRange(Aim.y, 3, 4);
-        Assert.True(Errors.Length == 0, string.Join("\n", Errors));
+        NoErrors();
     }
 
     // ---------- J36 gamepad and focus ----------
@@ -181,7 +181,7 @@ public class ControlsTests : Play
         Assert.True(InputService.IsMouse());
         Assert.Equal(CursorLockMode.None, Cursor.lockState);
         Assert.True(Cursor.visible);
-        Assert.True(Errors.Length == 0, string.Join("\n", Errors));
+        NoErrors();
     }
 
     [Fact]
@@ -206,7 +206,7 @@ public class ControlsTests : Play
         Run("pad Action1", "wait 3"); // buys the focused cell's camera
         Assert.Equal(950, Money);
         Assert.Equal(1, Player.instance.inventory.Count(i => i.name == "camera_lvl0"));
-        Assert.True(Errors.Length == 0, string.Join("\n", Errors));
+        NoErrors();
     }
 
     [Fact]
@@ -225,7 +225,7 @@ public class ControlsTests : Play
         Run("pad Action2", "pad DPadRight", "wait 0.1");
         Assert.False(PlayerActionsUI.instance.Shown);
         Assert.Equal("shelf", InteractionArea.instance.GetCurrentObject().name);
-        Assert.True(Errors.Length == 0, string.Join("\n", Errors));
+        NoErrors();
     }
 
     // ---------- J37 popups, tooltips, message box, Book tabs ----------
@@ -253,7 +253,7 @@ public class ControlsTests : Play
         Assert.True(PopupShown);
         Run("wait 4"); // a popup left alone goes after its 15 s
         Assert.False(PopupShown);
-        Assert.True(Errors.Length == 0, string.Join("\n", Errors));
+        NoErrors();
     }
 
     [Fact]
@@ -267,7 +267,7 @@ public class ControlsTests : Play
         var screen = Run("click " + items + "#2", "wait 1", "show");
         Assert.Contains("SceneGui/tooltip/back/text: Drinking\n", screen);
         Assert.DoesNotContain("Vodka", screen);
-        Assert.True(Errors.Length == 0, string.Join("\n", Errors));
+        NoErrors();
     }
 
     [Fact]
@@ -295,7 +295,7 @@ public class ControlsTests : Play
         Run("click SceneGui/log/quests/QuestViewLog(Clone)", "wait 1");
         Assert.True(Book.instance.m_QuestsPage.selected);
         Assert.False(Book.instance.m_EconomicsPage.m_Content.activeSelf);
-        Assert.True(Errors.Length == 0, string.Join("\n", Errors));
+        NoErrors();
     }
 
     [Fact]
@@ -316,7 +316,7 @@ public class ControlsTests : Play
         Assert.DoesNotContain("message_box", Run("show SceneGui"));
         Assert.True(Book.instance.Shown);
         Assert.Equal(250, Money);
-        Assert.True(Errors.Length == 0, string.Join("\n", Errors));
+        NoErrors();
     }
 
     // ---------- J38 development build ----------
@@ -360,7 +360,7 @@ public class ControlsTests : Play
 
         Run("press C");
         Assert.DoesNotContain("SceneGui/cheats", Run("show"));
-        Assert.True(Errors.Length == 0, string.Join("\n", Errors));
+        NoErrors();
     }
 
     [Fact]
@@ -374,6 +374,6 @@ public class ControlsTests : Play
         Assert.DoesNotContain("gui:", screen);
         Assert.Equal(quality, QualitySettings.GetQualityLevel());
         Assert.Empty(Player.instance.inventory);
-        Assert.True(Errors.Length == 0, string.Join("\n", Errors));
+        NoErrors();
     }
 }

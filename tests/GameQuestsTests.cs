@@ -32,7 +32,7 @@ public class GameQuestsTests : Play
         Assert.Equal("dir_1", directive.stateName);
         Assert.True(Directives.instance.IsItemForbidden(InventoryItemBase.FindItem("vodka")));
         Assert.True(Directives.instance.IsActionForbidden(NPCAction.AllNpcActions.First(a => a.name == "drink")));
-        Assert.True(Errors.Length == 0, string.Join("\n", Errors));
+        NoErrors();
     }
 
     // ---------- J11 quests ----------

@@ -11,6 +11,6 @@ public class GameUiTests : Play
         var hud = Run("show SceneGui/hud");
         Assert.Contains("SceneGui/hud/date: " + date.Day + " " + Misc.MonthToString(date.Month) + "\n", hud);
         Assert.Contains("SceneGui/hud/money/value: " + Funds.instance.money + "\n", hud);
-        Assert.True(Errors.Length == 0, string.Join("\n", Errors));
+        NoErrors();
     }
 }

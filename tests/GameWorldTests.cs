@@ -27,6 +27,6 @@ public class GameWorldTests : Play
             Assert.Contains(npc, npc.apartment.roomers);
             Assert.True(done[npc].Count >= 2, npc.name + " did only " + string.Join(", ", done[npc]));
         }
-        Assert.True(Errors.Length == 0, string.Join("\n", Errors));
+        NoErrors();
     }
 }

@@ -52,7 +52,7 @@ public class MoneyTests : Play
         // Level raised BeginDayCondition: the day's quest is done and paid.
         Assert.True(Quest("first_day").complete);
         Assert.Equal(1050, F.money);
-        Assert.True(Errors.Length == 0, string.Join("\n", Errors));
+        NoErrors();
     }
 
     [Fact]
@@ -75,7 +75,7 @@ public class MoneyTests : Play
         Assert.Equal((1000, 50, 0), (F.money, F.dailyProfitMoney, F.dailyCostsMoney));
         Assert.Contains("money/add: 50\n", Run("show SceneGui/hud"));
         Assert.Contains("total: Money: $1000\n", Run("show SceneGui/book/pages/economics"));
-        Assert.True(Errors.Length == 0, string.Join("\n", Errors));
+        NoErrors();
     }
 
     [Fact]
@@ -130,7 +130,7 @@ public class MoneyTests : Play
         Assert.Equal(900, F.money);
         Assert.Empty(BillChecker.instance.bills.Cast<object>());
         Assert.DoesNotContain("BillView", Run("show SceneGui/book/pages/bills"));
-        Assert.True(Errors.Length == 0, string.Join("\n", Errors));
+        NoErrors();
     }
 
     [Fact]
@@ -150,7 +150,7 @@ public class MoneyTests : Play
         Run("click SceneGui/hud/pause", "wait 1");
         Assert.True(Clock.DateTime > stopped);
         Assert.Empty(BillChecker.instance.bills.Cast<object>());
-        Assert.True(Errors.Length == 0, string.Join("\n", Errors));
+        NoErrors();
     }
 
     [Fact]

@@ -71,6 +71,23 @@ public abstract class Play : IDisposable
         Until(() => Flat(flat).FullAccess);
     }
 
+    /// <summary>Speeds the clock up to the evening, when the tenant of flat 1 goes out.</summary>
+    protected void EveningOut()
+    {
+        Run("click Floors/ground1", "wait 5", "click SceneGui/hud/speed_up");
+        Until(() => Tenant("tenant_man").CurrentAction?.name == "go_out" && Flat(1).GetBoundedNpcs().Count == 0);
+    }
+
+    /// <summary>The piece of flat 1's furniture that holds the item (the tenant's things lie in his sofa or wardrobe at random).</summary>
+    protected static string Holder(string item) => Flat(1).GetComponentsInChildren<SearchableProps>().First(p => p.Inventory.Any(i => i.name == item)).name;
+
+    /// <summary>Selects the item in the open props window.</summary>
+    protected void Pick(string item)
+    {
+        int n = Host.Find("SceneGui/props_inventory/items").GetComponentsInChildren<PropsInventoryItemView>().ToList().FindIndex(v => v.item.name == item) + 1;
+        Run($"click SceneGui/props_inventory/items/PropsInventoryItemView(Clone)#{n}/toggle", "wait 0.5");
+    }
+
     /// <summary>The one save's data file in the personal folder.</summary>
     protected static string SaveFile => Directory.GetFiles(Path.Combine(Home, "Documents", "DefaultCompany", "Game", "Saves"), "*.data").Single();
 }

@@ -59,8 +59,7 @@ public class PlayerTests : Play
         const string Wardrobe = "Building/flat_01/apartment_01/Props/wardrobe";
         var wardrobe = Host.Find(Wardrobe).GetComponent<SearchableProps>();
         Assert.True(wardrobe.Broke);
-        Run("click Floors/ground1", "wait 5", $"click {Door1}", "wait 0.5", Menu + "2");
-        Until(() => Flat(1).FullAccess);
+        Knock(1);
         // Broken, it can't be searched; repairing it without tools shows the missing tools.
         Run($"click {Wardrobe}", "wait 0.5");
         Assert.Equal("icon_search(x) icon_repair", MenuIcons());
@@ -110,19 +109,14 @@ public class PlayerTests : Play
         Run("click SceneGui/hud/inventory", "wait 1");
 
         // In the evening flat 1 stands empty; the money in its furniture, taken, is money half a second later.
-        Run("click Floors/ground1", "wait 5", $"click {Door1}", "wait 0.5", Menu + "2");
-        Until(() => Flat(1).FullAccess);
-        Run("click Floors/ground1", "wait 5", "click SceneGui/hud/speed_up");
-        var man = Flat(1).roomers.Single();
-        Until(() => man.CurrentAction?.name == "go_out" && Flat(1).GetBoundedNpcs().Count == 0);
-        // The tenant's things lie in his sofa or wardrobe at random.
-        var holder = Flat(1).GetComponentsInChildren<SearchableProps>().First(p => p.Inventory.Any(i => i.name == "money_100"));
-        Run("set SceneGui/hud/speed_up false", "click Floors/ground1", "wait 3", "click Building/flat_01/apartment_01/Props/" + holder.name, "wait 1", Menu + "1");
+        Knock(1);
+        EveningOut();
+        Run("set SceneGui/hud/speed_up false", "click Floors/ground1", "wait 3", "click Building/flat_01/apartment_01/Props/" + Holder("money_100"), "wait 1", Menu + "1");
         Until(() => GameObject.Find("SceneGui/props_inventory/") != null, 10);
         Assert.Contains("PropsInventoryItemView(Clone)/name: Money\n", Run("show SceneGui/props_inventory"));
         int money = Funds.instance.money;
-        int n = Host.Find("SceneGui/props_inventory/items").GetComponentsInChildren<PropsInventoryItemView>().ToList().FindIndex(v => v.item.name == "money_100") + 1;
-        Run($"click SceneGui/props_inventory/items/PropsInventoryItemView(Clone)#{n}/toggle", "wait 0.5", "click SceneGui/props_inventory/description/take/Take");
+        Pick("money_100");
+        Run("click SceneGui/props_inventory/description/take/Take");
         Assert.Equal((money, "camera_lvl0:2 money_100:1 tap_lvl0:1"), (Funds.instance.money, Listed()));
         Run("wait 0.6");
         Assert.Equal((money + 100, "camera_lvl0:2 tap_lvl0:1"), (Funds.instance.money, Listed()));

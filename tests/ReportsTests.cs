@@ -7,21 +7,21 @@ using Xunit;
 
 public class ReportsTests : Play
 {
-    const string Phone = "Building/flat_00/PlayerStuff/phone", Worktable = "Building/flat_00/apartment_00/worktable",
+    const string Worktable = "Building/flat_00/apartment_00/worktable",
         Menu = "SceneGui/player_actions/ActionButton(Clone)",
         Index = "SceneGui/book/pages/dossier/back/index/apartments/DossierApartmentInfo(Clone)#",
         Dossier = "SceneGui/book/pages/dossier/back/npc_dossier/", Results = "SceneGui/book/pages/reports/content/list/ReportResultView(Clone)",
         Quests = "SceneGui/book/pages/quests/scroll/list/";
 
-    static Npc Man => Npc.GetAllNpcs().First(n => n.Data.name == "tenant_man");
-    static Npc Woman => Npc.GetAllNpcs().First(n => n.Data.name == "tenant_woman");
+    static Npc Man => Tenant("tenant_man");
+    static Npc Woman => Tenant("tenant_woman");
     static SearchableProps Wardrobe => GameObject.Find("Building/flat_01/apartment_01/Props/wardrobe")?.GetComponent<SearchableProps>();
 
     /// <summary>A new game whose first call, the Ministry's, has been answered: the next calls reach its orders.</summary>
     void Start()
     {
         NewGame();
-        Run("click " + Phone, "wait 0.5", "click " + Menu, "wait 4", "press Space", "wait 1", "press Space", "wait 1");
+        Call();
     }
 
     /// <summary>Opens a worktable form and a flat's first tenant's dossier, drags in evidence, sets the fields (path value) and sends.</summary>

@@ -15,12 +15,6 @@ public class SpyingTests : Play
     static int Count(string item) => Player.instance.inventory.Find(item)?.count ?? 0;
     static bool Active(string path) => GameObject.Find(path) != null;
 
-    /// <summary>Speeds the clock up to the evening, when the tenant of flat 1 goes out.</summary>
-    void EveningOut()
-    {
-        Run("click Floors/ground1", "wait 5", "click SceneGui/hud/speed_up");
-        Until(() => Man.CurrentAction?.name == "go_out" && Flat(1).GetBoundedNpcs().Count == 0);
-    }
 
 
     /// <summary>Edits the last save (old, new) and loads it from the main menu with Continue.</summary>
@@ -66,7 +60,7 @@ public class SpyingTests : Play
         Assert.Equal(sp + (action == "drink" ? 10 : 20), Funds.instance.statePoints);
         Evenings();
         Assert.Equal(sp + (action == "drink" ? 10 : 20), Funds.instance.statePoints);
-        Assert.True(Errors.Length == 0, string.Join("\n", Errors));
+        NoErrors();
     }
 
     /// <summary>Searches the props from its context menu: the player walks up to it and opens its window.</summary>
@@ -76,12 +70,6 @@ public class SpyingTests : Play
         Until(() => Active(Props), 20);
     }
 
-    /// <summary>Selects the item in the open props window.</summary>
-    void Pick(string item)
-    {
-        int n = Host.Find(Props + "items").GetComponentsInChildren<PropsInventoryItemView>().ToList().FindIndex(v => v.item.name == item) + 1;
-        Run($"click {Props}items/PropsInventoryItemView(Clone)#{n}/toggle", "wait 0.5");
-    }
 
     [Fact]
     public void SearchedPropsLetTakeStealNoteAndDropItemsAndTheStealLimitCallsThePolice()
@@ -90,8 +78,6 @@ public class SpyingTests : Play
         Knock(1);
         EveningOut();
         Run("set SceneGui/hud/speed_up false", "click Floors/ground1", "wait 3");
-        // The tenant's things lie in his sofa or wardrobe at random.
-        string Holder(string item) => Flat(1).GetComponentsInChildren<SearchableProps>().First(p => p.Inventory.Any(i => i.name == item)).name;
         string vodkaIn = Holder("vodka"), bookIn = Holder("book"), moneyIn = Holder("money_100");
         Search(Flat1Props + vodkaIn);
         Pick("vodka");
@@ -125,11 +111,10 @@ public class SpyingTests : Play
         Assert.Equal(1, Count("book"));
         Assert.Equal(1, Player.instance.GlobalPenalties);
         Assert.False(Active(Props));
-        Assert.True(Errors.Length == 0, string.Join("\n", Errors));
+        NoErrors();
     }
 
     static string[] Quests => QuestManager.instance.activeQuests.Cast<Quest>().Select(q => q.fullStateName).ToArray();
-    static string Holder(string item) => Flat(1).GetComponentsInChildren<SearchableProps>().First(p => p.Inventory.Any(i => i.name == item)).name;
 
     [Fact]
     public void NotingTheTenantsVodkaFromHisFurnitureCompletesTheDossierQuestButHisBookDoesNot()

@@ -51,7 +51,7 @@ public class TenantsTests : Play
         for (int i = 0; i < 30 && !flat.GetBoundedNpcs().Contains(candidate); i++) Run("wait 0.1"); // home from the bus stop
         Assert.Contains(candidate, flat.GetBoundedNpcs());
         Assert.Equal("flat_03", candidate.transform.parent.name);
-        Assert.True(Errors.Length == 0, string.Join("\n", Errors));
+        NoErrors();
     }
 
     const string Actions = "SceneGui/player_actions/ActionButton(Clone)#";
@@ -94,7 +94,7 @@ public class TenantsTests : Play
         Assert.Equal((-1, 1), (spot.CurrentLevel(), Player.instance.inventory.Find("camera_lvl0")?.count));
         Assert.True(flat.IsBroken());
         Assert.Contains("phone.orders", Quests); // ApartmentEmpty ended the order
-        Assert.True(Errors.Length == 0, string.Join("\n", Errors));
+        NoErrors();
 
         // Evicting the empty flat again: the order finds no one to send away.
         Phone(2, 1);
