@@ -140,13 +140,16 @@ public static class Host
 
     static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
 
-    /// <summary>The stand-in screen: each visible text (under path, if given) with its object's path.</summary>
+    /// <summary>The stand-in screen: each visible text, of the UI or in the world where the camera sees it (under path, if given), with its object's path.</summary>
     public static string Show(string path = null)
     {
         var root = path == null ? null : Find(path).transform;
         var sb = new StringBuilder();
-        foreach (var t in PointerInput.VisibleTexts().Where(t => root == null || t.transform.IsChildOf(root)).OrderBy(t => PathOf(t.transform), StringComparer.Ordinal))
-            sb.Append(PathOf(t.transform)).Append(": ").Append(t.text.Replace("\n", " / ")).Append('\n');
+        var screen = new Rect(0, 0, Screen.width, Screen.height);
+        var world = UnityEngine.Object.FindObjectsOfType<TextMesh>().Where(m => m.text.Length > 0 && Camera.main && Camera.main.WorldToScreenPoint(m.transform.position) is var p && p.z > 0 && screen.Contains(p));
+        foreach (var (tr, text) in PointerInput.VisibleTexts().Select(t => (t.transform, t.text)).Concat(world.Select(m => (m.transform, m.text)))
+            .Where(t => root == null || t.transform.IsChildOf(root)).OrderBy(t => PathOf(t.transform), StringComparer.Ordinal))
+            sb.Append(PathOf(tr)).Append(": ").Append(text.Replace("\n", " / ")).Append('\n');
         foreach (var s in GUI.Drawn) sb.Append("gui: ").Append(s).Append('\n');
         return sb.ToString();
     }

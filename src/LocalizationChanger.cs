@@ -8,6 +8,11 @@ public class LocalizationChanger : MonoBehaviour {
     void Awake() {
         m_Dropdown = GetComponent<DropdownEx>();
         m_Dropdown.onValueChanged.AddListener(OnValueChanged);
+        Localization.OnLocalizationChange += OnEnable;
+    }
+
+    void OnDestroy() {
+        Localization.OnLocalizationChange -= OnEnable;
     }
 
     void OnEnable() {

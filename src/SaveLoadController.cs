@@ -76,7 +76,7 @@ public class SaveLoadController : MonoBehaviour
             Localization.instance.ChangeLocalization((SystemLanguage)language);
 
         foreach (var pair in keys)
-            KB.BindKey(pair.Key, pair.Value);
+            KB.keys[pair.Key] = pair.Value;
 
         var quality = SaveLoadManager.UserSettings.GetValue("quality", -1);
         if (quality != -1)

@@ -161,7 +161,7 @@ public class SettingsWindow : MonoBehaviour
 
         foreach (var pair in m_BindsBackup)
         {
-            KB.BindKey(pair.Key, pair.Value);
+            KB.keys[pair.Key] = pair.Value;
         }
 
         gameObject.SetActive(false);

@@ -6,6 +6,14 @@ using Xunit;
 public class GameWorldTests : Play
 {
     [Fact]
+    public void AFlatsNumberPlateIsAWorldTextInTheLanguageBrokenToItsWidth()
+    {
+        Run("wait 5", "set Menu/MainMenu/Language 1");
+        NewGame();
+        Assert.Contains("Building/flat_00/apartment_00/Door/plate: Ваша / квартира\n", Run("show"));
+    }
+
+    [Fact]
     public void ANewGameRunsAMinuteWithTheTenantsLivingInTheirFlats()
     {
         Run("wait 5", "click Menu/MainMenu/NewGame", "wait 1", "hold Space 4", "wait 3");

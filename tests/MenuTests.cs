@@ -84,6 +84,42 @@ public class MenuTests : Play
     }
 
     [Fact]
+    public void TheResolutionAndFullScreenComeBackAtTheNextStart()
+    {
+        Run("click Menu/MainMenu/Settings", "click Menu/Settings/Resolution/Next", "click Menu/Settings/Fullscreen/Next", "click Menu/Settings/Apply");
+        Host.Boot(Home);
+        var shown = Run("wait 5", "click Menu/MainMenu/Settings", "show Menu/Settings");
+        Assert.Contains("Menu/Settings/Fullscreen/Values/$20017: On\n", shown);
+        Assert.Contains("Menu/Settings/Resolution/Values/Value(Clone): 1920x1080\n", shown);
+    }
+
+    [Fact]
+    public void SwappedKeysGoBackOnCloseAndComeBackAppliedAtTheNextStart()
+    {
+        string[] swap = { "click Menu/MainMenu/Settings", "click Menu/Settings/KeyCameraUp", "press Q", "wait 0.1", "click Menu/Settings/KeyCameraDown", "press W", "wait 0.1",
+            "click Menu/Settings/KeyCameraUp", "press S", "wait 0.1" };
+        Run(swap);
+        Run("click Menu/Settings/Close");
+        Assert.Equal((KeyCode.W, KeyCode.S), (KB.KC(KB.KeyTypes.CameraUp), KB.KC(KB.KeyTypes.CameraDown)));
+        Run(swap);
+        Run("click Menu/Settings/Apply");
+        (KB.keys[KB.KeyTypes.CameraUp], KB.keys[KB.KeyTypes.CameraDown]) = (KeyCode.W, KeyCode.S); // a new process' keys
+        Host.Boot(Home);
+        Run("wait 5");
+        Assert.Equal((KeyCode.S, KeyCode.W), (KB.KC(KB.KeyTypes.CameraUp), KB.KC(KB.KeyTypes.CameraDown)));
+    }
+
+    [Fact]
+    public void TheMenusLanguageDropdownShowsTheLanguageInForce()
+    {
+        Run("click Menu/MainMenu/Settings", "click Menu/Settings/Languages/Next", "click Menu/Settings/Apply");
+        Assert.Contains("Menu/MainMenu/Language/Label: Русский\n", Run("show"));
+        Host.Boot(Home);
+        Assert.Contains("Menu/MainMenu/Language/Label: Русский\n", Run("wait 5", "show"));
+        Assert.Contains("Menu/MainMenu/NewGame/Text: New game\n", Run("set Menu/MainMenu/Language 0", "show"));
+    }
+
+    [Fact]
     public void ChoosingALanguageRelocalizesTheTextsAndTheDates()
     {
         Run("set Menu/MainMenu/Language 1");

@@ -96,6 +96,15 @@ public class SaveLoadTests : Play
     }
 
     [Fact]
+    public void TheSavesDifficultyLabelFollowsTheLanguage()
+    {
+        NewGame();
+        ToMenu();
+        Assert.Contains("Menu/Saves/List0/LoadButtonTemplate(Clone)/Mode: Normal\n", Run("click Menu/MainMenu/Load", "show Menu/Saves"));
+        Assert.Contains("Menu/Saves/List0/LoadButtonTemplate(Clone)/Mode: Обычная\n", Run("set Menu/MainMenu/Language 1", "show Menu/Saves"));
+    }
+
+    [Fact]
     public void StrayOldFilesMoveAwayBadSavesAreLeftOutAndASaveWithoutDataLeavesTheMenuAsItWas()
     {
         NewGame();

@@ -241,6 +241,10 @@ public static class GameWorld
         // Outside the door, under it: a cop waits there until the door he opens swings open (PoliceCall.OnDoorUpdate).
         Wp(doorGo.transform, "outside_way_point", new Vector3(wall * 0.25f, -1, 0));
         var door = doorGo.With<Door>(d => { d.DoorMesh = mesh.transform; d.PeepCone = peep; d.NavigationMask = 3 + settings.m_Number; });
+        // The number plate in front of the door: a world text in the flat's label, broken to the plate's width.
+        var plate = At("plate", doorGo.transform, new Vector3(0, 1.2f, -2.5f)).With<TextMesh>().gameObject;
+        plate.With<WrappedTextMesh>(w => w.m_LineLength = 10);
+        Private(plate.With<LocalizedTextMesh>(), "Text", settings.m_Label);
 
         var labels = Kit.Canvas("labels", t).transform;
         flat.m_RentStripe = Kit.Image(labels, "rent_stripe");

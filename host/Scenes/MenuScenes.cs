@@ -71,8 +71,8 @@ public static class MenuScenes
             b.Screenshot = Kit.Image(null, "Screenshot");
             b.Date = Kit.Label(null, "Date");
             b.Name = Kit.Label(null, "Name");
-            b.ModeText = Kit.Label(null, "Mode");
-            b.ModeNames = new[] { "Normal", "Easy" };
+            b.ModeText = Kit.Label(null, "Mode", "$20014");
+            b.ModeNames = new[] { "$20014", "$20015" };
             b.ModeColors = new[] { Color.white, Color.green };
         });
         foreach (var part in new Component[] { template.Screenshot, template.Date, template.Name, template.ModeText })

@@ -185,7 +185,8 @@ namespace UnityEngine
             QualitySettings.Reset();
             Random.InitState(0); // as at a process start
             Input.Reset();
-            PlayerPrefs.DeleteAll();
+            PlayerPrefs.Load(); // what the last start saved, as a new process reads it
+            Screen.Reset();
             Application.ResetLog();
             QuitRequested = false;
             Frame = 0;

@@ -122,7 +122,22 @@ namespace UnityEngine
             new Resolution { width = 1280, height = 720, refreshRate = 60 },
             new Resolution { width = 1920, height = 1080, refreshRate = 60 },
         };
-        public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
+        /// <summary>The player keeps the size and mode for the next start, in its prefs.</summary>
+        public static void SetResolution(int w, int h, bool full)
+        {
+            width = w; height = h; fullScreen = full;
+            PlayerPrefs.SetInt("Screenmanager Resolution Width", w);
+            PlayerPrefs.SetInt("Screenmanager Resolution Height", h);
+            PlayerPrefs.SetInt("Screenmanager Is Fullscreen mode", full ? 1 : 0);
+            PlayerPrefs.Save();
+        }
+        /// <summary>As the player starts: the size and mode it kept, else 1280x720 in a window.</summary>
+        internal static void Reset()
+        {
+            width = PlayerPrefs.GetInt("Screenmanager Resolution Width", 1280);
+            height = PlayerPrefs.GetInt("Screenmanager Resolution Height", 720);
+            fullScreen = PlayerPrefs.GetInt("Screenmanager Is Fullscreen mode") == 1;
+        }
         public static void SetResolution(int w, int h, bool full, int refreshRate) => SetResolution(w, h, full);
         public static bool autorotateToPortrait { get; set; }
         public static int sleepTimeout { get; set; }
@@ -163,10 +178,18 @@ namespace UnityEngine
         public static int systemMemorySize => 4096;
     }
 
-    /// <summary>Kept in memory and written to prefs.json under persistentDataPath on Save.</summary>
+    /// <summary>Kept in memory, written to prefs.json under persistentDataPath on Save and read back at a start.</summary>
     public static class PlayerPrefs
     {
         static readonly Dictionary<string, object> s_Values = new Dictionary<string, object>();
+        static string FilePath => Path.Combine(Application.persistentDataPath, "prefs.json");
+        internal static void Load()
+        {
+            s_Values.Clear();
+            if (File.Exists(FilePath))
+                foreach (var p in Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, object>>(File.ReadAllText(FilePath)))
+                    s_Values[p.Key] = p.Value is long l ? (int)l : p.Value is double d ? (float)d : p.Value;
+        }
         public static bool HasKey(string key) => s_Values.ContainsKey(key);
         public static void DeleteKey(string key) => s_Values.Remove(key);
         public static void DeleteAll() => s_Values.Clear();
@@ -179,7 +202,7 @@ namespace UnityEngine
         public static void Save()
         {
             Directory.CreateDirectory(Application.persistentDataPath);
-            File.WriteAllText(Path.Combine(Application.persistentDataPath, "prefs.json"), Newtonsoft.Json.JsonConvert.SerializeObject(s_Values));
+            File.WriteAllText(FilePath, Newtonsoft.Json.JsonConvert.SerializeObject(s_Values));
         }
     }
 
