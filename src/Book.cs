@@ -109,6 +109,15 @@ public class Book : BehaviourSingleton<Book>
 
         BehaviourSingleton<ReportChecker>.instance.CheckResultEvent += OnNewReportResult;
 
+        m_EconomicsPage.OnSelected.AddListener(() =>
+        {
+            if (!m_EconimicsInitialized)
+            {
+                m_EconimicsInitialized = true;
+                m_DaysStatistics.CreateItem<DayStatisticsView>(m_DayStatisticsPrefab).Init(null, BehaviourSingleton<Funds>.instance);
+            }
+        });
+
         m_DossierPage.OnSelected.AddListener(() =>
         {
             if (!m_DossierInitialized)

@@ -58,8 +58,10 @@ public class MoneyTests : Play
     [Fact]
     public void PurchasesAndRewardsChangeTheMoneyTheHudShowsAndTheDaysCounts()
     {
+        const string Day = "SceneGui/book/pages/economics/content/days/DayStatisticsView(Clone)/";
         NewGame();
         Assert.Contains("money/value: 1000\n", Run("show SceneGui/hud"));
+        Assert.Contains(Day + "costs_money: 0\n", Run("click SceneGui/hud/money", "wait 1", "show " + Day)); // the money counter opens the Book's economy page
         Run("click SceneGui/hud/shop", "wait 1", Buy, "wait 3");
         var hud = Run("show SceneGui/hud");
         Assert.Contains("money/remove: -50\n", hud);
@@ -67,7 +69,10 @@ public class MoneyTests : Play
         Assert.Contains("state_points/value: 300\n", hud);
         Assert.Equal((950, 0, 50), (F.money, F.dailyProfitMoney, F.dailyCostsMoney));
         Run("click SceneGui/shop/Close", "click SceneGui/hud/money"); // the money counter opens the Book's economy page
-        Assert.Contains("total: Money: $950\n", Run("show SceneGui/book/pages/economics"));
+        var economy = Run("show SceneGui/book/pages/economics");
+        Assert.Contains("total: Money: $950\n", economy);
+        Assert.Contains(Day + "costs_money: 50\n" + Day + "costs_state_points: 0\n" + Day + "profit_money: 0\n" + Day + "profit_state_points: 0\n", economy); // today's, as it goes
+        Assert.Contains(Day + "total_money: 950\n", economy);
 
         // The next morning the day's quest pays; yesterday's costs are gone from the day's count.
         Run("click SceneGui/hud/speed_up", "wait 18.5");
