@@ -84,7 +84,7 @@ public class GameQuestsTests : Play
     // ---------- J12 quest actions ----------
 
     [Fact]
-    public void TheParadeLightsTheLoudspeakerPlaysTheAnthemAndDressesThePlayerUntilItEndsAndTheLightIsSaved()
+    public void TheParadeLightsTheLoudspeakerPlaysTheAnthemAndDressesThePlayerUntilItEndsAndTheLightAndAnthemAreSaved()
     {
         Host.Boot(Home, null, true); // a development build, whose I+O+P saves
         NewGame();
@@ -102,6 +102,7 @@ public class GameQuestsTests : Play
 
         Run("click SceneGui/hud/menu", "click OverlappingWindows/InGameMenu/Load", "click OverlappingWindows/Saves/List0/LoadButtonTemplate(Clone)", "wait 2");
         Assert.True(GameObject.Find("Loudspeaker").GetComponent<Animator>().GetBool("on"));
+        Assert.True(GameObject.Find("Loudspeaker").GetComponent<AudioSource>().enabled); // the anthem's source, switched on by the parade
         Assert.True(Quest("phone.order_parade").active);
         NoErrors();
     }

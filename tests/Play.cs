@@ -88,6 +88,9 @@ public abstract class Play : IDisposable
         Run($"click SceneGui/props_inventory/items/PropsInventoryItemView(Clone)#{n}/toggle", "wait 0.5");
     }
 
+    /// <summary>Saves by a development build's I+O+P and loads that save (the newest) from the in-game menu.</summary>
+    protected void SaveAndLoad() => Run("press I+O+P", "wait 1", "click SceneGui/hud/menu", "click OverlappingWindows/InGameMenu/Load", "click OverlappingWindows/Saves/List0/LoadButtonTemplate(Clone)", "wait 2");
+
     /// <summary>The one save's data file in the personal folder.</summary>
     protected static string SaveFile => Directory.GetFiles(Path.Combine(Home, "Documents", "DefaultCompany", "Game", "Saves"), "*.data").Single();
 }

@@ -75,6 +75,20 @@ public class SaveLoadTests : Play
     }
 
     [Fact]
+    public void TheMailboxLetterAndItsNewMailMarkAreTheSameAfterALoad()
+    {
+        const string Page = "Mailbox/mailbox_window/page0/content/";
+        Host.Boot(Home, null, true);
+        NewGame(); // the news came once, at the start
+        SaveAndLoad();
+        Assert.True(MailboxController.instance.NewMailIndicator.activeSelf);
+        var face = Run("click Mailbox", "wait 1", Menu + "1", "wait 5", "show " + Page);
+        Assert.Contains(Page + "face/text: Landlord, read your mail every day. The Ministry writes to you.\n" + Page + "face/title: Letter from the Ministry\n", face);
+        Assert.Contains(Page + "back/title: Rules of the house\n", Run("click Mailbox/mailbox_window/page0", "wait 1", "show " + Page));
+        NoErrors();
+    }
+
+    [Fact]
     public void TheSavesWindowHasATabPerDifficultyAndContinueLoadsTheNewest()
     {
         NewGame();

@@ -18,8 +18,9 @@ public class TenantsTests : Play
     // ---------- J14 rent, J15 repair ----------
 
     [Fact]
-    public void RepairingTheBrokenFlatThenRentingItBringsTheCandidateByBus()
+    public void RepairingTheBrokenFlatThenRentingItBringsTheCandidateByBusAndTheLoadKeepsHimWalking()
     {
+        Host.Boot(Home, null, true); // a development build, whose I+O+P saves
         NewGameAtTheDossier();
         var flat = Flat(3);
         var candidate = Tenant("candidate");
@@ -51,6 +52,12 @@ public class TenantsTests : Play
         for (int i = 0; i < 30 && !flat.GetBoundedNpcs().Contains(candidate); i++) Run("wait 0.1"); // home from the bus stop
         Assert.Contains(candidate, flat.GetBoundedNpcs());
         Assert.Equal("flat_03", candidate.transform.parent.name);
+
+        // Saved and loaded, he still walks and can be clicked (saved where he stands: loaded mid-way, his walk would start before his agent is back).
+        Until(() => candidate.Target && (candidate.transform.position - candidate.Target.position).magnitude <= 0.1f, 60, false);
+        SaveAndLoad();
+        candidate = Tenant("candidate");
+        Assert.True(candidate.GetComponent<UnityEngine.AI.NavMeshAgent>().enabled && candidate.GetComponent<Collider>().enabled);
         NoErrors();
     }
 

@@ -208,6 +208,7 @@ public static class GameQuests
         var light = Kit.Animator(speaker, "crackle", "on:b");
         speaker.With<UniqueId>(u => u.UID = "loudspeaker");
         speaker.With<SaveLoadAnimator>();
+        speaker.With<SaveLoadComponents>(c => c.ComponentsNames = new[] { "AudioSource" }); // the anthem's source, switched on by the parade
         foreach (var a in Actions<SetAnimatorParams>()) a.Animator = light;
         foreach (var a in Actions<PlaySoundAction>()) a.Audio = anthem;
         var skeleton = refs.Player.GetComponentInChildren<SkeletonAnimation>(true);

@@ -569,10 +569,12 @@ public static partial class GameUi
             p.Content = U(page.transform, "content");
             p.Face = U(p.Content.transform, "face");
             p.Back = U(p.Content.transform, "back", false);
-            p.FaceTitle = (LocalizedText)Loc(p.Face.transform, "title");
-            p.FaceText = (LocalizedText)Loc(p.Face.transform, "text");
-            p.BackTitle = (LocalizedText)Loc(p.Back.transform, "title");
-            p.BackText = (LocalizedText)Loc(p.Back.transform, "text");
+            // The letter's texts come from a quest's callback, once: each keeps its text in the saves.
+            LocalizedText Saved(GameObject side, string name) => U(side.transform, name).With<UniqueId>(u => u.UID = $"mail_page{i}_{side.name}_{name}").gameObject.With<SaveLoadText>().GetComponent<LocalizedText>();
+            p.FaceTitle = Saved(p.Face, "title");
+            p.FaceText = Saved(p.Face, "text");
+            p.BackTitle = Saved(p.Back, "title");
+            p.BackText = Saved(p.Back, "text");
             return page;
         }).ToArray();
         Private(w, "m_NoMansSpyButton", Btn(t, "no_mans_spy", null, null, false));

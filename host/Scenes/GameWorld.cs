@@ -45,6 +45,7 @@ public static class GameWorld
         refs.Candidate = Person(refs, "candidate", Kit.Go("RentCandidates").transform, new Vector3(-30, 0, 0), "calm_actions", settler: false);
         refs.Candidate.GetComponent<NavMeshAgent>().enabled = false;
         refs.Candidate.GetComponent<Collider>().enabled = false;
+        refs.Candidate.gameObject.With<SaveLoadComponents>(c => c.ComponentsNames = new[] { "NavMeshAgent", "BoxCollider" }); // both on once he moves in
         Street(refs, global);
     }
 
@@ -299,7 +300,8 @@ public static class GameWorld
         var mailbox = At("Mailbox", null, new Vector3(-3.5f, 1, 0), "Props");
         Box(mailbox, Vector3.zero, new Vector3(0.6f, 0.6f, 0.6f));
         Actions(mailbox, "open_mailbox");
-        var indicator = At("new_mail", mailbox.transform, new Vector3(0, 0.6f, 0));
+        var indicator = Saved(At("new_mail", mailbox.transform, new Vector3(0, 0.6f, 0)), "new_mail");
+        indicator.With<SaveLoadGameObject>(); // lit by the news, which comes once
         indicator.SetActive(false);
         refs.MailboxWindow(mailbox.transform);
         refs.Mailbox = Kit.Go("MailboxController").With<AudioSource>(s => s.playOnAwake = false).gameObject.With<MailboxController>(m =>

@@ -28,7 +28,8 @@ namespace UnityEngine
     public abstract class Collider : Component
     {
         internal static readonly List<Collider> s_All = new List<Collider>();
-        public bool enabled = true, isTrigger;
+        public bool enabled { get; set; } = true; // a property, as in Unity: SaveLoadComponents finds it by reflection
+        public bool isTrigger;
         protected Collider() { s_All.Add(this); }
 
         public Rigidbody attachedRigidbody => gameObject.GetComponentInParent<Rigidbody>();
