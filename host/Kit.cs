@@ -102,8 +102,9 @@ public static class Kit
 }
 
 /// <summary>
-/// Host-side stand-in for an animation clip's events (not game code): while the object is active, after
-/// Delay seconds of game time it sends Method(Argument) to the object and its parents, as a clip's event would.
+/// Host-side stand-in for an animation clip's events (not game code): while the object is active and its animator,
+/// if it has one, is enabled, after Delay seconds of game time it sends Method(Argument) to the object and its parents,
+/// as a clip's event would.
 /// </summary>
 public class ClipEvent : MonoBehaviour
 {
@@ -117,7 +118,7 @@ public class ClipEvent : MonoBehaviour
 
     void Update()
     {
-        if (m_Elapsed < 0) return;
+        if (m_Elapsed < 0 || TryGetComponent<Animator>(out var a) && !a.enabled) return;
         m_Elapsed += Unscaled ? Time.unscaledDeltaTime : Time.deltaTime;
         if (m_Elapsed < Delay) return;
         m_Elapsed = -1;

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Steamworks;
 
-public class ChinaSteamController : SteamController, ILocalizationController
+public class ChinaSteamController : SteamController, ILocalizationController, IDlcController
 {
 
     public static ChinaSteamController Instance { get { return s_instance ?? new GameObject("ChinaSteamController").AddComponent<ChinaSteamController>(); } }

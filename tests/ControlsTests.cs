@@ -110,7 +110,7 @@ public class ControlsTests : Play
     {
         Host.Boot(Home, null, true);
         NewGame();
-        Run("press C", "set SceneGui/cheats/basement true", "wait 10"); // it zooms there, then locks
+        Run("set SceneGui/cheats/basement true", "wait 10"); // it zooms there, then locks
         var anchor = RTSCameraController.instance.LockAnchor.position;
         Assert.Equal(anchor.x, Aim.x, 3);
         Assert.Equal(anchor.y, Aim.y, 3);
@@ -325,10 +325,9 @@ public class ControlsTests : Play
     public void ADevelopmentBuildHasTheCheatsAndDebugPanelsAndKeys()
     {
         Host.Boot(Home, null, true);
-        Assert.Contains("Menu/MainMenu/Version: main-2.5.1.\n", Run("wait 5", "show Menu"));
+        Assert.Contains("Menu/MainMenu/Version: main-2.5.1.0\n", Run("wait 5", "show Menu"));
         NewGame();
-        Assert.DoesNotContain("SceneGui/cheats", Run("show"));
-        var screen = Run("press C", "wait 1", "show");
+        var screen = Run("show");
         Assert.Contains("SceneGui/cheats/money/Text: +$\n", screen);
         Assert.Contains("gui: 30 fps 33.3 ms\n", screen);
         Assert.Matches("gui: \\d+MB\n", screen);
@@ -336,6 +335,8 @@ public class ControlsTests : Play
         Assert.Equal(4000, Money);
         Assert.Equal(400, Funds.instance.statePoints);
         Assert.Contains("SceneGui/hud/money/value: 4000\n", Run("show SceneGui/hud"));
+        Run("click SceneGui/cheats/bomb");
+        Assert.Equal(new[] { "bomb", "piano", "picture" }, Player.instance.inventory.Select(i => i.name).OrderBy(n => n));
         Run("press I");
         Assert.Equal(Resources.FindObjectsOfTypeAll<InventoryItemBase>().Select(i => i.name).Distinct().OrderBy(n => n), Player.instance.inventory.Select(i => i.name).OrderBy(n => n));
 
@@ -366,7 +367,7 @@ public class ControlsTests : Play
     [Fact]
     public void AReleaseBuildHasNoCheatsNorDebugKeys()
     {
-        Assert.Contains("Menu/MainMenu/Version: main-2.5.1.\n", Run("wait 5", "show Menu"));
+        Assert.Contains("Menu/MainMenu/Version: main-2.5.1.0\n", Run("wait 5", "show Menu"));
         NewGame();
         var quality = QualitySettings.GetQualityLevel();
         var screen = Run("press C", "press I", "press LeftControl+Q", "wait 1", "show");

@@ -28,6 +28,16 @@ public class PlatformTests : Play
     }
 
     static bool Shown(string path) => GameObject.Find(path) != null;
+    static readonly FieldInfo Service = typeof(ServicesController).GetField("s_Service", BindingFlags.NonPublic | BindingFlags.Static);
+
+    /// <summary>Runs the play with the facade handing on to the given platform controller.</summary>
+    void With(IServiceController store, Action play)
+    {
+        var steam = Service.GetValue(null);
+        Service.SetValue(null, store);
+        try { play(); }
+        finally { Service.SetValue(null, steam); }
+    }
 
     // --- J39: the services facade ---
 
@@ -71,11 +81,8 @@ public class PlatformTests : Play
     [Fact]
     public void PaidChapterShowsStartWhileItDownloadsButItsBundlesDoNotShip()
     {
-        var service = typeof(ServicesController).GetField("s_Service", BindingFlags.NonPublic | BindingFlags.Static);
-        var steam = service.GetValue(null);
         var store = new PaidStore { Progress = 0.5f };
-        service.SetValue(null, store);
-        try
+        With(store, () =>
         {
             var screen = Run("wait 5", "show");
             Assert.Contains("Menu/MainMenu/DlcProgress/Text: 50%", screen);
@@ -85,8 +92,38 @@ public class PlatformTests : Play
             store.Progress = 1;
             Run("wait 0.5");
             Assert.False(Shown("Menu/MainMenu/StartDlc") || Shown("Menu/MainMenu/BuyDlc") || Shown("Menu/MainMenu/DlcProgress"));
-        }
-        finally { service.SetValue(null, steam); }
+        });
+    }
+
+    class Achievements : IServiceController, IAchievementsController
+    {
+        public readonly System.Collections.Generic.List<string> Ids = new System.Collections.Generic.List<string>();
+        public void UnlockAchievement(string id) { if (id != null) Ids.Add(id); }
+    }
+
+    [Fact]
+    public void AConfirmedReportAndTheFleeingEndingUnlockTheirAchievements()
+    {
+        var store = new Achievements();
+        With(store, () =>
+        {
+            NewGame();
+            var quests = QuestManager.instance;
+            var man = Tenant("tenant_man");
+            quests.InvokeCondition<DialogueCondition>("intro_done");
+            Run("wait 0.2");
+            quests.InvokeCondition<InstallSpyDeviceCondition>(InventoryItemBase.FindItem("camera_lvl0"), man.apartment, -1);
+            Run("wait 0.2");
+            quests.InvokeCondition<FindInfoCondition>(man.Data, InventoryItemBase.FindItem("vodka"));
+            Run("wait 0.2");
+            quests.InvokeCondition<SendReportCondition>(man, new[] { "vodka" }, SendReportCondition.ReportState.Success);
+            Run("wait 0.2");
+            Assert.Equal(new[] { "INFORMER" }, store.Ids);
+            Call();
+            Call(5, 2); // the future: flee the country
+            Run("wait 4");
+            Assert.Equal(new[] { "INFORMER", "NO_MANS_SKY" }, store.Ids);
+        });
     }
 
     [Fact]
@@ -118,7 +155,7 @@ public class PlatformTests : Play
     {
         Run("wait 0.5");
         Assert.False(ServicesController.IsLocalizationController());
-        Assert.False(Shown("Canvas/LoadNotice"));
+        Assert.DoesNotContain("LoadNotice", Run("show"));
         Assert.True(Shown("Canvas/publisher"));
     }
 
@@ -203,6 +240,25 @@ public class PlatformTests : Play
     }
 
     [Fact]
+    public void AChinaSteamBuildShowsItsLoadNoticeThenTheLogosAndTheMenu()
+    {
+        With(ChinaSteamController.Instance, () =>
+        {
+            Host.Boot(Home);
+            var screen = Run("wait 0.1", "show");
+            Assert.Contains("Canvas/LoadNotice/Text: 抵制不良游戏", screen);
+            Assert.False(Shown("Canvas/publisher"));
+            screen = Run("wait 3", "show");
+            Assert.False(Shown("Canvas/LoadNotice"));
+            Assert.Contains("Canvas/publisher/Text: publisher", screen);
+            NoErrors();
+            Assert.Equal("Scene: MainMenu\n", Run("wait 5"));
+            Run("wait 1");
+            Assert.False(Shown("Menu/MainMenu/BuyDlc")); // its chapter comes with the build (whose bundles don't ship)
+        });
+    }
+
+    [Fact]
     public void TheChinaSteamControllerIsMadeOnceAndGivesALoadNotice()
     {
         Run("wait 0.5");
@@ -236,6 +292,15 @@ public class PlatformTests : Play
         Run("wait 2");
         Assert.Equal(3, Debug.Messages.Count(m => m.message.Contains("Try init TheAbyssSDK")));
         Assert.True(EngineLoop.QuitRequested);
+    }
+
+    [Fact]
+    public void AGrantedTheAbyssLicenceGoesOnToTheLogo()
+    {
+        Host.Boot(Home, "TheAbyss");
+        Run("wait 0.1");
+        UnityEngine.Object.FindObjectOfType<TheAbyssExample.GameManager>().OnInited.Invoke(); // as a granted licence's session does; the stand-in refuses
+        Assert.Equal("Scene: Logo\n", Run("wait 0.1"));
     }
 
     [Fact]

@@ -58,7 +58,7 @@ public class SaveLoadTests : Play
         Host.Boot(Home, null, true); // a development build, whose I+O+P saves
         NewGame();
         Run("click Floors/ground1", "wait 5", "click Building/flat_01/apartment_01/Door", "wait 0.5", Menu + "2", "wait 8");
-        Run("press I+O+P");
+        Run("press C", "press I+O+P"); // the cheats hidden first: their I would give every item
         var saved = State();
         Run("wait 1");
         // The intro ends in a talk: money, a camera and the next quest, which saves under its own name.

@@ -26,9 +26,9 @@ public static class GameQuests
           {"ChangeStatePoints": 20, "CompleteConditions": [{"$type": "FindInfoCondition", "DataU": "tenant_man", "ItemU": "vodka", "Description": "$25022"}]},
           {"ChangeStatePoints": 20, "CompleteConditions": [{"$type": "FindInfoCondition", "DataU": "tenant_man", "ActionU": "drink", "Description": "$25023"}]}]},
         {"$type": "Quest", "stateName": "report", "Header": "$25030", "Description": "$25031", "MoneyReward": 200, "Completions": [
-          {"ChangeMoney": 200, "ChangeEndings": [{"Id": 1, "Value": 1}], "CompleteConditions": [{"$type": "SendReportCondition", "NpcDataU": "tenant_man", "ItemU": "vodka", "State": "Success", "Description": "$25032"}]},
+          {"ChangeMoney": 200, "ChangeEndings": [{"Id": 1, "Value": 1}], "AchievementId": "INFORMER", "CompleteConditions": [{"$type": "SendReportCondition", "NpcDataU": "tenant_man", "ItemU": "vodka", "State": "Success", "Description": "$25032"}]},
           {"CompleteConditions": [{"$type": "SendReportCondition", "NpcDataU": "tenant_man", "State": "Fail", "Description": "$25033"}]},
-          {"CompleteConditions": [{"$type": "SendBlackmailCondition", "NpcDataU": "tenant_man", "Description": "$25034"}]}], "next": ["dir_2", "dir_2", "payday"]},
+          {"AchievementId": "BLACKMAILER", "CompleteConditions": [{"$type": "SendBlackmailCondition", "NpcDataU": "tenant_man", "Description": "$25034"}]}], "next": ["dir_2", "dir_2", "payday"]},
         {"$type": "Quest", "stateName": "payday", "Header": "$25035", "Description": "$25036",
          "Completions": [{"CompleteConditions": [{"$type": "GetToInventoryObjectCondition", "Item": "money_100", "Description": "$25036"}]}]},
         {"$type": "Directive", "stateName": "dir_2", "Text": "$25041", "MoneyPenalty": 100, "TrustPenalty": 0.1, "CancelDirectives": ["dir_1"],

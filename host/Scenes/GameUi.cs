@@ -497,10 +497,10 @@ public static partial class GameUi
         });
     }
 
-    /// <summary>The debug build's panels (C shows them): cheats, the log console, the selected NPC's stats and memory.</summary>
+    /// <summary>The debug build's panels (a release build hides them, C shows and hides them): cheats, the log console, the selected NPC's stats and memory.</summary>
     static void Debugging(SceneGui gui, MusicPlayer music)
     {
-        var cheats = U(gui.transform, "cheats", false).With<Cheats>(c => c.Music = music.gameObject);
+        var cheats = U(gui.transform, "cheats").With<Cheats>(c => c.Music = music.gameObject);
         var ct = cheats.transform;
         gui.m_Cheats = cheats.gameObject;
         Btn(ct, "money", "+$", cheats.AddMoney);
@@ -510,7 +510,7 @@ public static partial class GameUi
         Kit.Toggle(ct, "basement", "basement", cheats.OnBasementLock);
         Kit.Toggle(ct, "music", "music", cheats.OnMusic, true);
 
-        var debug = gui.m_Debug = I(gui.transform, "debug", false).gameObject;
+        var debug = gui.m_Debug = I(gui.transform, "debug").gameObject;
         debug.With<MemoryUi>();
         debug.With<DebugConsole>(c =>
         {

@@ -12,9 +12,11 @@ public static class MenuScenes
         var canvas = Kit.Canvas("Canvas");
         var logo = canvas.gameObject.With<LogoController>(l =>
         {
-            l.LoadNotice = Kit.Ui("LoadNotice", canvas.transform, false);
+            // The notice waits, its animator off, until a localization controller's build plays its clip, whose end event ends it.
+            l.LoadNotice = Kit.Ui("LoadNotice", canvas.transform);
             l.LoadNoticeText = Kit.Label(l.LoadNotice.transform, "Text");
-            Kit.Animator(l.LoadNotice);
+            Kit.Animator(l.LoadNotice).enabled = false;
+            l.LoadNotice.With<ClipEvent>(e => { e.Method = "OnLogoAnimationFinished"; e.Argument = "load_notice_finish"; e.Delay = 3f; });
         });
         logo.Logos = new[] { "publisher", "studio" }.Select(id =>
         {
@@ -164,8 +166,17 @@ public static class MenuScenes
     {
         Common.Basics();
         var go = Kit.Go("EndGameSequence");
-        PlayThenMenu(go, 10f, new[] { "Death", "Arrest", "NoMansSky", "Explosion", "Blackmail", "Contract", "EscapeMoney", "EscapeNoMoney", "Euthanasia" }
-            .Select(p => p + ":b").Concat(new[] { "Family:i", "Career:i" }).ToArray());
+        var ctrl = PlayThenMenu(go, 10f, new[] { "Death", "Arrest", "NoMansSky", "Explosion", "Blackmail", "Contract", "EscapeMoney", "EscapeNoMoney", "Euthanasia" }
+            .Select(p => p + ":b").Concat(new[] { "Family:i", "Career:i" }).ToArray()).runtimeAnimatorController;
+        // The endings that earn an achievement play their comics in a state of their own, which unlocks it.
+        foreach (var (ending, id) in new[] { ("Arrest", "ARRESTED"), ("NoMansSky", "NO_MANS_SKY"), ("Explosion", "EXPLOSION") })
+        {
+            var unlock = ScriptableObject.CreateInstance<AnimatorAchievement>();
+            unlock.AchievementId = id;
+            ctrl.states.Add(new RuntimeAnimatorController.State { name = ending, motion = ctrl.states[0].motion, behaviours = { unlock } });
+            ctrl.transitions.Insert(0, new RuntimeAnimatorController.Transition { from = "play", to = ending, conditions = { new RuntimeAnimatorController.Condition { parameter = ending } } });
+            ctrl.transitions.Add(new RuntimeAnimatorController.Transition { from = ending, to = "end", hasExitTime = true });
+        }
     }
 
     public static void Credits()

@@ -1,9 +1,10 @@
 // First scenes of the store builds, kept out of the normal flow: Host.Boot puts the one named before the logo, at
 // build index 0. Steam's launch check (it quits the game unless Steam started it), the publisher's promo banner
-// (skipping it loads build index 1) and the TheAbyss launcher's SDK start (its example GameManager; a failed
-// licence ends the game). Stone and DMM need no scene: ServicesController creates their controllers in STONE and
-// DMM builds.
+// (skipping it loads build index 1) and the TheAbyss launcher's SDK start (its example GameManager; a granted
+// licence goes on to the logo, a failed one ends the game). Stone and DMM need no scene: ServicesController creates
+// their controllers in STONE and DMM builds.
 using TheAbyssExample;
+using UnityEngine;
 using UnityEngine.UI;
 
 public static class PlatformScenes
@@ -34,5 +35,11 @@ public static class PlatformScenes
         m.Version = Kit.Label(t, "Version", "TheAbyss SDK");
         m.ButtonText = Kit.Button(t, "Session", "Begin Session", m.ToggleSession).GetComponentInChildren<Text>();
         Kit.On(m.OnFailedInit, m.Close);
+        // A granted licence goes on to the logo: it wakes an animator whose state loads it.
+        var next = Kit.Go("Next", t, false);
+        var loader = ScriptableObject.CreateInstance<AnimatorSceneLoader>();
+        loader.SceneId = "Logo";
+        Kit.Animator(next).runtimeAnimatorController.states.Add(new RuntimeAnimatorController.State { name = "logo", behaviours = { loader } });
+        Kit.On(m.OnInited, next.SetActive, true);
     }
 }
