@@ -341,7 +341,7 @@ public class Police : BehaviourSingleton<Police>, SaveLoadHandler
             if (args[1] == "player")
             {
                 if (BehaviourSingleton<Player>.instance.Interlocutor.CompareTag("Cop"))
-                    m_Calls[BehaviourSingleton<Player>.instance.Interlocutor] = new PoliceArrestPlayer(null);
+                { m_CallQueue.Insert(0, new PoliceArrestPlayer(null)); FindNextCall(BehaviourSingleton<Player>.instance.Interlocutor); } // his walk back to the car gives way
                 else
                     StartArrestPlayer(null);
 
@@ -354,7 +354,7 @@ public class Police : BehaviourSingleton<Police>, SaveLoadHandler
             if (args[1] == "player")
             {
                 if (BehaviourSingleton<Player>.instance.Interlocutor.CompareTag("Cop"))
-                    m_Calls[BehaviourSingleton<Player>.instance.Interlocutor] = new PoliceBeatPlayer(null);
+                { m_CallQueue.Insert(0, new PoliceBeatPlayer(null)); FindNextCall(BehaviourSingleton<Player>.instance.Interlocutor); } // his walk back to the car gives way
                 else
                     StartBeatPlayer(null);
 

@@ -43,6 +43,7 @@ public class TelegramsController : MonoBehaviour
         TimeManager.instance.Pause(false);
         if (MoneySample.isOn)
         {
+            Funds.instance.AddMoney(-m_Money);
             m_Money = 0;
         }
         foreach (var pair in Items)

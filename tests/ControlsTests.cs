@@ -353,7 +353,7 @@ public class ControlsTests : Play
         Run("press D");
         Assert.True(console.activeSelf);
         Assert.DoesNotContain("SceneGui/debug/selection", Run("show"));
-        var stats = Run("click Building/flat_01/tenant_man", "wait 0.1", "show SceneGui/debug/selection");
+        var stats = Run("click Building/flat_01/disgasting", "wait 0.1", "show SceneGui/debug/selection");
         var man = Object.FindObjectsOfType<Npc>().First(n => n.Data.name == "tenant_man");
         Assert.Contains("SceneGui/debug/selection/name: " + man.GetName() + "\n", stats);
         Assert.Contains("SceneGui/debug/selection/mood: ", stats);

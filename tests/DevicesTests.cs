@@ -212,6 +212,12 @@ public class DevicesTests : Play
         Run("press Space", "wait 1", "press Space", "wait 1");
         Call();
         Run("press Space", "wait 1", "click " + Options + "4", "wait 1", "click " + Options + "2", "wait 1", "press Space", "wait 1");
+        // Ordered once, the telegrams are not offered again.
+        Call();
+        var family = Run("press Space", "wait 1", "click " + Options + "4", "wait 1", "show SceneGui/dialogue");
+        Assert.Equal(2, family.Split("option(Clone)/Text: ").Length - 1);
+        Assert.DoesNotContain("Let my family send me telegrams.", family);
+        Run("click " + Options + "2", "wait 1", "press Space", "wait 1");
         var telegram = Host.Find("SceneGui").transform.Find("telegram").gameObject;
         Assert.False(telegram.activeSelf);
 
@@ -222,7 +228,9 @@ public class DevicesTests : Play
         Assert.Contains("SceneGui/telegram/money/Label: 100 $\n", shown);
         Assert.True(TimeManager.instance.paused);
         if (GameObject.Find("SceneGui/bill")) Run("click SceneGui/bill/Pay"); // the rent falls due the same day
+        int money = Funds.instance.money;
         Run("set SceneGui/telegram/money true", "click SceneGui/telegram/Answer");
+        Assert.Equal(money - 100, Funds.instance.money);
         Assert.False(telegram.activeSelf);
         Assert.False(TimeManager.instance.paused);
 

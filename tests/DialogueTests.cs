@@ -45,7 +45,7 @@ public class DialogueTests : Play
         NewGame();
         Knock(1);
         var man = Tenant("tenant_man");
-        var said = Lines("Building/flat_01/tenant_man", 3);
+        var said = Lines("Building/flat_01/disgasting", 3);
         Assert.True(Player.instance.IsLocked && TimeManager.instance.paused);
         Assert.Equal("SceneGui/dialogue/container/bubble_left/text: You must be the new landlord. Welcome to the building!\n", said[0]);
         Assert.Equal("SceneGui/dialogue/container/bubble_right/text: Thank you. I hope we will get along.\n", said[1]);
@@ -57,7 +57,7 @@ public class DialogueTests : Play
         Assert.False(Player.instance.IsLocked || TimeManager.instance.paused);
 
         // His own talk: a menu of questions; the one on his evenings tells of his drinking, into his dossier.
-        said = Lines("Building/flat_01/tenant_man", 2);
+        said = Lines("Building/flat_01/disgasting", 2);
         Assert.Equal("SceneGui/dialogue/container/bubble_left/text: Good day, landlord.\n", said[0]);
         Assert.Equal("SceneGui/dialogue/container/options_right/option(Clone)/Text: How do you spend your evenings?\n" +
             "SceneGui/dialogue/container/options_right/option(Clone)/Text: I need to check the pipes in your flat.\n" +
@@ -76,9 +76,9 @@ public class DialogueTests : Play
     {
         NewGame();
         Knock(1);
-        Lines("Building/flat_01/tenant_man", 3);
+        Lines("Building/flat_01/disgasting", 3);
         Run("press Space", "wait 1");
-        Lines("Building/flat_01/tenant_man", 2);
+        Lines("Building/flat_01/disgasting", 2);
         Assert.Contains("bubble_left/text: Go ahead, check whatever you like.", Run(Option + "2", "wait 1", "show SceneGui/dialogue"));
         // <<goto tenant_man>>: his greeting and questions again, in the same talk.
         Assert.Contains("bubble_left/text: Good day, landlord.", Run("press Space", "wait 1", "show SceneGui/dialogue"));
@@ -152,9 +152,9 @@ public class DialogueTests : Play
     {
         NewGame();
         Knock(1);
-        Lines("Building/flat_01/tenant_man", 3);
+        Lines("Building/flat_01/disgasting", 3);
         Run("press Space", "wait 1");
-        Lines("Building/flat_01/tenant_man", 2);
+        Lines("Building/flat_01/disgasting", 2);
         Assert.Contains("text: You know too much, landlord.", Run(Option + "4", "wait 1", "show SceneGui/dialogue"));
         Run("press Space", "wait 1");
         Until(() => Scene == "FinalComics", 20);

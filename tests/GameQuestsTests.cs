@@ -44,7 +44,7 @@ public class GameQuestsTests : Play
         var money = Funds.instance.money;
         Run("click Floors/ground1", "wait 5", "click Building/flat_01/apartment_01/Door", "wait 0.5", Menu + "2", "wait 8");
         Assert.Contains("QuestViewLog(Clone)/text: A new home", Run("show SceneGui/log"));
-        Run("click Building/flat_01/tenant_man", "wait 4", "press Space", "wait 1", "press Space", "wait 1", "press Space", "wait 1");
+        Run("click Building/flat_01/disgasting", "wait 4", "press Space", "wait 1", "press Space", "wait 1", "press Space", "wait 1");
         Assert.True(Quest("main.intro").complete);
         Assert.True(Quest("main.spy").active);
         Assert.Equal(money + 100, Funds.instance.money);

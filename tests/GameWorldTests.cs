@@ -11,7 +11,7 @@ public class GameWorldTests : Play
         Run("wait 5", "click Menu/MainMenu/NewGame", "wait 1", "hold Space 4", "wait 3");
         Assert.Equal("Game", Scene);
         var start = TimeManager.instance.DateTime;
-        var tenants = new Dictionary<string, string> { ["tenant_man"] = "flat_01", ["tenant_woman"] = "flat_02" }
+        var tenants = new Dictionary<string, string> { ["disgasting"] = "flat_01", ["tenant_woman"] = "flat_02" }
             .ToDictionary(t => GameObject.Find("Building/" + t.Value + "/" + t.Key).GetComponent<Npc>(), t => "apartment_" + t.Value.Substring(5));
         var done = tenants.Keys.ToDictionary(n => n, n => new HashSet<string>());
         for (int i = 0; i < 60; i++)

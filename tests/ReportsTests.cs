@@ -48,14 +48,23 @@ public class ReportsTests : Play
         var money = Funds.instance.money;
         Run("click " + Worktable, "wait 0.5", "click " + Menu, "wait 4");
         Assert.Contains("SceneGui/worktable/step0: Open the report form.", Run("show SceneGui/worktable"));
-        var form = Send("Report", "report", 1, "forbidden/DossierForbiddenItemView(Clone)#2", "npc 1", "apartment 2", "directive 1", "date 1");
+        // The tutorial shows the next step as each is done (the steps Send takes, one by one).
+        string Steps() => string.Join(" ", Run("show SceneGui/worktable").Split('\n').Where(l => l.StartsWith("SceneGui/worktable/step")).Select(l => l.Substring(19, 5)));
+        Run("click SceneGui/worktable/Report", "wait 0.5");
+        Assert.Equal("step1", Steps());
+        OpenDossier(1);
+        Assert.Equal("step2 step3", Steps());
+        Run("drag " + Dossier + "forbidden/DossierForbiddenItemView(Clone)#2 SceneGui/report(Clone)");
+        foreach (var f in new[] { "npc 1", "apartment 2", "directive 1", "date 1" }) Run("set SceneGui/report(Clone)/" + f);
+        Assert.Equal("step3 step4", Steps());
+        var form = Run("show SceneGui/report(Clone)");
+        Run("click SceneGui/report(Clone)/Send", "wait 0.5");
         Assert.Contains("SceneGui/report(Clone)/title: Report No. 1", form);
         Assert.DoesNotContain("/drop:", form);
         var shown = Run("show SceneGui");
         Assert.Contains(Results + "/message/text: The report on Ivan Petrov is being checked.", shown);
         Assert.Contains("SceneGui/worktable/step5: The result will appear in the book.", shown);
-        Assert.DoesNotContain("step0", shown);
-        Assert.DoesNotContain("step4", shown);
+        Assert.Equal("step5", Steps());
         Run("click SceneGui/worktable/Close");
         var man = Man;
         Fast(() => Police.instance.Car.transform.position.x == 30); // the police search the flat, find the vodka and take Ivan away

@@ -62,7 +62,7 @@ public class SaveLoadTests : Play
         var saved = State();
         Run("wait 1");
         // The intro ends in a talk: money, a camera and the next quest, which saves under its own name.
-        Run("click Building/flat_01/tenant_man", "wait 4", "press Space", "wait 1", "press Space", "wait 1", "press Space", "wait 3");
+        Run("click Building/flat_01/disgasting", "wait 4", "press Space", "wait 1", "press Space", "wait 1", "press Space", "wait 3");
         Assert.NotEqual(saved, State());
 
         var list = Run("click SceneGui/hud/menu", "click OverlappingWindows/InGameMenu/Load", "show " + Saves + "List0");

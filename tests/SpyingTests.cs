@@ -28,7 +28,7 @@ public class SpyingTests : Play
     }
 
     /// <summary>Asks the tenant of flat 1 about his evenings: he owns up to drinking (addinfo drink).</summary>
-    void Evenings() => Run("click Building/flat_01/tenant_man", "wait 4", "press Space", "wait 1", Option + "1", "wait 1", "press Space", "wait 1", "press Space", "wait 1");
+    void Evenings() => Run("click Building/flat_01/disgasting", "wait 4", "press Space", "wait 1", Option + "1", "wait 1", "press Space", "wait 1", "press Space", "wait 1");
 
     [Fact]
     public void ABubbleOrTheAddinfoCommandPutsAForbiddenThingOrAnInterestIntoTheDossierOnceAndPays()
@@ -54,7 +54,7 @@ public class SpyingTests : Play
         // Asked about his evenings (after the first quest's talk) he owns up to drinking: noted and paid unless his bubble told it.
         Run("set SceneGui/hud/speed_up false");
         Knock(1);
-        Run("click Building/flat_01/tenant_man", "wait 4", "press Space", "wait 1", "press Space", "wait 1", "press Space", "wait 1");
+        Run("click Building/flat_01/disgasting", "wait 4", "press Space", "wait 1", "press Space", "wait 1", "press Space", "wait 1");
         Evenings();
         Assert.True(Dossier(Man).HasAction("drink"));
         Assert.Equal(sp + (action == "drink" ? 10 : 20), Funds.instance.statePoints);
@@ -111,6 +111,13 @@ public class SpyingTests : Play
         Assert.Equal(1, Count("book"));
         Assert.Equal(1, Player.instance.GlobalPenalties);
         Assert.False(Active(Props));
+        // The cop's talk ends in a beating and a medical bill.
+        Until(() => Run("show SceneGui/dialogue").Contains("bubble_left/text: We will see what the police say about that!"));
+        Run("press Space");
+        Until(() => Active("SceneGui/bill"));
+        Assert.Equal("SceneGui/bill/Money: 100\nSceneGui/bill/Pay/Text: Pay\nSceneGui/bill/Reason: Medical treatment\n", Run("show SceneGui/bill").Split("SceneGui/bill/Receiver")[0]);
+        Run("click SceneGui/bill/Pay");
+        Assert.Equal(1000, Funds.instance.money);
         NoErrors();
     }
 
@@ -121,7 +128,7 @@ public class SpyingTests : Play
     {
         NewGame();
         Knock(1);
-        Run("click Building/flat_01/tenant_man", "wait 4", "press Space", "wait 1", "press Space", "wait 1", "press Space", "wait 1"); // the first quest's talk
+        Run("click Building/flat_01/disgasting", "wait 4", "press Space", "wait 1", "press Space", "wait 1", "press Space", "wait 1"); // the first quest's talk
         EveningOut();
         // The camera he was given, put up in the empty flat: the next quest asks for his vodka or his drinking.
         Run("set SceneGui/hud/speed_up false", "click Floors/ground1", "wait 3", "click Building/flat_01/apartment_01/CameraSpot", "wait 0.5");

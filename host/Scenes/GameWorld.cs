@@ -40,7 +40,7 @@ public static class GameWorld
         refs.Wardrobe = refs.Props["apartment_01/wardrobe"];
         PlayerHome(refs, home);
         Player(refs);
-        Person(refs, "tenant_man", home.parent.parent.Find("flat_01"), new Vector3(1.5f, 0, 0), "tenant_actions");
+        Person(refs, "tenant_man", home.parent.parent.Find("flat_01"), new Vector3(1.5f, 0, 0), "tenant_actions", name: "disgasting"); // the worktable tutorial's tenant, by the name it expects
         Person(refs, "tenant_woman", home.parent.parent.Find("flat_02"), new Vector3(-1.5f, 0, 0), "calm_actions");
         refs.Candidate = Person(refs, "candidate", Kit.Go("RentCandidates").transform, new Vector3(-30, 0, 0), "calm_actions", settler: false);
         refs.Candidate.GetComponent<NavMeshAgent>().enabled = false;
@@ -101,9 +101,9 @@ public static class GameWorld
         return go;
     }
 
-    static Npc Person(GameRefs refs, string data, Transform parent, Vector3 local, string actions, string tag = "NPC", bool settler = true, bool disableAfter = false)
+    static Npc Person(GameRefs refs, string data, Transform parent, Vector3 local, string actions, string tag = "NPC", bool settler = true, bool disableAfter = false, string name = null)
     {
-        var go = Saved(Body(At(data, parent, local, tag), 1.5f), "npc_" + data);
+        var go = Saved(Body(At(name ?? data, parent, local, tag), 1.5f), "npc_" + data);
         var anchor = At("Anchor", go.transform, new Vector3(0, 2, 0)).transform;
         Walker(At("visual", go.transform, Vector3.zero));
         Wp(go.transform, "near_" + data, new Vector3(0.8f, 0, 0));
