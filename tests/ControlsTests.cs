@@ -132,6 +132,22 @@ public class ControlsTests : Play
         NoErrors();
     }
 
+    [Fact]
+    public void TheMinistrysBasementLockAtTheFastSpeedLetsTheCameraGoWhenItEnds()
+    {
+        NewGame();
+        Call();
+        Call(1, 4); // the police: lock the basement
+        Run("set SceneGui/hud/speed_up true", "wait 10");
+        Assert.Equal(-10, Aim.z, 3); // zoomed there and locked, the order still on
+        Until(() => GameObject.Find("SceneGui/bill") != null); // a day on, the first bill falls due and stops the clock
+        Run("click SceneGui/bill/Pay");
+        Until(() => !FloorSelector.instance.Lock);
+        Run("hold W 3");
+        Assert.True(Aim.y > 10, Aim.ToString());
+        NoErrors();
+    }
+
     // ---------- J36 gamepad and focus ----------
 
     static GuiManager Gui => GuiManager.instance;
@@ -302,7 +318,7 @@ public class ControlsTests : Play
     public void TooLittleMoneyForARepairShowsAMessageBoxThatOkOrEscapeCloses()
     {
         NewGame();
-        const string repair = "click SceneGui/book/pages/dossier/back/index/apartments/DossierApartmentInfo(Clone)#4/action";
+        const string repair = "click SceneGui/book/pages/dossier/back/index/apartments/DossierApartmentInfo(Clone)#4/long/action";
         Run("click SceneGui/hud/shop");
         Run(Enumerable.Repeat("click SceneGui/shop/items/ShopCell(Clone)/buy", 15).ToArray());
         Assert.Equal(250, Money);
@@ -357,6 +373,7 @@ public class ControlsTests : Play
         var man = Object.FindObjectsOfType<Npc>().First(n => n.Data.name == "tenant_man");
         Assert.Contains("SceneGui/debug/selection/name: " + man.GetName() + "\n", stats);
         Assert.Contains("SceneGui/debug/selection/mood: ", stats);
+        Assert.Contains("selection/name: Telephone Ministry\n", Run("click Building/flat_00/PlayerStuff/phone", "wait 0.1", "show SceneGui/debug/selection"));
 
         Run("press C");
         Assert.DoesNotContain("SceneGui/cheats", Run("show"));

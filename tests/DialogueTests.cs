@@ -96,7 +96,7 @@ public class DialogueTests : Play
     {
         NewGame();
         Run("click SceneGui/hud/speed_up", "click SceneGui/hud/book", "wait 1", "click SceneGui/book/pages/dossier/tab");
-        const string Flat3 = "click SceneGui/book/pages/dossier/back/index/apartments/DossierApartmentInfo(Clone)#4/action";
+        const string Flat3 = "click SceneGui/book/pages/dossier/back/index/apartments/DossierApartmentInfo(Clone)#4/long/action";
         Run(Flat3, "wait 2.5", Flat3, "wait 0.5", "click SceneGui/rent/Rent", "click SceneGui/hud/book", "set SceneGui/hud/speed_up false");
         var candidate = Tenant("candidate");
         var flat = GameObject.Find("Building/flat_03/apartment_03").GetComponent<Apartment>();

@@ -121,6 +121,31 @@ public class GameQuestsTests : Play
         NoErrors();
     }
 
+    [Fact]
+    public void TheBottlePlantedInFlat1EndsThePlantOrderWhoseNextHidesMoreAndTheSeizureTakesThemAll()
+    {
+        NewGame();
+        Call();
+        Call(3, 1); // evidence: plant the bottle
+        Knock(1);
+        EveningOut(); // searching needs the flat without its tenant
+        const string Props = "SceneGui/props_inventory/", Flat1 = "click Building/flat_01/apartment_01/Props/";
+        int Vodka() => Flat(1).GetProps().Sum(p => p.Inventory.Find("vodka")?.count ?? 0);
+        Run("set SceneGui/hud/speed_up false", "click Floors/ground1", "wait 3", Flat1 + "sofa", "wait 1", Menu + "1");
+        Until(() => GameObject.Find(Props) != null, 20);
+        Run($"drag SceneGui/inventory/items/InventoryItemView(Clone) {Props}items", "wait 0.5");
+        Assert.True(Quest("phone.order_plant").complete);
+        Assert.Equal(1 + 1 + 3, Vodka()); // his, the planted one, and one each from the flat's, his flat's and his wardrobe's actions
+        Run($"click {Props}Close", "wait 1", Flat1 + "wardrobe", "wait 1", Menu + "1");
+        Until(() => GameObject.Find(Props) != null, 20);
+        Assert.True(Quest("phone.order_find").complete); // searched, the bottle found
+        Pick("vodka");
+        Run($"click {Props}description/steal/Steal", "wait 0.5"); // only a warning, yet taking counts
+        Assert.True(Quest("phone.order_seize").complete);
+        Assert.Equal(0, Vodka());
+        NoErrors();
+    }
+
     // ---------- J13 directives ----------
 
     [Fact]

@@ -18,24 +18,25 @@ public class TenantsTests : Play
     // ---------- J14 rent, J15 repair ----------
 
     [Fact]
-    public void RepairingTheBrokenFlatThenRentingItBringsTheCandidateByBus()
+    public void RepairingTheBrokenFlatThenRentingItBringsTheCandidateByBusWhoGoesOutInTheEvening()
     {
         NewGameAtTheDossier();
+        Assert.DoesNotContain("/action", Run("show " + Flats + "2")); // flat 1, rented: nothing to repair or rent
         var flat = Flat(3);
         var candidate = Tenant("candidate");
         Assert.Contains("action/price/value: 300\n", Run("show " + Flats + "4"));
-        Run("click " + Flats + "4/action", "wait 0.5");
+        Run("click " + Flats + "4/long/action", "wait 0.5");
         Assert.Equal(700, Funds.instance.money);
         Assert.True(flat.repairing);
         Assert.Contains("flat_03/apartment_03/labels/timer/text: ", Run("show Building/flat_03"));
-        Run("click " + Flats + "4/action"); // a flat under repair has nothing to buy
+        Run("click " + Flats + "4/long/action"); // a flat under repair has nothing to buy
         Assert.Equal(700, Funds.instance.money);
         Run("wait 2");
         Assert.True(flat.CanRent());
         Assert.Contains("flat.rent", Quests);
         Assert.DoesNotContain("flat.repair", Quests);
 
-        var window = Run("click " + Flats + "4/action", "wait 0.5", "show SceneGui/rent");
+        var window = Run("click " + Flats + "4/long/action", "wait 0.5", "show SceneGui/rent");
         Assert.Contains("npc(Clone)/name: Boris Kuznetsov\n", window);
         Assert.Contains("npc(Clone)/job: Worker. Age 30\n", window);
         Assert.DoesNotContain("SceneGui/rent/empty", window);
@@ -51,6 +52,8 @@ public class TenantsTests : Play
         for (int i = 0; i < 30 && !flat.GetBoundedNpcs().Contains(candidate); i++) Run("wait 0.1"); // home from the bus stop
         Assert.Contains(candidate, flat.GetBoundedNpcs());
         Assert.Equal("flat_03", candidate.transform.parent.name);
+        Assert.Same(flat, candidate.CurrentApatment); // in through the neighbours' flats' boxes, each left before the next is entered
+        Until(() => candidate.CurrentAction?.name == "go_out" && !flat.GetBoundedNpcs().Contains(candidate)); // and out to work
         NoErrors();
     }
 

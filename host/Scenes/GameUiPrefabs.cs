@@ -184,7 +184,7 @@ public static partial class GameUi
         v.m_LongPanel = U(t, "long");
         v.m_LongApartmentName = Loc(v.m_LongPanel.transform, "name");
         v.m_NpcInfos = List(t, "npcs", npc);
-        v.m_ActionButton = Btn(t, "action", null, v.OnButtonClick);
+        v.m_ActionButton = Btn(v.m_LongPanel.transform, "action", null, v.OnButtonClick);
         v.m_Action = L(v.m_ActionButton.transform, "Text");
         v.m_Price = U(v.m_ActionButton.transform, "price");
         v.m_PriceText = L(v.m_Price.transform, "value");

@@ -173,7 +173,7 @@ namespace UnityEngine
 
         /// <summary>
         /// The frame's physics step, called once a frame by the engine loop. It first steps the modules that move
-        /// on their own (agents, animators, sounds, web requests), then sends OnTriggerEnter/Stay/Exit as Unity does:
+        /// on their own (agents, animators, sounds, web requests), then sends OnTriggerExit, then Enter/Stay, as Unity does:
         /// for a pair of overlapping colliders, at least one a trigger and at least one with a Rigidbody.
         /// </summary>
         internal static void Simulate(float step)
@@ -190,8 +190,8 @@ namespace UnityEngine
                         && (b.rb == null || a.c.GetInstanceID() < b.c.GetInstanceID()) && Overlap(a.box, b.box))
                         now.Add((a.c, b.c));
             }
-            foreach (var p in now) Send(p, s_Touching.Contains(p) ? "OnTriggerStay" : "OnTriggerEnter");
             foreach (var p in s_Touching.Where(p => !now.Contains(p)).ToList()) Send(p, "OnTriggerExit");
+            foreach (var p in now) Send(p, s_Touching.Contains(p) ? "OnTriggerStay" : "OnTriggerEnter");
             s_Touching.Clear();
             s_Touching.UnionWith(now);
             Animator.StepAll();
