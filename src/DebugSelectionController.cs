@@ -47,13 +47,13 @@ public class DebugSelectionController : MonoBehaviour
 
 				Name.text = npc.GetName();
 				Type.text = npc.NpcType.Id.ToString();
-				Job.text = npc.Job ? npc.Job.Name : "#n#";
+				Job.text = npc.Job.Name;
 
 				MoodValue.text = Mathf.RoundToInt(npc.Stats.Mood).ToString();
 				PatriotValue.text = Mathf.RoundToInt(npc.Stats.Patriotism).ToString();
 				LoyaltyValue.text = Mathf.RoundToInt(npc.Stats.Loyalty).ToString();
 
-				// "#n#" stays when the NPC has no current action or target (and stands for no job).
+				// "#n#" stays when the NPC has no current action or target.
 				Event.text = "#n#";
 				Target.text = "#n#";
 
