@@ -247,6 +247,7 @@ public class DevicesTests : Play
     public void TheSpyPhoneRingsForItsQuestAndTheCallAnswersIt()
     {
         NewGame();
+        int logged = Debug.Messages.Count;
         var phone = Host.Find("Building/flat_00/PlayerStuff/phone");
         Assert.Equal(1, phone.GetComponentInChildren<Animator>().GetInteger("state"));
         Assert.True(Active("phone.call"));
@@ -261,6 +262,7 @@ public class DevicesTests : Play
         // The next call takes the orders.
         Call();
         Assert.Contains("option(Clone)/Text: Nothing. Goodbye.\n", Run("press Space", "wait 1", "show SceneGui/dialogue"));
+        Assert.DoesNotContain(Debug.Messages.Skip(logged), m => m.type == LogType.Warning); // the phone's animator has what Npc.Pause sets
         NoErrors();
     }
 

@@ -64,10 +64,10 @@ public abstract class Play : IDisposable
         Run("press Space", "wait 1");
     }
 
-    /// <summary>Knocks at a flat's door: the tenant opens it and lets the landlord in.</summary>
+    /// <summary>Knocks at a flat's door: the tenant opens it and lets the landlord in (a door brushed on the climb has shut by then).</summary>
     protected void Knock(int flat, int floor = 1)
     {
-        Run("click Floors/ground" + floor, "wait 5", $"click Building/flat_0{flat}/apartment_0{flat}/Door", "wait 0.5", "click SceneGui/player_actions/ActionButton(Clone)#2");
+        Run("click Floors/ground" + floor, "wait " + (4 + floor), $"click Building/flat_0{flat}/apartment_0{flat}/Door", "wait 0.5", "click SceneGui/player_actions/ActionButton(Clone)#2");
         Until(() => Flat(flat).FullAccess);
     }
 

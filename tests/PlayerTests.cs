@@ -36,17 +36,35 @@ public class PlayerTests : Play
         Assert.True(door.PeepCone.activeSelf);
         Run("click Floors/ground1", "wait 2");
         Assert.False(door.PeepCone.activeSelf);
-        // Unlocking runs its callback: the door lets him through (until he walks off without going in).
-        Run($"click {Door1}", "wait 0.5", Menu + "1");
-        bool unlocked = false;
-        for (int i = 0; i < 90 && !unlocked; i++) { Run("wait 0.034"); unlocked = door.FullPermission && Flat(1).Access; }
-        Assert.True(unlocked);
-        Run("wait 1");
         // A knock: the tenant lets him in, and with the door open there is nothing to unlock.
         Run($"click {Door1}", "wait 0.5", Menu + "2");
         Until(() => Flat(1).FullAccess);
         Run($"click {Door1}", "wait 0.5");
         Assert.Equal("icon_unlock_door(x) icon_knock icon_peep", MenuIcons());
+        NoErrors();
+    }
+
+    [Fact]
+    public void UnlockingAFlatWhoseTenantIsHomeLetsTheLandlordInAndTheTenantCatchesHim()
+    {
+        NewGame();
+        // The door stays open a moment after the lock gives: long enough for the tenant to see who comes in.
+        Run("click Floors/ground1", "wait 5", $"click {Door1}", "wait 0.5", Menu + "1");
+        Until(() => GameObject.Find("SceneGui/dialogue/container/bubble_right"), 10);
+        Assert.Equal("SceneGui/dialogue/container/bubble_right/text: What are you doing in my flat?!\n", Run("show SceneGui/dialogue"));
+        Assert.True(Player.instance.IsLocked);
+        NoErrors();
+    }
+
+    [Fact]
+    public void ASecondClickOnAPropTheBuggingPlayerStandsInFrontOfReachesItThroughHim()
+    {
+        NewGame();
+        Run("click SceneGui/hud/shop", "click SceneGui/shop/items/ShopCell(Clone)#2/buy", "click SceneGui/shop/Close");
+        Knock(1);
+        const string Sofa = "Building/flat_01/apartment_01/Props/sofa"; // the tenant drinks in front of his wardrobe
+        Run($"click {Sofa}", "wait 0.5", Menu + "3", "wait 5", $"click {Sofa}", "wait 0.5");
+        Assert.Equal(("icon_search icon_repair(x) icon_install_tap", 4f), (MenuIcons(), Mathf.Round(At.y * 10) / 10)); // he stays on the floor
         NoErrors();
     }
 

@@ -240,7 +240,7 @@ public static class GameWorld
         Wp(doorGo.transform, "door_out", new Vector3(-side * 0.8f, -1, -0.5f));
         // Outside the door, under it: a cop waits there until the door he opens swings open (PoliceCall.OnDoorUpdate).
         Wp(doorGo.transform, "outside_way_point", new Vector3(wall * 0.25f, -1, 0));
-        var door = doorGo.With<Door>(d => { d.DoorMesh = mesh.transform; d.PeepCone = peep; d.NavigationMask = 3 + settings.m_Number; });
+        var door = doorGo.With<Door>(d => { d.DoorMesh = mesh.transform; d.PeepCone = peep; d.NavigationMask = 3 + settings.m_Number; d.CloseDelay = 1.5f; });
 
         var labels = Kit.Canvas("labels", t).transform;
         flat.m_RentStripe = Kit.Image(labels, "rent_stripe");
@@ -293,7 +293,7 @@ public static class GameWorld
         var phone = Person(refs, "phone", stuff.transform, new Vector3(-3, 1.2f, 0), "no_actions", settler: false);
         phone.gameObject.With<SpyPhone>();
         Actions(phone.gameObject, "callphone");
-        Kit.Animator(phone.transform.Find("visual").gameObject, "state:i");
+        Kit.Animator(phone.transform.Find("visual").gameObject, "state:i", "speed:f", "z_normal:f");
         refs.Phone = phone.gameObject;
 
         var mailbox = At("Mailbox", null, new Vector3(-3.5f, 1, 0), "Props");
@@ -318,6 +318,7 @@ public static class GameWorld
     static void Player(GameRefs refs)
     {
         var go = Saved(Body(At("Player", null, new Vector3(5, 0, 0), "Player"), 2f), "player");
+        go.layer = Ignore; // his own clicks go through him
         var anchor = At("Anchor", go.transform, new Vector3(0, 1.5f, 0)).transform;
         var skin = At("Skeleton", go.transform, Vector3.zero);
         Walker(skin);
