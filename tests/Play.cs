@@ -27,6 +27,7 @@ public abstract class Play : IDisposable
         InControl.HostPad.Connect("None");
         typeof(InControl.PlayerActionSet).GetProperty("LastInputType").SetValue(InputService.action, InControl.BindingSourceType.None);
         typeof(InputService).GetProperty("inputType").SetValue(null, InputService.InputTypes.Mouse);
+        typeof(Localization).GetField("OnLocalizationChange", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, (Action)(() => { })); // a destroyed scene's listeners
         NPCData.AllNpcData = null; NPCAction.AllNpcActions = null; // their caches hold the last test's assets
         Debug.Output = null;
         Debug.Messages.Clear();
