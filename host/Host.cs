@@ -140,7 +140,7 @@ public static class Host
 
     static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
 
-    /// <summary>The stand-in screen: each visible text (under path, if given) with its object's path.</summary>
+    /// <summary>The stand-in screen: each visible text (under path, if given) with its object's path; the pad's vibration when it shakes.</summary>
     public static string Show(string path = null)
     {
         var root = path == null ? null : Find(path).transform;
@@ -148,6 +148,7 @@ public static class Host
         foreach (var t in PointerInput.VisibleTexts().Where(t => root == null || t.transform.IsChildOf(root)).OrderBy(t => PathOf(t.transform), StringComparer.Ordinal))
             sb.Append(PathOf(t.transform)).Append(": ").Append(t.text.Replace("\n", " / ")).Append('\n');
         foreach (var s in GUI.Drawn) sb.Append("gui: ").Append(s).Append('\n');
+        if (InputManager.ActiveDevice.Vibration != 0) sb.Append("pad vibration: ").Append(InputManager.ActiveDevice.Vibration).Append('\n');
         return sb.ToString();
     }
 }

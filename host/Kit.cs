@@ -80,6 +80,20 @@ public static class Kit
         return t;
     }
 
+    /// <summary>The pad can select it (on that focus layer), as the prefab's GamepadSelectable does.</summary>
+    public static T Pad<T>(this T c, int layer = 0, bool changeFocus = true) where T : Component
+    {
+        c.gameObject.With<GamepadSelectable>(s => { s.m_Layer = layer; s.m_ChangeFocus = changeFocus; });
+        return c;
+    }
+
+    /// <summary>Its children are laid out in cells of that size, rows filling its width (100 by default: one column).</summary>
+    public static T Grid<T>(this T c, float width = 100, float height = 40) where T : Component
+    {
+        c.gameObject.With<GridLayoutGroup>(g => g.cellSize = new Vector2(width, height));
+        return c;
+    }
+
     public static Slider Slider(Transform parent, string name, float min, float max, float value = 0) =>
         Ui(name, parent).With<Slider>(s => { s.minValue = min; s.maxValue = max; s.value = value; });
 

@@ -1,10 +1,11 @@
 /*
  * Gamepad focus over the windows. Each Focus* call puts a window outline on top of m_Closeable
  * for one screen area; the top window has the focus, and only its selectables on the current layer
- * can be selected. A covered window keeps its layer (IncLayer calls made before the next Focus*
- * count for the new window) and, when saved, its selection; both come back when the windows above
- * it close. The pad moves the selection by position, Action1 clicks, Action2 on an m_Closable
- * selectable closes its window, and left/right past the edge moves to the window of the next area.
+ * can be selected. A covered window keeps its layer (IncLayer calls made just before the next Focus*,
+ * in its frame or the one before, count for the new window; older ones raised the window's own)
+ * and, when saved, its selection; both come back when the windows above it close. The pad moves
+ * the selection by position, Action1 clicks, Action2 on an m_Closable selectable closes its window,
+ * and left/right past the edge moves to the window of the next area.
  */
 using System;
 using System.Collections.Generic;
@@ -38,6 +39,7 @@ public class GuiManager : MonoBehaviour
     readonly List<GamepadSelectable> m_Selectables = new List<GamepadSelectable>();
     int m_Layer;
     int m_PendingLayers;
+    int m_IncFrame = -2;
 
     public GamepadSelectable CurrentSelectable { get; private set; }
 
@@ -98,7 +100,8 @@ public class GuiManager : MonoBehaviour
     public void IncLayer()
     {
         m_Layer++;
-        m_PendingLayers++;
+        m_PendingLayers = Fresh() ? m_PendingLayers + 1 : 1;
+        m_IncFrame = Time.frameCount;
     }
 
     public void DecLayer()
@@ -255,7 +258,7 @@ public class GuiManager : MonoBehaviour
         var top = m_Windows.LastOrDefault();
         if (top != null)
         {
-            top.Layer = m_Layer - m_PendingLayers;
+            top.Layer = m_Layer - (Fresh() ? m_PendingLayers : 0);
             top.Saved = save || top.Outline && top.Outline.NeedSave ? CurrentSelectable : null;
             if (top.Outline)
                 top.Outline.Hide();
@@ -300,6 +303,11 @@ public class GuiManager : MonoBehaviour
     void Sync()
     {
         m_Closeable = new Stack<WindowOutline>(m_Windows.Select(w => w.Outline));
+    }
+
+    bool Fresh()
+    {
+        return Time.frameCount - m_IncFrame <= 1;
     }
 
     Window Last(FocusState state)

@@ -136,6 +136,7 @@ public class ControlsTests : Play
 
     static GuiManager Gui => GuiManager.instance;
     static string Focused => Gui.m_Closeable.Count > 0 ? Gui.m_Closeable.Peek().name : null;
+    static string Cell => Gui.CurrentSelectable.GetComponent<ShopCell>().m_Item.name;
 
     [Fact]
     public void ThePadsButtonsOpenTheWindowsAndToggleTimeByThePadsMakeAndTheMouseFreesTheCursor()
@@ -194,18 +195,48 @@ public class ControlsTests : Play
         Assert.Equal("inventory", Focused);
         Run("pad View");
         Assert.Equal("shop", Focused);
-        Assert.IsType<ShopCell>(Gui.CurrentSelectable.GetComponent<ShopCell>());
+        Assert.Equal("camera_lvl0", Cell);
+        // The cells lie two a row: right to the tap, down to the tools; right again, past the row's end, the book.
+        Run("pad DPadRight", "pad DPadDown");
+        Assert.Equal("tools", Cell);
         Run("pad DPadRight");
         Assert.Equal("book", Focused);
         Run("pad Action1", "wait 3");
         Assert.Equal(1000, Money);
-        Run("pad DPadLeft", "pad DPadLeft");
+        Run("pad DPadLeft", "pad DPadLeft", "pad DPadLeft"); // back to the shop's tools, left to the poster, past the edge
         Assert.Equal("inventory", Focused);
-        Run("pad DPadRight");
+        Run("pad DPadRight", "pad DPadUp"); // the poster again, up to the camera
         Assert.Equal("shop", Focused);
-        Run("pad Action1", "wait 3"); // buys the focused cell's camera
+        Assert.Equal("camera_lvl0", Cell);
+        Run("pad Action1", "wait 3"); // buys it
         Assert.Equal(950, Money);
         Assert.Equal(1, Player.instance.inventory.Count(i => i.name == "camera_lvl0"));
+        NoErrors();
+    }
+
+    [Fact]
+    public void ThePadWorksTheInGameMenuAndTheSettingsSlidersAndTheMenuHasTheFocusBackAfterSettings()
+    {
+        NewGame();
+        Run("pad Menu", "pad DPadDown", "pad DPadDown", "pad Action1", "wait 0.5"); // Continue, Load, Settings
+        Assert.Equal("Settings", Focused);
+        Run(Enumerable.Repeat("pad DPadDown", 5).ToArray()); // quality, full screen, resolution, vsync, language, music
+        Run("pad DPadRight", "pad DPadRight");
+        Assert.Equal("OverlappingWindows/Settings/MusicVolume/Value: 52\n", Run("show OverlappingWindows/Settings/MusicVolume"));
+        Run("pad Menu", "wait 0.5"); // closes the settings
+        Assert.Equal("InGameMenu", Focused);
+        Assert.Equal("Settings", Gui.CurrentSelectable.name);
+        Run("pad DPadDown", "pad Action1", "wait 0.5");
+        Assert.Equal("ExitConfirmation", Focused);
+        NoErrors();
+    }
+
+    [Fact]
+    public void KnockingAtADoorShakesThePadWithTheKnocks()
+    {
+        NewGame();
+        Run("pad connect Xbox One Controller", "click Floors/ground1", "wait 5", "click Building/flat_01/apartment_01/Door", "wait 0.5", "click SceneGui/player_actions/ActionButton(Clone)#2");
+        Until(() => Run("show SceneGui/hud/date").Contains("pad vibration: 1"), 5);
         NoErrors();
     }
 

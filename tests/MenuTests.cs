@@ -21,6 +21,15 @@ public class MenuTests : Play
     }
 
     [Fact]
+    public void ThePadAloneMovesDownTheMenuAndStartsANewGame()
+    {
+        Run("pad DPadDown"); // the first press makes the pad the input
+        Run("pad DPadDown");
+        Assert.Equal("Scene: Cutscene\n", Run("pad Action1", "wait 1"));
+        Assert.Equal(1, BalanceSingleton<GameSettings>.instance.CURRENT_MODE); // New game (easy), below New game
+    }
+
+    [Fact]
     public void HoldingAKeySkipsTheCutsceneButAShortPressDoesNot()
     {
         Run("click Menu/MainMenu/NewGame", "wait 1");

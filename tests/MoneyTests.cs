@@ -96,9 +96,10 @@ public class MoneyTests : Play
     }
 
     [Fact]
-    public void PayingABillWithTooLittleMoneyFiresThePlayerAndClosingTheNoticeEndsInArrest()
+    public void PayingABillWithTooLittleMoneyFiresThePlayerTheNoticeShakesThePadAndClosingItEndsInArrest()
     {
         NewGame();
+        Run("pad connect Xbox One Controller");
         Run("click SceneGui/hud/shop", "wait 1");
         Run(Enumerable.Repeat(Buy, 21).ToArray()); // the 21st finds too little money and buys nothing
         Assert.Equal(0, F.money);
@@ -106,7 +107,7 @@ public class MoneyTests : Play
         Run("click SceneGui/shop/Close", "click SceneGui/book/pages/bills/tab", PayInBook, "wait 1");
         Assert.Equal(-100, F.money);
         Assert.Empty(BillChecker.instance.bills.Cast<object>());
-        Assert.Equal("OverlappingWindows/Fired/Message: You are fired: your debts are too high.\nOverlappingWindows/Fired/Ok/Text: OK\n", Run("show OverlappingWindows/Fired"));
+        Assert.Equal("OverlappingWindows/Fired/Message: You are fired: your debts are too high.\nOverlappingWindows/Fired/Ok/Text: OK\npad vibration: 1\n", Run("show OverlappingWindows/Fired"));
         Assert.True(Clock.paused);
         Run("click OverlappingWindows/Fired/Ok", "wait 3");
         Assert.Equal("FinalComics", Scene);

@@ -56,7 +56,8 @@ public static partial class GameUi
         var menu = Common.Window<InGameMenuWindow>("InGameMenu", over, false, w => w.OnCloseButtonPressed);
         var exit = Common.Window<ExitConfirmationWindow>("ExitConfirmation", over, false, w => w.Close);
         var saves = MenuScenes.SavesWindow(over);
-        var settings = MenuScenes.SettingsWindow(over);
+        // The menu raises the pad's focus layer as it opens, and Settings one more.
+        var settings = MenuScenes.SettingsWindow(over, 2);
         menu.m_ContinueButton = Btn(menu.transform, "Continue", "$20001", menu.OnCloseButtonPressed);
         menu.m_NewGameButton = Btn(menu.transform, "NewGame", "$20002", menu.OnNewGameButtonPressed);
         Btn(menu.transform, "Load", "$20004", saves.Show);
@@ -68,14 +69,23 @@ public static partial class GameUi
         var fired = Common.Window<FiredWindow>("Fired", over, false, w => w.Close);
         fired.Message = L(fired.transform, "Message");
         Btn(fired.transform, "Ok", "$21009", fired.Close);
+        foreach (var w in new Component[] { menu.Grid(), exit.Grid(), fired })
+            foreach (var b in w.GetComponentsInChildren<Button>(true)) b.Pad(1);
+        // The notice of a blow (fired, arrested) shakes the pad for half a second of game time: till it closes, as it pauses the game.
+        var shakes = (System.Collections.IList)typeof(VibrateOnEnable).GetField("m_Settings", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+            .GetValue(fired.gameObject.With<VibrateOnEnable>());
+        var shake = System.Activator.CreateInstance(shakes.GetType().GetGenericArguments()[0]);
+        shake.GetType().GetField("Intensity").SetValue(shake, 1f);
+        shake.GetType().GetField("Duration").SetValue(shake, 0.5f);
+        shakes.Add(shake);
         Btn(hud, "menu", "$21005", menu.Show);
 
-        var box = Common.Window<MessageBox>("message_box", root, false);
+        var box = Common.Window<MessageBox>("message_box", root, false).Grid();
         Kit.On(box.GetComponent<CloseableWindow>().OnEscape, box.Close, false);
         box.m_WindowOutline = box.GetComponent<WindowOutline>();
         box.m_Text = Loc(box.transform, "Text");
-        Kit.On(Btn(box.transform, "Ok", "$21009", null).onClick, box.Close, true);
-        box.m_CloseButton = Btn(box.transform, "Cancel", "$21010", null).gameObject;
+        Kit.On(Btn(box.transform, "Ok", "$21009", null).Pad(1).onClick, box.Close, true);
+        box.m_CloseButton = Btn(box.transform, "Cancel", "$21010", null).Pad(1).gameObject;
         Kit.On(box.m_CloseButton.GetComponent<Button>().onClick, box.Close, false);
 
         // An overdue bill or a beating's treatment must be paid: Esc does not close it.
@@ -246,7 +256,7 @@ public static partial class GameUi
         book.m_DossierButtonAnimator = Glow(dossier);
         book.m_NewInfoDossierAnimator = Kit.Animator(I(dossier.m_Button.transform, "new_info").gameObject, "Show");
         book.m_DossierIndex = U(dossier.m_Content.transform, "index");
-        book.m_DossierApartmentsList = List(book.m_DossierIndex.transform, "apartments", ApartmentInfoTpl());
+        book.m_DossierApartmentsList = List(book.m_DossierIndex.transform, "apartments", ApartmentInfoTpl()).Grid();
         var d = book.m_Dossier = U(dossier.m_Content.transform, "npc_dossier", false).With<DossierView>();
         var dt = d.transform;
         d.m_Index = book.m_DossierIndex;
@@ -256,8 +266,8 @@ public static partial class GameUi
         d.m_Age = L(dt, "age");
         d.m_Job = Loc(dt, "job");
         d.m_Desription = Loc(dt, "description");
-        d.m_ForbiddenList = List(dt, "forbidden", forbidden);
-        d.m_Interests = List(dt, "interests", interest);
+        d.m_ForbiddenList = List(dt, "forbidden", forbidden).Grid(50, 50);
+        d.m_Interests = List(dt, "interests", interest).Grid(50, 50);
         d.m_CheatButton = Btn(dt, "cheat", null, null, false);
         Btn(dt, "Back", "$21021", d.Back);
 
@@ -311,7 +321,7 @@ public static partial class GameUi
         w.m_WindowOutline = w.GetComponent<WindowOutline>();
         w.m_SelectEffect = Effect(w.gameObject);
         w.m_Title = Loc(t, "title");
-        w.m_ItemsList = List(t, "items", PropsItemTpl());
+        w.m_ItemsList = List(t, "items", PropsItemTpl()).Grid();
         var d = w.m_Description = U(t, "description", false).With<PropsItemDescription>();
         var a = Kit.Animator(d.gameObject, "clicked");
         State(a, "idle");
@@ -339,7 +349,8 @@ public static partial class GameUi
         w.gameObject.With<ToggleGroup>();
         w.m_WindowOutline = w.GetComponent<WindowOutline>();
         L(t, "title", "$21004");
-        w.m_ItemsList = List(t, "items", null);
+        w.m_ItemsList = List(t, "items", null).Grid(100, 100);
+        ((RectTransform)w.m_ItemsList.transform).sizeDelta = new Vector2(200, 200); // two cells a row
         w.m_CellPrefab = ShopCellTpl().gameObject;
         w.m_Preview = U(t, "preview").With<RawImage>();
         w.m_NameText = Loc(t, "name");
@@ -354,7 +365,7 @@ public static partial class GameUi
         var t = w.transform;
         w.m_WindowOutline = w.GetComponent<WindowOutline>();
         w.m_Title = L(t, "title");
-        w.m_Items = List(t, "items", SaleItemTpl());
+        w.m_Items = List(t, "items", SaleItemTpl()).Grid();
         w.m_NameText = Loc(t, "name");
         w.m_Descr = Loc(t, "description");
         Btn(t, "Close", "$20012", w.Close);
@@ -463,11 +474,11 @@ public static partial class GameUi
         ui.BubbleLeft = I(c, "bubble_left");
         ui.LineTextLeft = L(ui.BubbleLeft.transform, "text");
         ui.AvatarLeft = U(c, "avatar_left").With<RawImage>();
-        ui.ButtonLeft = Btn(U(c, "options_left").transform, "option", "", null);
+        ui.ButtonLeft = Btn(U(c, "options_left").transform.Grid(), "option", "", null).Pad();
         ui.BubbleRight = I(c, "bubble_right");
         ui.LineTextRight = L(ui.BubbleRight.transform, "text");
         ui.AvatarRight = U(c, "avatar_right").With<RawImage>();
-        ui.ButtonRight = Btn(U(c, "options_right").transform, "option", "", null);
+        ui.ButtonRight = Btn(U(c, "options_right").transform.Grid(), "option", "", null).Pad();
         ui.PlayerBubbleColor = new Color(0.85f, 0.9f, 1f);
         ui.UiLayerMask = 1 << 5;
         ui.bubbleFadeSpeed = 0.2f;

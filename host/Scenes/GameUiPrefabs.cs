@@ -183,7 +183,7 @@ public static partial class GameUi
         v.m_ShortApartmentName = Loc(v.m_ShortPanel.transform, "name");
         v.m_LongPanel = U(t, "long");
         v.m_LongApartmentName = Loc(v.m_LongPanel.transform, "name");
-        v.m_NpcInfos = List(t, "npcs", npc);
+        v.m_NpcInfos = List(t, "npcs", npc).Grid(50, 50);
         v.m_ActionButton = Btn(t, "action", null, v.OnButtonClick);
         v.m_Action = L(v.m_ActionButton.transform, "Text");
         v.m_Price = U(v.m_ActionButton.transform, "price");
@@ -259,7 +259,7 @@ public static partial class GameUi
 
     static PropsInventoryItemView PropsItemTpl()
     {
-        var v = Tpl("PropsInventoryItemView").With<PropsInventoryItemView>();
+        var v = Tpl("PropsInventoryItemView").With<PropsInventoryItemView>().Pad();
         var t = v.transform;
         v.m_Toggle = Kit.Toggle(t, "toggle", null, v.OnClick);
         v.m_ToggleImage = I(v.m_Toggle.transform, "icon_selected");
@@ -297,7 +297,7 @@ public static partial class GameUi
 
     static NpcSaleItemView SaleItemTpl()
     {
-        var v = Tpl("NpcSaleItemView").With<NpcSaleItemView>();
+        var v = Tpl("NpcSaleItemView").With<NpcSaleItemView>().Pad();
         var t = v.transform;
         v.m_Toggle = Kit.Toggle(t, "toggle", null, v.OnSelect);
         v.m_ToggleIcon = I(v.m_Toggle.transform, "icon_selected");

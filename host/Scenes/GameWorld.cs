@@ -320,9 +320,14 @@ public static class GameWorld
         var go = Saved(Body(At("Player", null, new Vector3(5, 0, 0), "Player"), 2f), "player");
         var anchor = At("Anchor", go.transform, new Vector3(0, 1.5f, 0)).transform;
         var skin = At("Skeleton", go.transform, Vector3.zero);
-        Walker(skin);
+        var ctrl = Walker(skin).runtimeAnimatorController;
+        // Knocking at a door plays the skeleton's "knock", whose blows send the "vibration" event that shakes the pad.
+        ctrl.states.Add(new RuntimeAnimatorController.State { name = "knock" });
+        foreach (var (from, to, mode) in new[] { ("idle", "knock", RuntimeAnimatorController.ConditionMode.Equals), ("knock", "idle", RuntimeAnimatorController.ConditionMode.NotEqual) })
+            ctrl.transitions.Add(new RuntimeAnimatorController.Transition { from = from, to = to, conditions = { new RuntimeAnimatorController.Condition { parameter = "state", mode = mode, threshold = (int)global::Player.ActivityState.KnockKnock } } });
         skin.With<SkeletonAnimation>(s => { s.skeletonDataAsset = Asset<SkeletonDataAsset>("player"); s.loop = true; s.AnimationName = "idle"; });
         skin.With<AnimationProxy>();
+        skin.With<SpineVibrationProxy>();
         var points = At("WayPoints", go.transform, Vector3.zero).transform;
         Wp(points, "near_player_left", new Vector3(-0.8f, 0, 0));
         Wp(points, "near_player_right", new Vector3(0.8f, 0, 0));

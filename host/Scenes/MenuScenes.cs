@@ -34,7 +34,7 @@ public static class MenuScenes
         var canvas = Kit.Canvas("Menu");
         Common.Mixers(canvas.gameObject);
         var saves = SavesWindow(canvas.transform);
-        var settings = SettingsWindow(canvas.transform);
+        var settings = SettingsWindow(canvas.transform, 1);
         var menuGo = Kit.Ui("MainMenu", canvas.transform);
         menuGo.With<WindowOutline>();
         var m = menuGo.With<MainMenuWindow>();
@@ -51,6 +51,8 @@ public static class MenuScenes
         m.StartDlcButton = Kit.Button(t, "StartDlc", "$20009", m.StartDlc);
         m.BackToMainPartButton = Kit.Button(t, "BackToMainPart", "$20010", m.StartMainPart, false);
         m.BetaButton = Kit.Button(t, "Beta", "$20011", m.OpenBetaWindow, false);
+        foreach (var b in t.GetComponentsInChildren<Button>(true)) b.Pad();
+        t.Grid();
         m.DlcDownloadProgress = Kit.Image(t, "DlcProgress", false);
         m.DlcDownloadProgressText = Kit.Label(m.DlcDownloadProgress.transform, "Text");
         m.Logo = Kit.Image(t, "Logo");
@@ -105,8 +107,9 @@ public static class MenuScenes
         return v;
     }
 
-    /// <summary>The settings window: quality, full screen, resolution, vsync, language, volumes and camera keys.</summary>
-    public static SettingsWindow SettingsWindow(Transform parent)
+    /// <summary>The settings window: quality, full screen, resolution, vsync, language, volumes and camera keys; the pad
+    /// selects the values, volumes and buttons on the given focus layer (the window raises it by one over its opener).</summary>
+    public static SettingsWindow SettingsWindow(Transform parent, int layer)
     {
         var w = Common.Window<SettingsWindow>("Settings", parent, false, x => x.Close);
         var t = w.transform;
@@ -118,15 +121,21 @@ public static class MenuScenes
         w.MusicVolume = Kit.Slider(t, "MusicVolume", 0, 100);
         w.SoundVolume = Kit.Slider(t, "SoundVolume", 0, 100);
         foreach (var s in new[] { w.MusicVolume, w.SoundVolume })
+        {
             Kit.Label(s.transform, "Value").gameObject.With<SliderValueLabel>(l => l.Slider = s);
+            s.gameObject.With<GamepadSlider>();
+        }
+        foreach (var c in new Component[] { w.Quality, w.Fullscreen, w.Resolution, w.vSync, w.Languages, w.MusicVolume, w.SoundVolume })
+            c.Pad(layer, false); // left and right change the value
         foreach (KB.KeyTypes k in System.Enum.GetValues(typeof(KB.KeyTypes)))
             Kit.Button(t, "Key" + k, "").gameObject.With<KeyBinder>(b =>
             {
                 b.Type = k;
                 b.InputType = k == KB.KeyTypes.CameraDrag ? KB.InputType.Mouse : KB.InputType.Keyboard;
             });
-        Kit.Button(t, "Apply", "$20013", w.ApplySettings);
-        Kit.Button(t, "Close", "$20012", w.Close);
+        Kit.Button(t, "Apply", "$20013", w.ApplySettings).Pad(layer);
+        Kit.Button(t, "Close", "$20012", w.Close).Pad(layer);
+        t.Grid();
         return w;
     }
 

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.UI's controls: Selectable, Button, Toggle, ToggleGroup, Slider,
-// Scrollbar, ScrollRect and Dropdown. They react to the pointer events the host sends and keep their values.
+// Scrollbar, ScrollRect and Dropdown, and GridLayoutGroup. They react to the pointer events the host sends and keep
+// their values; a grid lays its children out in cells.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -309,6 +310,14 @@ namespace UnityEngine.UI
         /// <summary>Cells fill rows from the upper left corner.</summary>
         public virtual void SetLayoutHorizontal() => Place(0);
         public virtual void SetLayoutVertical() => Place(1);
+
+        /// <summary>Late in each frame, as a canvas rebuilds the layouts before drawing.</summary>
+        void LateUpdate()
+        {
+            CalculateLayoutInputHorizontal();
+            SetLayoutHorizontal();
+            SetLayoutVertical();
+        }
 
         void Place(int axis)
         {

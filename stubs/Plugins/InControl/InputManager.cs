@@ -30,7 +30,8 @@ namespace InControl
         static bool IsStick(InputControlType c) => c <= InputControlType.RightStickRight && c != InputControlType.LeftStickButton;
         public bool AnyButtonWasReleased => m_Controls.Keys.Any(c => !IsStick(c) && Read(c, false) == 0f && Read(c, true) != 0f);
 
-        public void Vibrate(float intensity) => Vibration = intensity;
+        /// <summary>The null device ("None": no pad) has no motors.</summary>
+        public void Vibrate(float intensity) => Vibration = Name == "None" ? 0f : intensity;
         public void StopVibration() => Vibration = 0f;
     }
 

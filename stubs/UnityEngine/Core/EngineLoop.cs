@@ -118,7 +118,7 @@ namespace UnityEngine
             foreach (var b in Live()) if (b.m_Started) Messages.Send(b, "LateUpdate");
             GUI.BeginFrame();
             foreach (var ev in Event.FrameEvents())
-                foreach (var b in Live()) { Event.current = ev; Messages.Send(b, "OnGUI"); }
+                foreach (var b in Live()) if (b.m_Started) { Event.current = ev; Messages.Send(b, "OnGUI"); }
             Event.current = null;
             Coroutines.Resume(Coroutines.Phase.EndOfFrame);
             RunDestroys();
