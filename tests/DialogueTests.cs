@@ -78,7 +78,7 @@ public class DialogueTests : Play
         Call(); // the first call only answers
         Run("click Building/flat_00/PlayerStuff/phone", "wait 0.5", Menu + "1", "wait 4", "pad Action1", "wait 1"); // past the greeting
         Run("pad DPadDown", "pad DPadDown", "pad Action1", "wait 1"); // the third: the evidence
-        Assert.Contains("options_right/option(Clone)/Text: I will plant evidence in flat 2.", Run("show SceneGui/dialogue"));
+        Assert.Contains("options_right/option(Clone)/Text: I will plant evidence in flat 1.", Run("show SceneGui/dialogue"));
         NoErrors();
     }
 
