@@ -161,8 +161,7 @@ public static partial class GameUi
     static T DossierItemTpl<T>(string name) where T : Component
     {
         var go = Kit.Image(s_Templates, name).gameObject;
-        go.With<Button>();
-        go.With<GamepadSelectable>();
+        go.With<Button>().Pad();
         var v = go.With<T>();
         v.GetType().GetField("m_Image").SetValue(v, go.GetComponent<Image>());
         v.GetType().GetField("m_Tooltip").SetValue(v, Tip(go));
@@ -275,8 +274,7 @@ public static partial class GameUi
     /// <summary>The shop's cell; active in the inactive holder, as the window clones it without activating it.</summary>
     static ShopCell ShopCellTpl()
     {
-        var c = Tpl("ShopCell").With<ShopCell>();
-        c.gameObject.With<GamepadSelectable>(); // the pad's focus: Action1 buys
+        var c = Tpl("ShopCell").With<ShopCell>().Pad(); // the pad's focus: Action1 buys
         var t = c.transform;
         c.m_Texture = U(t, "preview").With<RawImage>();
         c.m_SelectButton = Kit.Toggle(t, "select");
