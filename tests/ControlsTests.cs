@@ -248,6 +248,26 @@ public class ControlsTests : Play
     }
 
     [Fact]
+    public void ThePadLoadsASaveFromTheSavesWindowOfEitherMenuAndOpensAndClosesTheBetaWindow()
+    {
+        NewGame();
+        var player = Player.instance;
+        Run("pad Menu", "pad DPadDown", "pad Action1", "wait 0.5"); // Continue, Load
+        Assert.Equal("Tab0", Gui.CurrentSelectable.name); // the tabs and Close in a row, the saves below
+        Run("pad DPadDown", "pad Action1", "wait 3");
+        Assert.NotSame(player, Player.instance); // the game loaded again
+        Run("pad Menu", "pad DPadDown", "pad DPadDown", "pad DPadDown", "pad Action1", "pad Action1", "wait 3"); // Exit, Yes
+        Run(Enumerable.Repeat("pad DPadDown", 8).ToArray()); // Continue, New game, New game (easy), Load, … Beta
+        Run("pad Action1", "wait 0.5");
+        Assert.Equal("Page", Gui.CurrentSelectable.name);
+        Run("pad DPadDown", "pad Action1", "wait 0.5");
+        Assert.Null(GameObject.Find("Menu/MainMenu/BetaWindow"));
+        Run("pad DPadDown", "pad DPadDown", "pad DPadDown", "pad Action1", "wait 0.5", "pad DPadDown");
+        Assert.Equal("Scene: Game\n", Run("pad Action1", "wait 3"));
+        NoErrors();
+    }
+
+    [Fact]
     public void KnockingAtADoorShakesThePadWithTheKnocks()
     {
         NewGame();

@@ -55,8 +55,8 @@ public static partial class GameUi
         var over = Kit.Canvas("OverlappingWindows", null, 10).transform;
         var menu = Common.Window<InGameMenuWindow>("InGameMenu", over, false, w => w.OnCloseButtonPressed);
         var exit = Common.Window<ExitConfirmationWindow>("ExitConfirmation", over, false, w => w.Close);
-        var saves = MenuScenes.SavesWindow(over);
-        // The menu raises the pad's focus layer as it opens, and Settings one more.
+        // The menu raises the pad's focus layer as it opens, and Saves and Settings one more.
+        var saves = MenuScenes.SavesWindow(over, 2);
         var settings = MenuScenes.SettingsWindow(over, 2);
         menu.m_ContinueButton = Btn(menu.transform, "Continue", "$20001", menu.OnCloseButtonPressed);
         menu.m_NewGameButton = Btn(menu.transform, "NewGame", "$20002", menu.OnNewGameButtonPressed);

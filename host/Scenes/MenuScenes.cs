@@ -35,7 +35,7 @@ public static class MenuScenes
         Common.SaveLoad();
         var canvas = Kit.Canvas("Menu");
         Common.Mixers(canvas.gameObject);
-        var saves = SavesWindow(canvas.transform);
+        var saves = SavesWindow(canvas.transform, 1);
         var settings = SettingsWindow(canvas.transform, 1);
         var menuGo = Kit.Ui("MainMenu", canvas.transform);
         menuGo.With<WindowOutline>();
@@ -60,14 +60,16 @@ public static class MenuScenes
         m.Logo = Kit.Image(t, "Logo");
         m.BetaWindow = Kit.Ui("BetaWindow", t, false);
         Kit.On(m.BetaWindow.With<CloseableWindow>().OnEscape, m.CloseBetaWindow);
-        Kit.Button(m.BetaWindow.transform, "Page", "$20011", m.OpenBetaPage);
-        Kit.Button(m.BetaWindow.transform, "Close", "$20012", m.CloseBetaWindow);
+        // The Beta window raises the menu's focus layer by one.
+        Kit.Button(m.BetaWindow.transform.Grid(), "Page", "$20011", m.OpenBetaPage).Pad(1);
+        Kit.Button(m.BetaWindow.transform, "Close", "$20012", m.CloseBetaWindow).Pad(1);
         Kit.Ui("Language", t).With<DropdownEx>(d => d.captionText = Kit.Label(d.transform, "Label")).gameObject.With<LocalizationChanger>();
         Kit.Label(t, "Version").gameObject.With<LocalizedText>().gameObject.With<BuildVersionInfo>(b => b.GameVersion = Kit.Asset<GameVersion>("GameVersion"));
     }
 
-    /// <summary>The saves window: a tab and a list of LoadButtons per difficulty.</summary>
-    public static SavesWindow SavesWindow(Transform parent)
+    /// <summary>The saves window: a tab and a list of LoadButtons per difficulty; the pad selects the tabs, saves and Close
+    /// on the given focus layer (the window raises it by one over its opener).</summary>
+    public static SavesWindow SavesWindow(Transform parent, int layer)
     {
         var w = Common.Window<SavesWindow>("Saves", parent, false, x => x.Close);
         var template = Kit.Ui("LoadButtonTemplate", parent, false).With<LoadButton>(b =>
@@ -78,7 +80,7 @@ public static class MenuScenes
             b.ModeText = Kit.Label(null, "Mode", "$20014");
             b.ModeNames = new[] { "$20014", "$20015" };
             b.ModeColors = new[] { Color.white, Color.green };
-        });
+        }).Pad(layer);
         foreach (var part in new Component[] { template.Screenshot, template.Date, template.Name, template.ModeText })
             part.transform.SetParent(template.transform, false);
         template.Button = template.gameObject.With<Image>().gameObject.With<Button>();
@@ -86,15 +88,18 @@ public static class MenuScenes
         w.Buttons = new Button[2];
         for (int i = 0; i < 2; i++)
         {
-            w.List[i] = Kit.Ui("List" + i, w.transform).With<ListView>(l => l.m_ItemPrefab = template.gameObject);
-            w.Buttons[i] = Kit.Button(w.transform, "Tab" + i, i == 0 ? "$20014" : "$20015");
+            w.List[i] = Kit.Ui("List" + i, w.transform).With<ListView>(l => l.m_ItemPrefab = template.gameObject).Grid();
+            w.Buttons[i] = Kit.Button(w.transform, "Tab" + i, i == 0 ? "$20014" : "$20015").Pad(layer);
         }
         for (int i = 0; i < 2; i++)
             for (int j = 0; j < 2; j++)
                 Kit.On(w.Buttons[i].onClick, w.List[j].gameObject.SetActive, i == j);
         w.DisabledButtonTextColor = Color.gray;
         w.DisabledButtonSprite = Resources.Load<Sprite>("disabled");
-        Kit.Button(w.transform, "Close", "$20012", w.Close);
+        Kit.Button(w.transform, "Close", "$20012", w.Close).Pad(layer);
+        // The tabs and Close in a row, the shown list's saves below them.
+        foreach (var l in w.List) l.transform.SetAsLastSibling();
+        ((RectTransform)w.transform.Grid()).sizeDelta = new Vector2(300, 300);
         return w;
     }
 
