@@ -275,6 +275,47 @@ public class ControlsTests : Play
         NoErrors();
     }
 
+    [Fact]
+    public void ThePadChangesTheBooksTabsPaysABillAndOpensATenantsDossierFromHisPhoto()
+    {
+        NewGame();
+        Run(new[] { "pad RightBumper", "wait 1" }.Concat(Enumerable.Repeat("pad DPadRight", 6)).ToArray()); // the tabs lie in a row: quests … bills
+        Run("pad Action1", "pad DPadUp");
+        Assert.True(Book.instance.m_BillsPage.selected);
+        Assert.Equal("Pay", Gui.CurrentSelectable.name);
+        Run("pad Action1", "wait 1");
+        Assert.Equal(900, Money);
+        Assert.Empty(BillChecker.instance.bills.Cast<object>());
+
+        // The paid bill gone, the first tab has the focus: right to the dossiers, up past flat 3's row to the photo of flat 2's tenant.
+        Run("pad DPadRight", "pad DPadRight", "pad DPadRight", "pad Action1", "pad DPadUp", "pad DPadUp", "pad Action1", "wait 0.5");
+        Assert.Same(Flat(2).roomers[0], Book.instance.m_Dossier.Npc);
+        Run("pad Action1", "wait 0.5"); // Back
+        Assert.True(Book.instance.m_DossierIndex.activeSelf);
+        NoErrors();
+    }
+
+    [Fact]
+    public void ThePadRepairsFlat3FromItsDossierRowAndRentsItInTheRentWindow()
+    {
+        NewGame();
+        Run("pad RightBumper", "wait 1", "pad DPadRight", "pad DPadRight", "pad DPadRight", "pad Action1", "pad DPadUp"); // the dossiers, flat 3's row
+        Run("pad Action1", "pad Action4"); // repairs it, at the fast speed
+        Assert.True(Flat(3).repairing);
+        Until(() => Flat(3).CanRent());
+        Run("pad Action1", "wait 0.5");
+        Assert.Equal("rent", Focused);
+        Assert.Equal("Previous", Gui.CurrentSelectable.name);
+        Run("pad DPadRight");
+        Assert.Equal("Next", Gui.CurrentSelectable.name);
+        Run("pad DPadDown");
+        Assert.Equal("Close", Gui.CurrentSelectable.name);
+        Run("pad DPadUp", "pad Action1", "wait 0.5"); // the window rents the shown candidate by Action1
+        Assert.Equal(new[] { Tenant("candidate") }, Flat(3).roomers);
+        Assert.Equal("book", Focused);
+        NoErrors();
+    }
+
     // ---------- J37 popups, tooltips, message box, Book tabs ----------
 
     // A popup slides down into view by its height and back up, out of view, when it hides.

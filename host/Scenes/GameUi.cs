@@ -221,7 +221,8 @@ public static partial class GameUi
         TabPage Page(string name, string label, string content = "content")
         {
             var p = U(pages, name).With<TabPage>();
-            p.m_Button = Btn(p.transform, "tab", label, null);
+            p.m_Button = Btn(p.transform, "tab", label, null).Pad();
+            p.m_Button.transform.localPosition = new Vector3(pages.childCount * 60 - 240, -200); // the tabs in a row below the pages' contents, for the pad
             p.m_SelectedButtonImage = I(p.m_Button.transform, "selected", false);
             p.m_Content = U(p.transform, content, false);
             return p;
@@ -269,7 +270,7 @@ public static partial class GameUi
         d.m_ForbiddenList = List(dt, "forbidden", forbidden).Grid(50, 50);
         d.m_Interests = List(dt, "interests", interest).Grid(50, 50);
         d.m_CheatButton = Btn(dt, "cheat", null, null, false);
-        Btn(dt, "Back", "$21021", d.Back);
+        Btn(dt, "Back", "$21021", d.Back).Pad();
 
         var economics = (book.m_EconomicsPage = Page("economics", "$21018")).m_Content.transform;
         book.m_RentedApartments = L(economics, "rented");
@@ -283,7 +284,7 @@ public static partial class GameUi
         book.m_ReportResultsButtonAnimator = Glow(reports);
 
         var bills = book.m_BillsPage = Page("bills", "$21020");
-        book.m_Bills = List(bills.m_Content.transform, "list", BillTpl());
+        book.m_Bills = List(bills.m_Content.transform, "list", BillTpl()).Grid();
         book.m_BillsButtonAnimator = Glow(bills);
         return book;
     }
@@ -374,13 +375,13 @@ public static partial class GameUi
 
     static RentWindow Rent(Transform root)
     {
-        var w = Common.Window<RentWindow>("rent", root, false, x => x.Close);
+        var w = Common.Window<RentWindow>("rent", root, false, x => x.Close).Grid();
         var t = w.transform;
         w.m_WindowOutline = w.GetComponent<WindowOutline>();
         L(t, "title", "$21031");
         var ads = w.Ads = U(t, "ads").With<ValuesList>();
-        ads.PreviousButton = Btn(ads.transform, "Previous", "<", null);
-        ads.NextButton = Btn(ads.transform, "Next", ">", null);
+        ads.PreviousButton = Btn(ads.transform.Grid(50), "Previous", "<", null).Pad();
+        ads.NextButton = Btn(ads.transform, "Next", ">", null).Pad();
         var item = U(U(ads.transform, "values").transform, "ad", false).With<RentWindowItem>();
         var npc = U(item.transform, "npc").With<NpcRentInfoView>(v =>
         {
@@ -395,7 +396,7 @@ public static partial class GameUi
         w.RentButton = Btn(t, "Rent", "$21032", w.OnRentButtonPressed);
         w.NormalTextColor = Color.white;
         w.DisabledTextColor = Color.gray;
-        Btn(t, "Close", "$20012", w.Close);
+        Btn(t, "Close", "$20012", w.Close).Pad();
         return w;
     }
 

@@ -172,7 +172,7 @@ public static partial class GameUi
     static DossierApartmentInfo ApartmentInfoTpl()
     {
         var npc = Kit.Image(s_Templates, "DossierNpcInfo").gameObject.With<DossierNpcInfo>();
-        Kit.On(npc.gameObject.With<Button>().onClick, npc.OnClick);
+        Kit.On(npc.gameObject.With<Button>().Pad().onClick, npc.OnClick);
         npc.m_Photo = I(npc.transform, "photo");
         npc.m_Exclamation = I(npc.transform, "exclamation", false).gameObject;
 
@@ -183,7 +183,7 @@ public static partial class GameUi
         v.m_LongPanel = U(t, "long");
         v.m_LongApartmentName = Loc(v.m_LongPanel.transform, "name");
         v.m_NpcInfos = List(t, "npcs", npc).Grid(50, 50);
-        v.m_ActionButton = Btn(v.m_LongPanel.transform, "action", null, v.OnButtonClick);
+        v.m_ActionButton = Btn(v.m_LongPanel.transform, "action", null, v.OnButtonClick).Pad();
         v.m_Action = L(v.m_ActionButton.transform, "Text");
         v.m_Price = U(v.m_ActionButton.transform, "price");
         v.m_PriceText = L(v.m_Price.transform, "value");
@@ -220,7 +220,7 @@ public static partial class GameUi
         var timer = U(t, "timer");
         v.TimeAnimator = Kit.Animator(timer, "koeff:f");
         v.TimeText = L(timer.transform, "hours");
-        v.Pay = Btn(t, "Pay", "$21012", null);
+        v.Pay = Btn(t, "Pay", "$21012", null).Pad();
         return v;
     }
 
