@@ -405,6 +405,7 @@ public class ControlsTests : Play
         var man = Object.FindObjectsOfType<Npc>().First(n => n.Data.name == "tenant_man");
         Assert.Contains("SceneGui/debug/selection/name: " + man.GetName() + "\n", stats);
         Assert.Contains("SceneGui/debug/selection/mood: ", stats);
+        Assert.Contains("SceneGui/debug/selection/job: Worker\n", stats);
         Assert.Contains("selection/name: Telephone Ministry\n", Run("click Building/flat_00/PlayerStuff/phone", "wait 0.1", "show SceneGui/debug/selection"));
 
         Run("press C");

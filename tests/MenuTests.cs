@@ -27,6 +27,7 @@ public class MenuTests : Play
         Run("pad DPadDown");
         Assert.Equal("Scene: Cutscene\n", Run("pad Action1", "wait 1"));
         Assert.Equal(1, BalanceSingleton<GameSettings>.instance.CURRENT_MODE); // New game (easy), below New game
+        Assert.Equal("Scene: Game\n", Run("pad Action1 1", "wait 4", "pad Action1 0", "wait 2")); // held, a pad's button skips the cutscene
     }
 
     [Fact]

@@ -265,6 +265,23 @@ public class ReportsTests : Play
         NoErrors();
     }
 
+    [Fact]
+    public void ADevelopmentBuildsSelectionPanelShowsTheCopsAndTheDoctorsJobs()
+    {
+        Host.Boot(Home, null, true);
+        Start();
+        var ambulance = GameObject.Find("Ambulance").GetComponent<PoliceCar>();
+        var doctor = GameObject.Find("Paramedic").GetComponentInChildren<Npc>(true);
+        Call(2, 5); // the health inspection
+        Fast(() => doctor.CurrentAction?.name == "medic_sanitation");
+        Assert.Contains("selection/job: Doctor\n", Run("click Paramedic/doctor", "wait 0.1", "show SceneGui/debug/selection"));
+        Fast(() => CarGone(ambulance));
+        Call(1, 2); // the arrest order
+        Fast(() => Police.instance.Cops[0].gameObject.activeInHierarchy);
+        Assert.Contains("selection/job: Police\n", Run("click Police/cop_1", "wait 0.1", "show SceneGui/debug/selection"));
+        NoErrors();
+    }
+
     // ---------- J32 paramedic ----------
 
     [Fact]

@@ -532,7 +532,7 @@ public static partial class GameUi
         U(debug.transform, "selection").With<DebugSelectionController>(s =>
         {
             var t = s.transform;
-            s.Name = L(t, "name"); s.Type = L(t, "type"); s.Job = L(t, "job");
+            s.Name = L(t, "name"); s.Type = L(t, "type"); s.Job = Loc(t, "job"); // Job.Name is a "$" key
             s.MoodValue = L(t, "mood"); s.PatriotValue = L(t, "patriotism"); s.LoyaltyValue = L(t, "loyalty");
             s.Event = L(t, "action"); s.Target = L(t, "target");
         });

@@ -25,7 +25,14 @@ namespace InControl
             int next = Time.frameCount + 1;
             m_Controls.TryGetValue(control, out var c);
             m_Controls[control] = (value, c.from == next ? c.before : Read(control, false), next);
+            int button = Array.IndexOf(s_Buttons, control);
+            if (button >= 0) Input.SetKey(KeyCode.JoystickButton0 + button, value != 0f);
         }
+
+        // Unity counts a pad's buttons as keys (Input.anyKey), JoystickButton0 on from Action1.
+        static readonly InputControlType[] s_Buttons = { InputControlType.Action1, InputControlType.Action2, InputControlType.Action3, InputControlType.Action4,
+            InputControlType.LeftBumper, InputControlType.RightBumper, InputControlType.Back, InputControlType.Start, InputControlType.LeftStickButton,
+            InputControlType.RightStickButton, InputControlType.View, InputControlType.Menu, InputControlType.Options, InputControlType.Share };
 
         static bool IsStick(InputControlType c) => c <= InputControlType.RightStickRight && c != InputControlType.LeftStickButton;
         public bool AnyButtonWasReleased => m_Controls.Keys.Any(c => !IsStick(c) && Read(c, false) == 0f && Read(c, true) != 0f);

@@ -223,7 +223,7 @@ namespace UnityEngine
 
         internal static IEnumerable<Event> FrameEvents()
         {
-            foreach (var k in Input.KeysDownThisFrame())
+            foreach (var k in Input.KeysDownThisFrame().Where(k => k < KeyCode.JoystickButton0)) // a pad's buttons are no IMGUI keys
                 yield return k >= KeyCode.Mouse0 && k <= KeyCode.Mouse6
                     ? new Event { type = EventType.MouseDown, button = k - KeyCode.Mouse0, mousePosition = Input.mousePosition }
                     : new Event { type = EventType.KeyDown, keyCode = k };
