@@ -142,6 +142,7 @@ public static partial class GameUi
         worktable.m_BlackmailButton = Btn(wt, "Blackmail", "$21035", worktable.ShowBlackmail);
         worktable.m_CharacteristicButton = Btn(wt, "Characteristic", "$21036", worktable.ShowCharacteristics);
         Kit.On(Btn(wt, "Close", "$20012", null).onClick, worktable.Show, false);
+        foreach (var b in wt.Grid().GetComponentsInChildren<Button>(true)) b.Pad();
         worktable.m_Book = book;
         worktable.m_Inventory = inventory;
         refs.WorktableTutorial = worktable.gameObject.With<WorktableTutorial>(w => w.StepsViews =
@@ -409,7 +410,8 @@ public static partial class GameUi
         f.GetField("m_SelectEffect").SetValue(w, Effect(w.gameObject));
         f.GetField("m_DropText").SetValue(w, L(t, "drop", "$21038").gameObject);
         f.GetField(f == typeof(CharacteristicsWindow) ? "m_InterestsList" : "m_ItemsList").SetValue(w, List(t, "evidence", item));
-        f.GetField("m_SendButton").SetValue(w, Btn(t, "Send", "$21037", (UnityEngine.Events.UnityAction)System.Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), w, "Send")));
+        f.GetField("m_SendButton").SetValue(w, Btn(t, "Send", "$21037", (UnityEngine.Events.UnityAction)System.Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), w, "Send")).Pad());
+        t.Grid();
         return w;
     }
 
@@ -448,6 +450,7 @@ public static partial class GameUi
     {
         var w = Form<CharacteristicsWindow>(root, "characteristics", item);
         var t = w.transform;
+        w.tag = "Characteristics"; // a dossier interest the pad picks goes to the window of this tag
         Kit.On(w.GetComponent<CloseableWindow>().OnEscape, w.Close);
         Btn(t, "Close", "$20012", w.Close);
         w.m_Department = L(t, "department", "$578");
@@ -457,8 +460,8 @@ public static partial class GameUi
         w.m_JobsList = Drop(t, "job", "$21045");
         var sex = U(t, "sex");
         var g = sex.With<ToggleGroup>(x => x.allowSwitchOff = true);
-        w.m_Male = Kit.Toggle(sex.transform, "male", "$21046");
-        w.m_Female = Kit.Toggle(sex.transform, "female", "$21047");
+        w.m_Male = Kit.Toggle(sex.transform.Grid(50), "male", "$21046").Pad();
+        w.m_Female = Kit.Toggle(sex.transform, "female", "$21047").Pad();
         w.m_Male.group = w.m_Female.group = g;
         w.m_AwardText = L(t, "award");
         return w;

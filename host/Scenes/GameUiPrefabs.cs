@@ -26,10 +26,16 @@ public static partial class GameUi
     /// <summary>The toggle's isOn setter as a listener (the editor offers property setters too).</summary>
     static UnityAction<bool> IsOn(Toggle t) => (UnityAction<bool>)System.Delegate.CreateDelegate(typeof(UnityAction<bool>), t, "set_isOn");
 
+    /// <summary>A form's dropdown: the pad's Action1 opens its list a focus layer up, and picking an item comes back down.</summary>
     static DropdownEx Drop(Transform p, string name, params string[] options) => U(p, name).With<DropdownEx>(d =>
     {
         d.captionText = Loc(d.transform, "Label");
         d.options.AddRange(options.Select(o => new Dropdown.OptionData(o)));
+        d.template = (RectTransform)U(d.transform, "Template", false).transform.Grid();
+        var item = Kit.Toggle(d.template, "Item").Pad(1);
+        Loc(item.transform, "Label");
+        item.gameObject.With<GamepadSelectable>(s => s.m_DecLayer = true);
+        d.Pad().gameObject.With<GamepadSelectable>(s => s.m_IncLayer = true);
     });
 
     /// <summary>The apartments' dropdown: a placeholder, then the flat numbers from first on.</summary>
@@ -172,7 +178,7 @@ public static partial class GameUi
     static DossierApartmentInfo ApartmentInfoTpl()
     {
         var npc = Kit.Image(s_Templates, "DossierNpcInfo").gameObject.With<DossierNpcInfo>();
-        Kit.On(npc.gameObject.With<Button>().onClick, npc.OnClick);
+        Kit.On(npc.gameObject.With<Button>().Pad().onClick, npc.OnClick);
         npc.m_Photo = I(npc.transform, "photo");
         npc.m_Exclamation = I(npc.transform, "exclamation", false).gameObject;
 

@@ -250,8 +250,9 @@ namespace UnityEngine.UI
         public virtual void OnEndDrag(PointerEventData eventData) { }
     }
 
-    /// <summary>Opens no list: the host picks an option by setting value.</summary>
-    public class Dropdown : Selectable
+    /// <summary>A click opens the list: a copy of its template, beside it, with a copy of the template's toggle for
+    /// each option; picking one sets value and closes the list.</summary>
+    public class Dropdown : Selectable, IPointerClickHandler
     {
         [Serializable]
         public class OptionData
@@ -267,10 +268,13 @@ namespace UnityEngine.UI
         [SerializeField] List<OptionData> m_Options = new List<OptionData>();
         [SerializeField] int m_Value;
         [SerializeField] DropdownEvent m_OnValueChanged = new DropdownEvent();
+        [SerializeField] RectTransform m_Template;
+        GameObject m_List;
 
         public Text captionText { get => m_CaptionText; set { m_CaptionText = value; RefreshShownValue(); } }
         public List<OptionData> options { get => m_Options; set { m_Options = value; RefreshShownValue(); } }
         public DropdownEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
+        public RectTransform template { get => m_Template; set => m_Template = value; }
         public int value
         {
             get => m_Value;
@@ -291,6 +295,35 @@ namespace UnityEngine.UI
         }
 
         protected override void Start() => RefreshShownValue();
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (eventData.button == PointerEventData.InputButton.Left && IsActive() && IsInteractable()) Show();
+        }
+
+        public void Show()
+        {
+            if (m_List || !m_Template) return;
+            m_List = Instantiate(m_Template.gameObject, m_Template.parent, false);
+            m_List.SetActive(true);
+            var item = m_List.GetComponentInChildren<Toggle>(true);
+            for (int i = 0; i < m_Options.Count; i++)
+            {
+                int index = i;
+                var t = Instantiate(item, item.transform.parent, false);
+                t.gameObject.SetActive(true);
+                var label = t.GetComponentInChildren<Text>(true);
+                if (label) label.text = m_Options[i].text;
+                t.onValueChanged.AddListener(on => { value = index; Hide(); });
+            }
+            item.gameObject.SetActive(false);
+        }
+
+        public void Hide()
+        {
+            if (m_List) Destroy(m_List);
+            m_List = null;
+        }
     }
 
     public class GridLayoutGroup : UIBehaviour
