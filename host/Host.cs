@@ -88,7 +88,7 @@ public static class Host
                 Input.SetKey(Key(args[1]), false);
                 EngineLoop.Step();
                 break;
-            case "pad" when args[1] == "connect": HostPad.Connect(string.Join(" ", args.Skip(2))); EngineLoop.Step(); break;
+            case "pad" when args[1] == "connect": HostPad.Connect(args.Length > 2 ? string.Join(" ", args.Skip(2)) : "Xbox One Controller"); EngineLoop.Step(); break;
             case "pad":
                 var control = Enum.Parse<InputControlType>(args[1], true);
                 if (InputManager.ActiveDevice.Name == "None") HostPad.Connect("Xbox One Controller");

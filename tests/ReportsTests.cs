@@ -106,6 +106,36 @@ public class ReportsTests : Play
         NoErrors();
     }
 
+    [Fact]
+    public void ThePadAloneFillsAndSendsTheWorktablesReportBlackmailAndCharacteristic()
+    {
+        Start();
+        Call(3, 3); // the informer on flat 1: Ivan drinks, keeps vodka, reads
+        string[] Pad(params string[] moves) => moves.Select(m => m.StartsWith("wait") ? m : "pad " + m).ToArray();
+        // A field: down to it from Send, Action1 opens its list, down to the option, Action1 picks it (Send is selected again).
+        void Field(int down, int option) => Run(Pad(Enumerable.Repeat("DPadDown", down).Append("Action1").Concat(Enumerable.Repeat("DPadDown", option)).Append("Action1").ToArray()));
+        // Evidence: right to the Book's first tab, along to the Dossiers tab, up to the entry, Action1 puts it in the form; left back to it.
+        void Evidence(params string[] toEntry) => Run(Pad(new[] { "DPadRight", "DPadRight", "DPadRight", "DPadRight", "Action1", "wait 0.5" }.Concat(toEntry).Concat(new[] { "Action1", "wait 0.5", "DPadLeft" }).ToArray()));
+        Run(Pad("LeftStickButton", "wait 0.1", "DPadLeft", "wait 0.1", "DPadLeft", "wait 0.1", "Action1", "wait 0.5", "Action1", "wait 4")); // sits at the worktable
+        Run(Pad("Action1", "wait 0.5")); // Report
+        Field(1, 1); Field(2, 2); Field(3, 1); Field(4, 1); // Ivan, flat 1, directive 1, its date
+        Run(Pad("DPadRight", "DPadUp", "DPadUp", "DPadUp", "Action1", "wait 0.5", "DPadRight", "Action1", "wait 0.5", "DPadLeft")); // the Book on the dossiers: flat 3's button, Anna, Ivan; his vodka
+        Run(Pad("Action1", "wait 0.5")); // Send
+        Assert.Contains(Results + "/message/text: The report on Ivan Petrov is being checked.", Run("show " + Results));
+        Run(Pad("DPadLeft", "DPadDown", "Action1", "wait 0.5")); // Blackmail
+        Field(1, 1); Field(2, 1); Field(3, 1); Field(4, 1);
+        Evidence("DPadUp", "DPadUp", "DPadUp"); // his reading, Back, his drinking
+        Assert.Contains("SceneGui/blackmail(Clone)/place: Demand $100", Run("show SceneGui/blackmail(Clone)"));
+        Run(Pad("Action1", "wait 0.5"));
+        Assert.Equal(2, ReportChecker.instance.reportResults.Count());
+        Run(Pad("DPadLeft", "DPadDown", "Action1", "wait 0.5")); // Characteristic
+        Evidence("DPadUp"); // his reading
+        Field(1, 1); Field(2, 1); Field(3, 1); Field(4, 1); // Ivan, flat 1, nobody, worker
+        Run(Pad("DPadDown", "DPadDown", "DPadDown", "DPadDown", "DPadDown", "Action1", "Action3", "wait 0.5")); // male; Action3 sends
+        Assert.Contains(Results + "/report/title: Characteristic No. 1", Run("show " + Results));
+        NoErrors();
+    }
+
     // ---------- J29 blackmail ----------
 
     [Fact]

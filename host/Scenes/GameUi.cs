@@ -223,7 +223,7 @@ public static partial class GameUi
         {
             var p = U(pages, name).With<TabPage>();
             p.m_Button = Btn(p.transform, "tab", label, null).Pad();
-            p.m_Button.transform.localPosition = new Vector3(pages.childCount * 60 - 240, -200); // the tabs in a row below the pages' contents, for the pad
+            p.m_Button.transform.localPosition = new Vector3(pages.childCount * 60 - 240, -500); // the tabs in a row well below the pages' contents, for the pad
             p.m_SelectedButtonImage = I(p.m_Button.transform, "selected", false);
             p.m_Content = U(p.transform, content, false);
             return p;
@@ -270,6 +270,7 @@ public static partial class GameUi
         d.m_Desription = Loc(dt, "description");
         d.m_ForbiddenList = List(dt, "forbidden", forbidden).Grid(50, 50);
         d.m_Interests = List(dt, "interests", interest).Grid(50, 50);
+        d.m_Interests.transform.localPosition = new Vector3(0, -100); // below the forbidden items, for the pad
         d.m_CheatButton = Btn(dt, "cheat", null, null, false);
         Btn(dt, "Back", "$21021", d.Back).Pad();
 
