@@ -311,7 +311,6 @@ namespace UnityEngine.UI
             {
                 int index = i;
                 var t = Instantiate(item, item.transform.parent, false);
-                t.gameObject.SetActive(true);
                 var label = t.GetComponentInChildren<Text>(true);
                 if (label) label.text = m_Options[i].text;
                 t.onValueChanged.AddListener(on => { value = index; Hide(); });
