@@ -15,6 +15,8 @@ public class ReportsTests : Play
 
     static Npc Man => Tenant("tenant_man");
     static Npc Woman => Tenant("tenant_woman");
+    static Npc Doctor => GameObject.Find("Paramedic").GetComponentInChildren<Npc>(true);
+    static PoliceCar Ambulance => GameObject.Find("Ambulance").GetComponent<PoliceCar>();
     static SearchableProps Wardrobe => GameObject.Find("Building/flat_01/apartment_01/Props/wardrobe")?.GetComponent<SearchableProps>();
 
     /// <summary>A new game whose first call, the Ministry's, has been answered: the next calls reach its orders.</summary>
@@ -300,8 +302,7 @@ public class ReportsTests : Play
     {
         Host.Boot(Home, null, true);
         Start();
-        var ambulance = GameObject.Find("Ambulance").GetComponent<PoliceCar>();
-        var doctor = GameObject.Find("Paramedic").GetComponentInChildren<Npc>(true);
+        var (doctor, ambulance) = (Doctor, Ambulance);
         Call(2, 5); // the health inspection
         Fast(() => doctor.CurrentAction?.name == "medic_sanitation");
         Assert.Contains("selection/job: Doctor\n", Run("click Paramedic/doctor", "wait 0.1", "show SceneGui/debug/selection"));
@@ -318,7 +319,7 @@ public class ReportsTests : Play
     public void TheHealthInspectionDisinfectsTheFlatsAndTestsEachTenantsBlood()
     {
         Start();
-        var (man, woman, doctor, ambulance) = (Man, Woman, GameObject.Find("Paramedic").GetComponentInChildren<Npc>(true), GameObject.Find("Ambulance").GetComponent<PoliceCar>());
+        var (man, woman, doctor, ambulance) = (Man, Woman, Doctor, Ambulance);
         Call(2, 5);
         Assert.Contains(Quests + "active/QuestView(Clone)/conditions/Condition(Clone)/text: Blood tests done: 0/2", Run("show " + Quests));
         var cleaned = new System.Collections.Generic.HashSet<string>();
@@ -340,7 +341,7 @@ public class ReportsTests : Play
     public void ASanitationCallOnlyDisinfectsTheRentedFlats()
     {
         Start();
-        var (man, woman, doctor, ambulance) = (Man, Woman, GameObject.Find("Paramedic").GetComponentInChildren<Npc>(true), GameObject.Find("Ambulance").GetComponent<PoliceCar>());
+        var (man, woman, doctor, ambulance) = (Man, Woman, Doctor, Ambulance);
         Call(2, 6);
         var cleaned = new System.Collections.Generic.HashSet<string>();
         bool tested = false;
