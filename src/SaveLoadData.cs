@@ -1,6 +1,8 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
 
@@ -40,6 +42,7 @@ public class SaveLoadData
         path = _path;
 
         BinaryFormatter bf = new BinaryFormatter();
+        bf.Binder = new MetaBinder();
         FileStream stream = File.Open(_path, FileMode.Open);
         bool loaded = true;
         object data = null;
@@ -89,8 +92,22 @@ public class SaveLoadData
     {
         var version = 0f;
         var validVersion = 0f;
-        if (!float.TryParse(VERSION, out version) || !float.TryParse(valid, out validVersion))
+        if (!float.TryParse(VERSION, NumberStyles.Float, CultureInfo.InvariantCulture, out version) || !float.TryParse(valid, NumberStyles.Float, CultureInfo.InvariantCulture, out validVersion))
             return false;
         return version >= validVersion;
+    }
+
+    // A save's meta (GetMeta) holds only these types: any other type in a .bin file is refused, not created.
+    class MetaBinder : SerializationBinder
+    {
+        static readonly Type[] TYPES = { typeof(object[]), typeof(string), typeof(byte[]), typeof(int), typeof(long) };
+
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            var type = TYPES.FirstOrDefault(t => t.FullName == typeName);
+            if (type == null)
+                throw new SerializationException("Unexpected type in save file: " + typeName);
+            return type;
+        }
     }
 }

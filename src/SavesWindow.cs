@@ -9,6 +9,13 @@ public class SavesWindow : MonoBehaviour
     public Color DisabledButtonTextColor;
     public Sprite DisabledButtonSprite;
 
+    private Color[] m_ButtonTextColors;
+
+    void Awake()
+    {
+        m_ButtonTextColors = Array.ConvertAll(Buttons, b => b.GetComponentInChildren<Text>().color);
+    }
+
     public void Show()
     {
         gameObject.SetActive(true);
@@ -44,6 +51,13 @@ public class SavesWindow : MonoBehaviour
                 button.GetComponentInChildren<Text>().color = DisabledButtonTextColor;
                 button.GetComponent<Image>().overrideSprite = DisabledButtonSprite;
             };
+
+        Buttons.ModifyIndexed((button, i) =>
+            {
+                button.enabled = true;
+                button.GetComponentInChildren<Text>().color = m_ButtonTextColors[i];
+                button.GetComponent<Image>().overrideSprite = null;
+            });
 
         Buttons[BalanceSingleton<GameSettings>.instance.CURRENT_MODE].onClick.Invoke();
         List.ModifyIndexed((l, i) =>

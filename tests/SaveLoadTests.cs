@@ -149,5 +149,28 @@ public class SaveLoadTests : Play
         NoErrors();
     }
 
+    [Fact]
+    public void ADifficultysTabTurnsBackOnOnceItHasASaveAndTheSaveVersionReadsInAnyLocale()
+    {
+        Host.Boot(Home, null, true); // a development build, whose I+O+P saves
+        NewGame();
+        foreach (var f in Directory.GetFiles(Folder)) File.Delete(f); // the player clears the saves folder
+        Run("click SceneGui/hud/menu", "click OverlappingWindows/InGameMenu/Load");
+        var tab = Host.Find(Saves + "Tab0").GetComponent<UnityEngine.UI.Button>();
+        var color = tab.GetComponentInChildren<UnityEngine.UI.Text>().color;
+        Assert.False(tab.enabled); // no normal saves
+        Run("click " + Saves + "Close", "click OverlappingWindows/InGameMenu/Continue", "press I+O+P", "wait 1", "click SceneGui/hud/menu", "click OverlappingWindows/InGameMenu/Load");
+        Assert.True(tab.enabled);
+        Assert.NotEqual(color, tab.GetComponentInChildren<UnityEngine.UI.Text>().color);
+        Assert.NotEqual(Host.Find("OverlappingWindows/Saves").GetComponent<SavesWindow>().DisabledButtonSprite, tab.GetComponent<UnityEngine.UI.Image>().overrideSprite);
+
+        // With a decimal comma the save version still compares (the police's calls and the dossiers' finds are saved by it).
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
+        try { Assert.True(SaveLoadData.CheckSavesVersion("2.3")); }
+        finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+        NoErrors();
+    }
+
     static float Volume() { Resources.Load<UnityEngine.Audio.AudioMixer>("MusicMixer").GetFloat("Volume", out var v); return v; }
 }
