@@ -19,8 +19,7 @@ public static class Program
             try { Console.Out.Write(Host.Run(line)); }
             catch (Exception e) { Console.WriteLine("error: " + e.Message); }
         }
-        // The player's end stops the game's threads too (the save thread never ends by itself).
-        Environment.Exit(0);
+        // The player's end: the process ends once the game's foreground threads have (a save being written).
         return 0;
     }
 }

@@ -14,6 +14,7 @@ public class SaveThread
     private Queue<SaveTask> m_Tasks = new Queue<SaveTask>();
     private Queue<SaveTask> m_SavedTasks = new Queue<SaveTask>();
     private fsSerializer m_Serializer = new fsSerializer();
+    private Thread m_Thread;
 
     public struct SaveTask
     {
@@ -26,8 +27,10 @@ public class SaveThread
 
     public SaveThread()
     {
-        Thread _thread = new Thread(ThreadBody);
-        _thread.Start();
+        // Idle, the thread holds no exit of the player; while it has saves to write, it is a foreground thread (AddTask).
+        m_Thread = new Thread(ThreadBody);
+        m_Thread.IsBackground = true;
+        m_Thread.Start();
 
         m_CloudController = ServicesController.GetCloudSavesController();
     }
@@ -37,6 +40,7 @@ public class SaveThread
         lock (m_Tasks)
         {
             m_Tasks.Enqueue(task);
+            m_Thread.IsBackground = false;
             Monitor.Pulse(m_Tasks);
         }
     }
@@ -56,7 +60,14 @@ public class SaveThread
 
             while (m_SavedTasks.Count > 0)
             {
-                RunTask(m_SavedTasks.Dequeue());
+                try
+                {
+                    RunTask(m_SavedTasks.Dequeue());
+                }
+                catch (System.Exception e)
+                {
+                    Debug.LogException(e);
+                }
             }
 
             lock (m_Tasks)
@@ -64,6 +75,7 @@ public class SaveThread
                 if (m_Tasks.Count == 0)
                 {
                     SaveLoadManager.SaveComplete();
+                    m_Thread.IsBackground = true;
                     Monitor.Wait(m_Tasks);
                 }
             }
@@ -84,19 +96,15 @@ public class SaveThread
 
         var data = new SaveLoadData(task.SaveName, saveFile, task.Screenshot, task.Mode, BalanceSingleton<ChaptersSettings>.instance.CurrentChapter);
 
-        BinaryFormatter bf = new BinaryFormatter();
-        FileStream fileBin = File.Create(savePath);
-
-        bf.Serialize(fileBin, data.GetMeta());
-        fileBin.Close();
-
-        StreamWriter file = new StreamWriter(saveFile);
-
         fsData _serializeData;
-        m_Serializer.TrySerialize(task.Objects, out _serializeData);
-        fsJsonPrinter.CompressedJson(_serializeData, file);
+        m_Serializer.TrySerialize(task.Objects, out _serializeData).AssertSuccess();
 
-        file.Close();
+        BinaryFormatter bf = new BinaryFormatter();
+        using (FileStream fileBin = File.Create(savePath))
+            bf.Serialize(fileBin, data.GetMeta());
+
+        using (StreamWriter file = new StreamWriter(saveFile))
+            fsJsonPrinter.CompressedJson(_serializeData, file);
 
         if(m_CloudController != null)
         {

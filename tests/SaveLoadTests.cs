@@ -172,5 +172,18 @@ public class SaveLoadTests : Play
         NoErrors();
     }
 
+    [Fact]
+    public void ThePlayerEndsWithItsInputAfterItsSaveIsWritten()
+    {
+        var input = Path.Combine(Home, "input.txt");
+        File.WriteAllLines(input, new[] { "wait 5", "click Menu/MainMenu/NewGame", "wait 1", "hold Space 4", "wait 3" });
+        using var p = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("dotnet") { ArgumentList = { Path.Combine(System.AppContext.BaseDirectory, "Host.dll"), input, Home }, RedirectStandardOutput = true });
+        p.BeginOutputReadLine();
+        var ended = p.WaitForExit(120000);
+        if (!ended) p.Kill();
+        Assert.True(ended); // the save thread, idle, holds no exit
+        Assert.Single(Metas);
+    }
+
     static float Volume() { Resources.Load<UnityEngine.Audio.AudioMixer>("MusicMixer").GetFloat("Volume", out var v); return v; }
 }

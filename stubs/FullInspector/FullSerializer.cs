@@ -1,4 +1,4 @@
-// Stand-in for FullSerializer (fsSerializer, fsData, fsJsonParser, fsJsonPrinter, fsIgnore) on Newtonsoft.Json:
+// Stand-in for FullSerializer (fsSerializer, fsResult, fsData, fsJsonParser, fsJsonPrinter, fsIgnore) on Newtonsoft.Json:
 // values come back as the same .NET types they were saved as.
 using System;
 using System.Collections.Generic;
@@ -22,6 +22,17 @@ namespace FullSerializer
         internal fsData(JToken token) { Token = token; }
     }
 
+    /// <summary>A serializer call's result; AssertSuccess throws on a failure.</summary>
+    public struct fsResult
+    {
+        string m_Error;
+        public static readonly fsResult Success = new fsResult();
+        public static fsResult Fail(string error) => new fsResult { m_Error = error };
+        public bool Failed => m_Error != null;
+        public bool Succeeded => m_Error == null;
+        public fsResult AssertSuccess() => Failed ? throw new Exception(m_Error) : this;
+    }
+
     public static class fsJsonParser
     {
         public static fsData Parse(string input)
@@ -40,7 +51,7 @@ namespace FullSerializer
     /// Serializes public fields, [SerializeField] fields and properties with a public getter and any setter, skipping
     /// [fsIgnore], [NonSerialized] and delegates. A value in an object slot is written as {"$type": name, "$content": value};
     /// a derived object in a typed slot carries "$type" among its fields. Type names are full names without assemblies.
-    /// Failures are logged and reported by a false result, as FullSerializer reports them instead of throwing.
+    /// Failures are logged and reported by a failed fsResult, as FullSerializer reports them instead of throwing.
     /// </summary>
     public class fsSerializer
     {
@@ -54,34 +65,34 @@ namespace FullSerializer
             DateParseHandling = DateParseHandling.None,
         });
 
-        public bool TrySerialize<T>(T instance, out fsData data)
+        public fsResult TrySerialize<T>(T instance, out fsData data)
         {
             try
             {
                 var writer = new JTokenWriter();
                 m_Json.Serialize(writer, instance, typeof(T));
                 data = new fsData(writer.Token);
-                return true;
+                return fsResult.Success;
             }
             catch (Exception e)
             {
                 Debug.LogError("fsSerializer: " + e.Message);
                 data = new fsData(JValue.CreateNull());
-                return false;
+                return fsResult.Fail("fsSerializer: " + e.Message);
             }
         }
 
-        public bool TryDeserialize<T>(fsData data, ref T instance)
+        public fsResult TryDeserialize<T>(fsData data, ref T instance)
         {
             try
             {
                 instance = data.Token.ToObject<T>(m_Json);
-                return true;
+                return fsResult.Success;
             }
             catch (Exception e)
             {
                 Debug.LogError("fsSerializer: " + e.Message);
-                return false;
+                return fsResult.Fail("fsSerializer: " + e.Message);
             }
         }
 
