@@ -13,12 +13,13 @@ public class LoadButton : MonoBehaviour
     public Color [] ModeColors;
 
     private SaveLoadData m_Data;
+    private Texture2D m_Texture;
 
     public void Init(SaveLoadData data)
     {
         m_Data = data;
         SavesWindow window = GetComponentInParent<SavesWindow>();
-        Texture2D texture = new Texture2D(2,2);
+        Texture2D texture = m_Texture = new Texture2D(2,2);
         texture.LoadImage(m_Data.preview);
         Vector3 size = Screenshot.sprite.bounds.size;
         float ratio = size.x / size.y;
@@ -46,5 +47,10 @@ public class LoadButton : MonoBehaviour
 
     void Update()
     {
+    }
+
+    void OnDestroy()
+    {
+        Destroy(m_Texture);
     }
 }
