@@ -149,5 +149,41 @@ public class SaveLoadTests : Play
         NoErrors();
     }
 
+    [Fact]
+    public void ADifficultysTabTurnsBackOnOnceItHasASaveAndTheSaveVersionReadsInAnyLocale()
+    {
+        Host.Boot(Home, null, true); // a development build, whose I+O+P saves
+        NewGame();
+        foreach (var f in Directory.GetFiles(Folder)) File.Delete(f); // the player clears the saves folder
+        Run("click SceneGui/hud/menu", "click OverlappingWindows/InGameMenu/Load");
+        var tab = Host.Find(Saves + "Tab0").GetComponent<UnityEngine.UI.Button>();
+        var color = tab.GetComponentInChildren<UnityEngine.UI.Text>().color;
+        Assert.False(tab.enabled); // no normal saves
+        Run("click " + Saves + "Close", "click OverlappingWindows/InGameMenu/Continue", "press I+O+P", "wait 1", "click SceneGui/hud/menu", "click OverlappingWindows/InGameMenu/Load");
+        Assert.True(tab.enabled);
+        Assert.NotEqual(color, tab.GetComponentInChildren<UnityEngine.UI.Text>().color);
+        Assert.NotEqual(Host.Find("OverlappingWindows/Saves").GetComponent<SavesWindow>().DisabledButtonSprite, tab.GetComponent<UnityEngine.UI.Image>().overrideSprite);
+
+        // With a decimal comma the save version still compares (the police's calls and the dossiers' finds are saved by it).
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
+        try { Assert.True(SaveLoadData.CheckSavesVersion("2.3")); }
+        finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+        NoErrors();
+    }
+
+    [Fact]
+    public void ThePlayerEndsWithItsInputAfterItsSaveIsWritten()
+    {
+        var input = Path.Combine(Home, "input.txt");
+        File.WriteAllLines(input, new[] { "wait 5", "click Menu/MainMenu/NewGame", "wait 1", "hold Space 4", "wait 3" });
+        using var p = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("dotnet") { ArgumentList = { Path.Combine(System.AppContext.BaseDirectory, "Host.dll"), input, Home }, RedirectStandardOutput = true });
+        p.BeginOutputReadLine();
+        var ended = p.WaitForExit(120000);
+        if (!ended) p.Kill();
+        Assert.True(ended); // the save thread, idle, holds no exit
+        Assert.Single(Metas);
+    }
+
     static float Volume() { Resources.Load<UnityEngine.Audio.AudioMixer>("MusicMixer").GetFloat("Volume", out var v); return v; }
 }
