@@ -83,6 +83,23 @@ public class DialogueTests : Play
     }
 
     [Fact]
+    public void ALineAndTheOptionsSlideInWithinTheirTextSpeed()
+    {
+        NewGame();
+        Call(); // the first call only answers
+        var ui = UnityEngine.Object.FindObjectOfType<Yarn.Unity.Example.ExampleDialogueUI>();
+        ui.textSpeed = 0.25f;
+        var options = (RectTransform)ui.ButtonRight.transform.parent;
+        var rest = options.anchoredPosition3D;
+        Run("click Building/flat_00/PlayerStuff/phone", "wait 0.5", Menu + "1");
+        Until(() => GameObject.Find("SceneGui/dialogue/container"));
+        Run("wait 1.5", "press Space", "wait 1.5"); // past the greeting once it has slid up
+        Assert.Contains("options_right/option(Clone)/Text: About the evidence...", Run("show SceneGui/dialogue"));
+        Assert.Equal(rest, options.anchoredPosition3D);
+        NoErrors();
+    }
+
+    [Fact]
     public void AGotoStartsTheTalkAgainAtItsNode()
     {
         NewGame();

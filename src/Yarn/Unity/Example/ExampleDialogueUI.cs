@@ -202,9 +202,9 @@ namespace Yarn.Unity.Example
 					// Starts one text height below its resting place and eases back up.
 					m_LineText.rectTransform.anchoredPosition3D += new Vector3(0.0f, -m_LineText.rectTransform.rect.height, 0.0f);
 
+					Vector3 vel = Vector3.zero;
 					while(Vector3.Distance(m_LineText.rectTransform.anchoredPosition3D, pos) > 0.1)
 					{
-						Vector3 vel = Vector3.zero;
 						// Unscaled time keeps the slide moving while the game's time scale is
 						// zero.
 						m_LineText.rectTransform.anchoredPosition3D = Vector3.SmoothDamp(m_LineText.rectTransform.anchoredPosition3D, pos, ref vel, textSpeed, Mathf.Infinity, Time.unscaledDeltaTime);
@@ -247,9 +247,8 @@ namespace Yarn.Unity.Example
 
 					foreach(RaycastResult hit in hits)
 					{
-						// Exact equality matches only when UiLayerMask holds exactly this hit's
-						// single layer.
-						if( ( 1 << hit.gameObject.layer ) == UiLayerMask.value)
+						// Matches when UiLayerMask holds this hit's layer.
+						if( ( ( 1 << hit.gameObject.layer ) & UiLayerMask.value ) != 0)
 						{
 							isUi = true;
 							break;
@@ -335,9 +334,9 @@ namespace Yarn.Unity.Example
 				// back.
 				rect.anchoredPosition3D += new Vector3(0.0f, -height, 0.0f);
 
+				Vector3 vel = Vector3.zero;
 				while(Vector3.Distance(rect.anchoredPosition3D, pos) > 0.1)
 				{
-					Vector3 vel = Vector3.zero;
 					rect.anchoredPosition3D = Vector3.SmoothDamp( rect.anchoredPosition3D, pos, ref vel, textSpeed, Mathf.Infinity, Time.unscaledDeltaTime);
 					yield return new YieldInstruction();
 				}
