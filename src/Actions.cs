@@ -15,8 +15,8 @@ public static class Actions
 	{
 		Quaternion startQuaternion = transform.rotation;
 		// The target is relative to the starting rotation, so Euler (0, 90, 0) turns a further 90
-		// degrees from wherever the transform began.
-		Quaternion endQuaternion = transform.rotation * Quaternion.Euler(eulerAngles);
+		// degrees from wherever the transform began, about its own axes or, in world space, the world's.
+		Quaternion endQuaternion = relativeTo == Space.Self ? transform.rotation * Quaternion.Euler(eulerAngles) : Quaternion.Euler(eulerAngles) * transform.rotation;
 
 		float timer = 0.0f;
 		// Quaternion.Lerp clamps its factor, so once timer reaches time the rotation sits on the

@@ -27,7 +27,13 @@ public class AnimatorAudioCallback : StateMachineBehaviour {
 			// Without settings, the source replays whatever clip it already holds.
 			source.Play();
 		} else {
-			source.PlayActionAudio(Audio.GetActionAudio(ActionAudio.AudioTags.Any));
+			// A tagged group with no entry for Any stops the source, as the behaviour-level player does.
+			var audio = Audio.GetActionAudio(ActionAudio.AudioTags.Any);
+			if (audio != null) {
+				source.PlayActionAudio(audio);
+			} else {
+				source.Stop();
+			}
 		}
 	}
 

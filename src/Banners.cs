@@ -84,7 +84,7 @@ public class Banners : MonoBehaviour
 		if (ActivateByDates == false)
 			return true;
 
-		String today = DateTime.Now.ToString("MM/dd/yy");
+		String today = DateTime.Now.ToString("MM/dd/yy", System.Globalization.CultureInfo.InvariantCulture);
 
 		Debug.Log($"Current Day = {today}");
 

@@ -2,7 +2,7 @@
  * Shows an in-game debug log that the D key toggles. All Log overloads end in Log(message,
  * colour). That method clones the TextElement template into the template's own parent, so the
  * clone joins the same layout list, then sets its text and colour and activates it. m_This is set
- * in Start, so logging before the console has started finds no console.
+ * in Start, so logging before the console has started is skipped.
  */
 using UnityEngine;
 using UnityEngine.UI;
@@ -35,6 +35,8 @@ public class DebugConsole : MonoBehaviour
 
 	public static void Log(string _message, Color _color)
 	{
+		if (m_This == null)
+			return;
 		Text t = GameObject.Instantiate<Text>(m_This.TextElement);
 		t.transform.SetParent(m_This.TextElement.transform.parent);
 		// Scale is reset to one after reparenting so the clone matches the template's size.

@@ -113,6 +113,7 @@ public class LanguageSettings : BalanceObject {
                 l.Enabled = true;
         }
         m_DefaultLanguage = m_SupportedLanguages.First(l => l.Sre == langs.First()).Lang;
+        m_EnabledLanguages = null;
     }
 
 	private string GetLocalizationText(XmlNodeList list, string local) {

@@ -97,7 +97,7 @@ public class OutlineSpriteRenderer : MonoBehaviour
                 m_Direction = -1;
             }
             m_CurrentTime += Time.unscaledDeltaTime * m_Direction;
-            m_OutlineMaterial.SetColor("_SelectionColor", Color.Lerp(ColorMin, ColorMax, m_CurrentTime));
+            m_OutlineMaterial.SetColor("_SelectionColor", Color.Lerp(ColorMin, ColorMax, Mathf.InverseLerp(0, Seconds, m_CurrentTime)));
         }
     }
 
@@ -130,7 +130,7 @@ public class OutlineSpriteRenderer : MonoBehaviour
 
     bool IsValidLayer(GameObject _obj)
     {
-        return (1 << _obj.layer) == SelectionMask.value;
+        return ((1 << _obj.layer) & SelectionMask.value) != 0;
     }
 
     [Header("Selection Effect")]
@@ -206,6 +206,14 @@ public class OutlineSpriteRenderer : MonoBehaviour
                         if (r.sharedMaterials[j] == null || r.sharedMaterials[j].mainTexture == null)
                         {
                             continue;
+                        }
+                        if (i == m_MaskMaterialsBuffer.Length)
+                        {
+                            System.Array.Resize(ref m_MaskMaterialsBuffer, i + m_MaskMaterialsSize);
+                            for (int k = i; k < m_MaskMaterialsBuffer.Length; k++)
+                            {
+                                m_MaskMaterialsBuffer[k] = new Material(GreenMaskShader);
+                            }
                         }
                         m_MaskMaterialsBuffer[i].mainTexture = r.sharedMaterials[j].mainTexture;
                         cb.DrawRenderer(r, m_MaskMaterialsBuffer[i++], j);

@@ -26,7 +26,7 @@ public class SetAnimatorParams : QuestAction
 					Animator.SetInteger(p.name, int.Parse(text));
 					break;
 				case AnimatorControllerParameterType.Float:
-					Animator.SetFloat(p.name, float.Parse(text));
+					Animator.SetFloat(p.name, float.Parse(text, System.Globalization.CultureInfo.InvariantCulture));
 					break;
 				}
 			}

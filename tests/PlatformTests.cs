@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Globalization;
 using Process = System.Diagnostics.Process;
 using ProcessStartInfo = System.Diagnostics.ProcessStartInfo;
 using System.IO;
@@ -234,6 +236,10 @@ public class PlatformTests : Play
             return b;
         }
         Assert.True(Promo(DateTime.Now.ToString("MM/dd/yy")).Banner.activeSelf);
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE"); // its dates read 11.14.20
+        try { Assert.True(Promo(DateTime.Now.ToString("MM/dd/yy", CultureInfo.InvariantCulture)).Banner.activeSelf); }
+        finally { CultureInfo.CurrentCulture = culture; }
         Assert.Equal("Banner", Scene);
         Promo("11/14/20");
         Assert.Equal("Scene: Logo\n", Run("wait 0.1"));
@@ -265,6 +271,73 @@ public class PlatformTests : Play
         var china = ChinaSteamController.Instance;
         Assert.Same(china, ChinaSteamController.Instance);
         Assert.True(china.LoadNotice);
+    }
+
+    [Fact]
+    public void OnAGermanLocaleAQuestSetsAnAnimatorFloatAsWritten()
+    {
+        var animator = Kit.Animator(new GameObject("Speaker"), "level:f");
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE"); // a decimal comma
+        try { new SetAnimatorParams { Animator = animator, Params = new Dictionary<string, string> { { "level", "0.5" } } }.Run(); }
+        finally { CultureInfo.CurrentCulture = culture; }
+        Assert.Equal(0.5f, animator.GetFloat("level"));
+    }
+
+    [Fact]
+    public void AStateWhoseSoundsSuitNoOneStopsItsSourceAndAnEarlyConsoleLogIsSkipped()
+    {
+        DebugConsole.Log("before the console starts");
+        var go = new GameObject("Speaker");
+        var source = Kit.Go("Source", go.transform).AddComponent<AudioSource>();
+        source.Play();
+        var audio = ScriptableObject.CreateInstance<ActionAudioSettings>();
+        audio.Data = new GenderActionAudio { List = new[] { new ActionAudio { Tags = new List<ActionAudio.AudioTags> { ActionAudio.AudioTags.Man } } } };
+        var enter = ScriptableObject.CreateInstance<AnimatorAudioCallback>();
+        enter.Audio = audio;
+        Kit.Animator(go).runtimeAnimatorController.states.Add(new RuntimeAnimatorController.State { name = "talk", behaviours = { enter } });
+        Run("wait 0.1");
+        Assert.False(source.isPlaying);
+        NoErrors();
+    }
+
+    [Fact]
+    public void TheSelectionOutlineMasksMoreThanThirtyMaterialsAndTurnsInWorldSpaceAreTheWorlds()
+    {
+        var outline = new GameObject("Camera").AddComponent<OutlineSpriteRenderer>();
+        outline.GreenMaskShader = Shader.Find("GreenMask");
+        outline.SelectionMask = 1 << 9;
+        var shelf = new GameObject("Shelf");
+        for (int i = 0; i < 31; i++)
+        {
+            var book = Kit.Go("book", shelf.transform);
+            book.layer = 9;
+            book.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Sprite")) { mainTexture = new Texture2D(1, 1) };
+        }
+        OutlineSpriteRenderer.Select(shelf);
+        outline.gameObject.SendMessage("OnPreRender");
+        NoErrors();
+
+        shelf.transform.rotation = Quaternion.Euler(0, 0, 90);
+        outline.StartCoroutine(shelf.transform.Rotate(new Vector3(0, 90, 0), 0.5f, Space.World));
+        Run("wait 1");
+        Assert.True(Quaternion.Angle(Quaternion.Euler(0, 90, 0) * Quaternion.Euler(0, 0, 90), shelf.transform.rotation) < 0.1f);
+    }
+
+    [Fact]
+    public void ALanguageDisabledForABuildIsNoLongerSupported()
+    {
+        var settings = ScriptableObject.CreateInstance<LanguageSettings>();
+        var langs = new List<LanguageSettings.Language>
+        {
+            new LanguageSettings.Language { Lang = SystemLanguage.English, Sre = "en", Path = Path.Combine(Home, "en") },
+            new LanguageSettings.Language { Lang = SystemLanguage.Russian, Sre = "ru", Path = Path.Combine(Home, "ru") },
+        };
+        typeof(LanguageSettings).GetField("m_SupportedLanguages", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(settings, langs);
+        Assert.True(settings.IsSupported(SystemLanguage.Russian));
+        settings.DisableLanguagesExcept(new[] { "en" });
+        Assert.False(settings.IsSupported(SystemLanguage.Russian));
+        Assert.Equal(SystemLanguage.English, settings.lang.Lang);
     }
 
     // --- J41: launchers ---
