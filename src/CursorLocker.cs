@@ -15,6 +15,7 @@ public class CursorLocker : MonoBehaviour {
             DontDestroyOnLoad(gameObject);
         } else {
             Destroy(gameObject);
+            return;
         }
 
         InputService.action.OnLastInputTypeChanged += (BindingSourceType bst) => {

@@ -22,7 +22,6 @@ public class CutsceneBlur : MonoBehaviour
 	{
 		Material material = this.GetComponent<Renderer>().sharedMaterial;
 		
-		material.SetVector("offsets", new Vector4(BlurSize / Screen.width, 0.0f, 0.0f, 0.0f));
-		material.SetVector("offsets", new Vector4(0.0f, BlurSize / Screen.height, 0.0f, 0.0f));
+		material.SetVector("offsets", new Vector4(BlurSize / Screen.width, BlurSize / Screen.height, 0.0f, 0.0f));
 	}
 }

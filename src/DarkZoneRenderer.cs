@@ -165,12 +165,12 @@ public class DarkZoneRenderer : MonoBehaviour
 			
 			if(box)
 			{
-				// The unit mesh is placed at the object's position plus the box centre, turned by
-				// the object's rotation, and scaled to the box size. A zone without a BoxCollider
-				// is skipped.
+				// The unit mesh is placed at the box centre in world space, turned by the object's
+				// rotation, and scaled to the box size times the object's scale. A zone without a
+				// BoxCollider is skipped.
 				cb.DrawMesh(
 					obj.GetComponent<MeshFilter>().sharedMesh,
-					Matrix4x4.TRS(obj.transform.position + box.center, obj.transform.rotation, box.size),
+					Matrix4x4.TRS(obj.transform.TransformPoint(box.center), obj.transform.rotation, Vector3.Scale(box.size, obj.transform.lossyScale)),
 					obj.GetComponent<MeshRenderer>().sharedMaterial);
 			}
 		}

@@ -27,6 +27,11 @@ public class GamepadVibration : MonoBehaviour
         InputManager.ActiveDevice.StopVibration();
     }
 
+    void OnDestroy()
+    {
+        StopVibration();
+    }
+
     IEnumerator VibrateCoroutine(float seconds)
     {
         Vibrate();

@@ -96,7 +96,7 @@ public static class ServicesController
         Dlc?.PurchaseDlc(chapter);
     }
 
-    // Kept within 0..1: Steam gives NaN for an unknown size and 100 for the main chapter.
+    // Kept within 0..1.
     public static float GetDlcDownloadProgress(ChaptersSettings.Chapters chapter)
     {
         var progress = Dlc?.GetDlcDownloadProgress(chapter) ?? 0f;

@@ -202,12 +202,12 @@ public class SteamController : BaseBehavior, IServiceController, IAchievementsCo
 	{
 		if (chapter == ChaptersSettings.Chapters.Main)
 		{
-			return 100f;
+			return 1f;
 		}
-		// Other chapters return bytes downloaded divided by total bytes.
+		// Other chapters return bytes downloaded divided by total bytes, 0 before the size is known.
 		AppId_t appId_t = ChapterToAppId(chapter);
 		SteamApps.GetDlcDownloadProgress(appId_t, out ulong punBytesDownloaded, out ulong punBytesTotal);
-		return (float)punBytesDownloaded / (float)punBytesTotal;
+		return punBytesTotal > 0 ? (float)punBytesDownloaded / (float)punBytesTotal : 0f;
 	}
 
 	/// <summary>

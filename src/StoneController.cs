@@ -18,11 +18,11 @@ public class StoneController : MonoBehaviour, IFinalizableServiceController, ISe
 
 	private static StoneController s_Instance;
 
-	public static StoneController Instance => s_Instance ?? new GameObject("StoneController").AddComponent<StoneController>();
+	public static StoneController Instance => s_Instance ?? (s_Instance = new GameObject("StoneController").AddComponent<StoneController>());
 
 	private void Start()
 	{
-		if (s_Instance != null)
+		if (s_Instance != null && s_Instance != this)
 		{
 			Object.Destroy(base.gameObject);
 			return;
