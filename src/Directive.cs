@@ -62,7 +62,7 @@ public class Directive : fiStateBehaviour {
 	}
 
 	public bool IsForbidden(InventoryItemBase item) {
-		foreach (var obj in ForbiddenObjects) {
+		foreach (var obj in ForbiddenObjects ?? new ForbiddenObject[0]) {
 			if (obj.Object.Compare(item))
 				return true;
 		}
@@ -71,7 +71,7 @@ public class Directive : fiStateBehaviour {
 	}
 
 	public bool IsForbidden(NPCAction action) {
-		foreach (var obj in ForbiddenActions) {
+		foreach (var obj in ForbiddenActions ?? new ForbiddenAction[0]) {
 			if (obj.Action.Equals(action))
 				return true;
 		}

@@ -70,11 +70,11 @@ public class Directives : BehaviourSingleton<Directives>, SaveLoadHandler {
 	}
 
 	public bool IsItemForbidden(InventoryItemBase item) {
-		return activeDirectives.SelectMany(d => d.ForbiddenObjects).Any(o => o.Object.name.Equals(item.name));
+		return activeDirectives.Where(d => d.ForbiddenObjects != null).SelectMany(d => d.ForbiddenObjects).Any(o => o.Object.name.Equals(item.name));
 	}
 
 	public bool IsActionForbidden(NPCAction action) {
-		return activeDirectives.SelectMany(d => d.ForbiddenActions).Any(a => a.Action.name.Equals(action.name));
+		return activeDirectives.Where(d => d.ForbiddenActions != null).SelectMany(d => d.ForbiddenActions).Any(a => a.Action.name.Equals(action.name));
 	}
 
 	public IObservableCollection<Directive> publishedDirectives {

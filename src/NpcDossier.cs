@@ -272,7 +272,7 @@ public class NpcDossier
 
         return
             m_ForbiddenList.Select(i => i.Item).
-            Where(item => isForbidden(item)).
+            Where(item => item != null && isForbidden(item)).
             ToArray();
     }
     public static NPCInterest CheckInterests(Npc npc, NPCAction action)

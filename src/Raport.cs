@@ -68,12 +68,12 @@ public class Raport
                         flag = false;
                         break;
                     }
-                    if (item.Action != null && publishedDirective.ForbiddenActions.FirstOrDefault(a => a.Action.name.Equals(item.Action.name)) == null)
+                    if (item.Action != null && (publishedDirective.ForbiddenActions ?? new Directive.ForbiddenAction[0]).FirstOrDefault(a => a.Action.name.Equals(item.Action.name)) == null)
                     {
                         flag = false;
                         break;
                     }
-                    if (item.Item != null && publishedDirective.ForbiddenObjects.FirstOrDefault(i => item.Item.name.Equals(i.Object.name)) == null)
+                    if (item.Item != null && (publishedDirective.ForbiddenObjects ?? new Directive.ForbiddenObject[0]).FirstOrDefault(i => item.Item.name.Equals(i.Object.name)) == null)
                     {
                         flag = false;
                         break;

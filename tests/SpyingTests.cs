@@ -169,4 +169,21 @@ public class SpyingTests : Play
         Assert.False(Active(Props + "take_all"));
         NoErrors();
     }
+
+    [Fact]
+    public void AnActionInTheDossierAndADirectiveThatForbidsNoActionOrNoObjectBreakNoCheck()
+    {
+        NewGame();
+        var dir = Directives.instance.activeDirectives.Single();
+        var (vodka, drink) = (InventoryItemBase.FindItem("vodka"), NPCAction.AllNpcActions.First(a => a.name == "drink"));
+        Dossier(Man).AddAction(drink);
+        Dossier(Man).AddItem(vodka);
+        Assert.Equal(new[] { vodka }, Dossier(Man).GetForbiddenItems());
+        dir.ForbiddenActions = null;
+        var report = new Raport(Man, LC.T(577), 1, dir.number, Misc.ToString(dir.Date, false), new[] { new DossierItem(drink, Man) });
+        Assert.Equal((false, true, false, false), (Directives.instance.IsActionForbidden(drink), Directives.instance.IsItemForbidden(vodka), dir.IsForbidden(drink), report.Check(1).Success));
+        dir.ForbiddenObjects = null;
+        Assert.Equal((false, false), (Directives.instance.IsItemForbidden(vodka), dir.IsForbidden(vodka)));
+        NoErrors();
+    }
 }
