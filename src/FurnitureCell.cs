@@ -21,6 +21,10 @@ public class FurnitureCell : MonoBehaviour, IPointerEnterHandler, IPointerExitHa
 
 	void Start()
 	{
+		m_Collider = GetComponentsInChildren<Collider>(true);
+		m_Renderer = GetComponentsInChildren<Renderer>(true);
+		m_Canvas = GetComponentsInChildren<Canvas>(true);
+		apartmet = GetComponentInParent<Apartment>();
 	}
 
 	void Update () {}
@@ -31,6 +35,8 @@ public class FurnitureCell : MonoBehaviour, IPointerEnterHandler, IPointerExitHa
 		ShopItem shopItem = FurnitureController.instance.GetShopItem();
 		if (item && shopItem)
 		{
+			if (ShopItem != null)
+				ReturnItem();
 			ShopItem = shopItem;
 			InstallGodMode(item);
 			FurnitureController.instance.ItemInstalled();

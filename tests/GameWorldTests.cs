@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 public class GameWorldTests : Play
@@ -35,6 +36,28 @@ public class GameWorldTests : Play
             Assert.Contains(npc, npc.apartment.roomers);
             Assert.True(done[npc].Count >= 2, npc.name + " did only " + string.Join(", ", done[npc]));
         }
+        NoErrors();
+    }
+
+    [Fact]
+    public void AFurnitureCellKnowsItsFlatLightsUpForAnItemAndGivesBackTheItemItReplaces()
+    {
+        NewGame();
+        var cell = Kit.Go("cell", Kit.Go("slot", Flat(1).transform.Find("Props")).transform).With<FurnitureCell>(c =>
+            (c.ShopButton, c.RemoveButton) = (Kit.Button(c.transform, "shop"), Kit.Button(c.transform, "remove")));
+        var spot = cell.gameObject.With<BoxCollider>();
+        GameObject.Find("Building").With<FurnitureController>();
+        Run("wait 0.1");
+        ShopItem Item() { var i = ScriptableObject.CreateInstance<ShopItem>(); typeof(ShopItem).GetField("m_Prefab").SetValue(i, Kit.Go("chair")); return i; }
+        var (first, second) = (Item(), Item());
+        Assert.True(cell.CanInstall());
+        FurnitureController.instance.InstallItem(first);
+        Assert.True(spot.enabled);
+        ((IPointerDownHandler)cell).OnPointerDown(null);
+        FurnitureController.instance.InstallItem(second);
+        Assert.False(spot.enabled);
+        ((IPointerDownHandler)cell).OnPointerDown(null);
+        Assert.Equal((second, 1), (cell.ShopItem, first.count));
         NoErrors();
     }
 }
