@@ -142,6 +142,11 @@ public class Player : BehaviourSingleton<Player>, SaveLoadHandler
         };
     }
 
+    void OnDestroy()
+    {
+        ExampleDialogueUI.CommandEvent -= OnDialogCommand;
+    }
+
     public void TakeItem(InventoryItemBase item)
     {
         bool stolen = IsItemStolen(item);
@@ -385,7 +390,7 @@ public class Player : BehaviourSingleton<Player>, SaveLoadHandler
 
         foreach (RaycastResult element in hits)
         {
-            if (1 << element.gameObject.layer == BlockingMask.value)
+            if ((1 << element.gameObject.layer & BlockingMask.value) != 0)
             {
                 return true;
             }
@@ -1861,7 +1866,7 @@ public class Player : BehaviourSingleton<Player>, SaveLoadHandler
         else if (command.Equals("nopenalties"))
         {
             Penalties = 0;
-            if(CurrentApartment.GetBoundedNpcs().Count > 0)
+            if(CurrentApartment && CurrentApartment.GetBoundedNpcs().Count > 0)
             {
                 MoveFromApartment(CurrentApartment);
             }

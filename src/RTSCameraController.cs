@@ -396,7 +396,7 @@ public class RTSCameraController : MonoBehaviour, SaveLoadHandler
 
 		foreach( RaycastResult result in results )
 		{
-			if( 1 << result.gameObject.layer == BlockingMask.value )
+			if( ( 1 << result.gameObject.layer & BlockingMask.value ) != 0 )
 				return true;
 		}
 

@@ -140,4 +140,14 @@ public class PlayerTests : Play
         Assert.Equal((money + 100, "camera_lvl0:2 tap_lvl0:1"), (Funds.instance.money, Listed()));
         NoErrors();
     }
+
+    [Fact]
+    public void LeavingTheGameForTheMenuReleasesThePlayerFromTheDialoguesCommands()
+    {
+        NewGame();
+        Run("click SceneGui/hud/menu", "click OverlappingWindows/InGameMenu/Exit", "click OverlappingWindows/ExitConfirmation/Yes", "wait 3");
+        var commands = (System.Delegate)typeof(Yarn.Unity.Example.ExampleDialogueUI).GetField("CommandEvent", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+        Assert.Equal("MainMenu", Scene);
+        Assert.DoesNotContain(commands.GetInvocationList(), d => d.Target is Player);
+    }
 }
