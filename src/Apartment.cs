@@ -419,7 +419,7 @@ public class Apartment : MonoBehaviour,
                 UpdateState();
             }
         }
-        else if (m_RentStripe)
+        else if (m_RepairStripe)
         {
             m_RepairStripe.fillAmount = 1f;
         }

@@ -73,7 +73,8 @@ public class Door : SelectableBehaviour, SaveLoadHandler
         {
             m_PeepConeScale = PeepCone.transform.localScale;
         }
-        m_Obstacle = DoorMesh.GetComponentInChildren<NavMeshObstacle>();
+        if (DoorMesh)
+            m_Obstacle = DoorMesh.GetComponentInChildren<NavMeshObstacle>();
 
         m_AudioSource = GetComponent<AudioSource>();
     }

@@ -43,6 +43,7 @@ public class SearchableProps : SelectableBehaviour, IPointerEnterHandler, IPoint
     }
     void OnDisable()
     {
+        Deselect();
         Repair();
     }
     public string GetName()
