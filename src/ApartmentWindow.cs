@@ -39,6 +39,7 @@ public class ApartmentWindow : MonoBehaviour
                     m_Roomers[index].text = string.Format(LC.T("$228"), npc.GetName(), LC.T(npc.Job.SreId, false), (int) npc.Stats.Loyalty);
                     index++;
                 }
+                m_Rent.text = string.Empty;
             }
             else
             {

@@ -30,6 +30,7 @@ public class CutsceneStart : MonoBehaviour
 	void Start ()
 	{
 		anim = this.GetComponent<Animator>();
+		m_SkipDelay = SkipDelay;
 
 		if (AnyKeyText)
 		{

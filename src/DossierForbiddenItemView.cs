@@ -80,9 +80,9 @@ public class DossierForbiddenItemView : DraggableDossierView<DossierItem>
                 }
                 else
                 {
-                    dropHandler.Drop(item);       
+                    var dropped = dropHandler.Drop(item);       
                     var dossier = GetComponentInParent<DossierView>();
-                    if (dossier != null)
+                    if (dossier != null && dropped)
                     {
                         dossier.RemoveItem(DropHandler<DossierItem>.draggingItem);
                     }

@@ -24,7 +24,7 @@ public static class PulseImageExtensions
 		image.GetComponent<CanvasRenderer>().SetAlpha(0.0f);
 		image.CrossFadeAlpha(1.0f, t1 + t2, true);
 
-		if (obj.gameObject.activeSelf)
+		if (obj.gameObject.activeInHierarchy)
 		{
 			obj.StartCoroutine(
 				Actions.Lerp( 

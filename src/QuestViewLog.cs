@@ -213,7 +213,7 @@ public class QuestViewLog : GroupedQuestView
 		if (quests == null || Quests == null)
 			return false;
 
-		Quests.Modify(quest =>
+		Quests.Intersect(quests).Modify(quest =>
 		{
 			quest.Completions.SelectMany(c => c.CompleteConditions)
 				.Where(c => c.complete)

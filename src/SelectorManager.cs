@@ -79,7 +79,7 @@ public class SelectorManager : BehaviourSingleton<SelectorManager>
         {
             m_Selected = true;
         }
-        else if (InputService.action.Action1.WasPressed)
+        if (InputService.action.Action1.WasPressed)
         {
             m_Buttons[m_CurrentId].onClick.Invoke();
         }

@@ -51,6 +51,7 @@ public class TelegramsController : MonoBehaviour
             if (pair.Key.isOn)
             {
                 pair.Key.gameObject.SetActive(false);
+                pair.Key.isOn = false;
                 Player.instance.inventory.Remove(pair.Value, false);
                 if (pair.Value.name.Equals(WinItem.name))
                 {

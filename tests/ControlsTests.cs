@@ -152,6 +152,19 @@ public class ControlsTests : Play
 
     static GuiManager Gui => GuiManager.instance;
     static string Focused => Gui.m_Closeable.Count > 0 ? Gui.m_Closeable.Peek().name : null;
+
+    [Fact]
+    public void WithTheStickAtRestThePadsActionButtonClicksTheSelectorsButton()
+    {
+        var selector = new GameObject("selector").AddComponent<SelectorManager>();
+        Run("wait 0.1"); // at the logo, which takes no input
+        var button = new GameObject("button").AddComponent<UnityEngine.UI.Button>();
+        int clicks = 0;
+        button.onClick.AddListener(() => clicks++);
+        selector.AddButtons(new System.Collections.Generic.List<UnityEngine.UI.Button> { button });
+        Run("pad Action1");
+        Assert.Equal(1, clicks);
+    }
     static string Cell => Gui.CurrentSelectable.GetComponent<ShopCell>().m_Item.name;
 
     [Fact]

@@ -41,6 +41,15 @@ public class MenuTests : Play
     }
 
     [Fact]
+    public void AButtonStillDownFromTheMenuCountsTheSkipDownBeforeItSkips()
+    {
+        Run("pad DPadDown", "pad Action1 1", "wait 1"); // New game by the pad, its button kept down into the cutscene
+        Run("hold Space 1.5"); // a key starts the cutscene; held, the countdown runs
+        Assert.Equal("Cutscene", Scene);
+        Assert.Equal("Scene: Game\n", Run("wait 2", "pad Action1 0", "wait 1"));
+    }
+
+    [Fact]
     public void WithoutSavesContinueAndLoadAreHidden()
     {
         var screen = Run("show");
