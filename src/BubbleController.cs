@@ -119,24 +119,25 @@ public class BubbleController : MonoBehaviour
 		if (m_Show > 0)
 		{
 			m_Show -= UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime;
-			SetAlpha(Mathf.SmoothStep(0, 1, (Time.time - m_StartTime) / FadeTime));
+			SetAlpha(Mathf.SmoothStep(0, 1, ((UnscaledTime ? Time.unscaledTime : Time.time) - m_StartTime) / FadeTime));
 		}
 		else if (m_Delay > 0)
 		{
 			SetAlpha(1.0f);
 			m_Delay -= UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime;
-			m_StartTime = Time.time;
+			m_StartTime = (UnscaledTime ? Time.unscaledTime : Time.time);
 		}
 		else if (m_Delay == -1f)
 		{
 			SetAlpha(1.0f);
+			m_StartTime = (UnscaledTime ? Time.unscaledTime : Time.time);
 		}
 		else
 		{
 			if (m_Hide > 0)
 			{
 				m_Hide -= UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime;
-				SetAlpha(Mathf.SmoothStep(1, 0, (Time.time - m_StartTime) / FadeTime));
+				SetAlpha(Mathf.SmoothStep(1, 0, ((UnscaledTime ? Time.unscaledTime : Time.time) - m_StartTime) / FadeTime));
 			}
 			else
 			{
@@ -224,7 +225,7 @@ public class BubbleController : MonoBehaviour
 		m_Delay = (_delay <= -2f) ? ShowDelay : _delay;
 		m_Icon[m_Type].GetComponent<Image>().sprite = _sprite;
 		m_Hide = FadeTime;
-		m_StartTime = Time.time;
+		m_StartTime = (UnscaledTime ? Time.unscaledTime : Time.time);
 		m_IsHidden = false;
 	}
 

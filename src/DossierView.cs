@@ -48,6 +48,7 @@ public class DossierView : MonoBehaviour
 		});
 
 		m_NpcDossier.unread = false;
+		m_CheatButton.onClick.RemoveAllListeners();
 		m_CheatButton.onClick.AddListener(() => {
 			foreach (Directive.ForbiddenObject obj in BehaviourSingleton<Directives>.instance.directives[0].ForbiddenObjects)
 				BehaviourSingleton<Dossier>.instance.AddItem(Npc, obj.Object);

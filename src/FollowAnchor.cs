@@ -66,7 +66,7 @@ public class FollowAnchor : MonoBehaviour
 	void LateUpdate()
 	{
 		// Index must lie within Cameras when the array is not empty, or the lookup throws.
-		if (Cameras.Length > 0)
+		if (Cameras.Length > 0 && MainCamera != null)
 		{
 			MainCamera.position = Cameras[Index].position;
 			MainCamera.rotation = Cameras[Index].rotation;

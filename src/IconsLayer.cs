@@ -177,7 +177,8 @@ public class IconsLayer : MonoBehaviour
 
 	public GameObject GetPointer(Transform _anchor)
 	{
-		return m_Pointers.FirstOrDefault(p => (p.Value.Anchor == _anchor)).Key.gameObject;
+		var pointer = m_Pointers.FirstOrDefault(p => (p.Value.Anchor == _anchor)).Key;
+		return pointer != null ? pointer.gameObject : null;
 	}
 
 	public void ShowNpcName(Npc npc)

@@ -87,6 +87,7 @@ public class MainMenuWindow : MonoBehaviour
 	void OnDestroy()
 	{
 		Localization.OnLocalizationChange -= UpdateLogo;
+		ServicesController.DlcInstalledEvent -= UpdateDlcButtons;
 		GuiManager.instance.CloseMiddle();
 	}
 

@@ -102,7 +102,7 @@ public class PlayerActionsUI : MonoBehaviour
 					UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(null);
 				}
 
-				if (!m_MoveX && InputService.action.LeftStickX)
+				if (!m_MoveX && Mathf.Abs(InputService.action.LeftStickX) > 0.5f)
 				{
 					bool right = InputService.action.LeftStickX > 0.5f;
 					bool left = InputService.action.LeftStickX < -0.5f;

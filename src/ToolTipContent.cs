@@ -97,7 +97,7 @@ public class ToolTipContent :  MonoBehaviour
         else
         {
             pivot.x = 1;
-            pos.x += m_CursorSize.x;
+            pos.x -= m_CursorSize.x;
         }
 
         float height = m_ImageTransform.sizeDelta.y;
