@@ -15,6 +15,11 @@ public class Dealer : MonoBehaviour {
         m_Npc = GetComponent<Npc>();    
     }
 
+    void OnDestroy()
+    {
+        ExampleDialogueUI.CommandEvent -= OnMessageEventHandler;
+    }
+
     void OnMessageEventHandler(string command, string[] args)
     {
         if (command == "show_dealer_inventory")

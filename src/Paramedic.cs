@@ -195,6 +195,11 @@ public class Paramedic : BehaviourSingleton<Paramedic>, SaveLoadHandler
         ExampleDialogueUI.CommandEvent += OnDialogCommand;
     }
 
+    void OnDestroy()
+    {
+        ExampleDialogueUI.CommandEvent -= OnDialogCommand;
+    }
+
     // Update is called once per frame
     void Update()
     {

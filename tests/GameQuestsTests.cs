@@ -147,6 +147,24 @@ public class GameQuestsTests : Play
         NoErrors();
     }
 
+    [Fact]
+    public void ADestroyedDealerPoliceOrParamedicTakesNoMoreCommandsFromTheDialogues()
+    {
+        NewGame();
+        // Destroyed, they no longer answer the commands of the phone's orders and of a talk to the dealer.
+        var (police, doctor) = (Police.instance, GameObject.Find("Paramedic").GetComponentInChildren<Npc>(true));
+        Object.Destroy(Tenant("Fat_Dealer").GetComponent<Dealer>());
+        Object.Destroy(police);
+        Object.Destroy(Paramedic.instance);
+        Call();
+        Call(1, 3); // arrest Ivan
+        Call(2, 6); // sanitation
+        Run("click Street/Fat_Dealer", "wait 8", "press Space", "wait 1", "click SceneGui/dialogue/container/options_right/option(Clone)#1", "wait 2");
+        Assert.DoesNotContain("npc_shop", Run("show"));
+        Assert.All(police.Cops.Append(doctor), c => Assert.False(c.gameObject.activeSelf));
+        NoErrors();
+    }
+
     // ---------- J13 directives ----------
 
     [Fact]
