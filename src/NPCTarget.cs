@@ -23,7 +23,7 @@ public class NPCFindTarget : NPCTarget
         if (npc == null || npc.CurrentApatment == null) return null;
 
         Npc[] npcs = npc.CurrentApatment.GetBoundedNpcs().Where(n => n != npc && n.IsAvailable())
-                                                         .Where(n => !Family || npc.apartment.roomers.Contains(n))
+                                                         .Where(n => !Family || npc.apartment != null && npc.apartment.roomers.Contains(n))
                                                          .Where(n => ((Man && n.Data.NpcKind == NPCData.NPCKind.Adult && n.Data.Gender == NPCData.NPCGender.Man) ||
                                                                       (Woman && n.Data.NpcKind == NPCData.NPCKind.Adult && n.Data.Gender == NPCData.NPCGender.Woman) ||
                                                                       (Child && n.Data.NpcKind == NPCData.NPCKind.Child) ||

@@ -1488,7 +1488,7 @@ IPointerClickHandler, IPointerEnterHandler, IPointerExitHandler, SaveLoadHandler
                 var npc = _collider.GetComponent<Npc>();
                 if (npc.Dead)
                 {
-                    ForceApplyAction(BalanceSingleton<GameSettings>.instance.m_CryAction, Misc.GetNearestValid(npc.transform.GetComponentsInChildren<WayPoint>(), transform.position, this).transform);
+                    ForceApplyAction(BalanceSingleton<GameSettings>.instance.m_CryAction, Misc.GetNearestValid(npc.transform.GetComponentsInChildren<WayPoint>(), transform.position, this)?.transform);
                     m_ReactionWaitTime = ReactionWaitTime;
                 }
             }

@@ -207,4 +207,26 @@ public class TenantsTests : Play
         Assert.Equal("near_tenant_woman", man.Target.name);
         NoErrors();
     }
+
+    [Fact]
+    public void ANeighbourWithNoFreeSpotByTheBodyCriesWhereHeStandsAndThePoliceAreStillCalled()
+    {
+        NewGame();
+        var (man, woman, dealer, candidate) = (Tenant("tenant_man"), Tenant("tenant_woman"), Tenant("Fat_Dealer"), Tenant("candidate"));
+        Phone(); // the first call: the Ministry introduces itself
+        Phone(2, 7); // about the tenants: poison flat 2
+        // The dealer, who has no flat of his own, shares hers; Ivan, a neighbour, stands beside her; Boris holds the one spot by her.
+        Flat(2).AddNpc(dealer);
+        man.GetComponent<UnityEngine.AI.NavMeshAgent>().Warp(woman.transform.position + new Vector3(2, 0, 0));
+        dealer.GetComponent<UnityEngine.AI.NavMeshAgent>().Warp(woman.transform.position + new Vector3(-1, 0, 0));
+        Run("wait 0.1");
+        Assert.Same(Flat(2), dealer.CurrentApatment);
+        Assert.Null(new NPCFindTarget { Family = true }.FindNpc(dealer)); // no flat of his, no family
+        var spot = woman.GetComponentInChildren<WayPoint>();
+        Until(() => { spot.Holder = candidate; return man.CurrentAction?.name == "cry"; });
+        Assert.True(woman.Dead);
+        Assert.Null(man.Target); // he cries where he stands
+        Assert.Equal(1, Police.instance.GetCallsCount<PoliceRemoveBody>()); // her death's callback went on to call the police
+        NoErrors();
+    }
 }

@@ -116,7 +116,7 @@ namespace NPCCallbacks {
             if (n.apartment != null) {
                 n.apartment.roomers.Where(npc => npc != n).Modify(npc => {
                     npc.ForceApplyAction(BalanceSingleton<GameSettings>.instance.m_CryAction,
-                        n.transform.GetComponentsInChildren<WayPoint>().GetNearestValid(npc.transform.position, npc).transform
+                        n.transform.GetComponentsInChildren<WayPoint>().GetNearestValid(npc.transform.position, npc)?.transform
                     );
                 });
             }
