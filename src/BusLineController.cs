@@ -164,7 +164,7 @@ public class BusLineController : MonoBehaviour, SaveLoadHandler
 
         var _names = (List<string>)data.Dequeue();
 
-        m_Npcs = _names.Select(uid => getByUid(uid)).ToList();
+        m_Npcs = _names.Select(uid => getByUid(uid)).Where(n => n != null).ToList();
 
         if (m_Npcs.Count > 0)
         {

@@ -18,13 +18,14 @@ public class AddItemToAppartment : QuestAction
     public override void Run()
     {
         var room = Apartment.GetAllApartments().FirstOrDefault(a => a.m_Settings.Equals(apartment));
+        if (room == null) { Debug.LogError("can't find apartment"); return; }
         if (props == null)
         {
             room.GetProps().RandomElement().Inventory.Add(Item);
         }
         else
         {
-            room.GetProps().FirstOrDefault(p => p.m_Settings.Equals(props)).Inventory.Add(Item);
+            room.GetProps().FirstOrDefault(p => p.m_Settings.Equals(props))?.Inventory.Add(Item);
         }
     }
 }
@@ -261,6 +262,7 @@ public class HandleNpcAction : QuestAction
     public override void Run()
     {
         Npc npc = Npc.GetAllNpcs().FirstOrDefault(n => n.Data.Equals(Data));
+        if (!npc) { Debug.LogError("can't find npc"); return; }
         switch (Type)
         {
             case HandleNpcActionType.Pause:
@@ -287,12 +289,13 @@ public class MoveinNpc : QuestAction
         var npcs = Npc.GetAllNpcs();
         if (OwnerU != null)
         {
-            rent = npcs.FirstOrDefault(n => n.Data.Equals(OwnerU)).apartment;
+            rent = npcs.FirstOrDefault(n => n.Data.Equals(OwnerU))?.apartment;
         }
         else if (ApartmentU != null)
         {
             rent = Apartment.GetAllApartments().FirstOrDefault(a => a.m_Settings.Equals(ApartmentU));
         }
+        if (rent == null) { Debug.LogError("can't find apartment"); return; }
         Npc candidate = npcs.FirstOrDefault(n => n.Data.Equals(Candidate));
         if (Force)
         {

@@ -6,7 +6,7 @@ public class Room : MonoBehaviour
     private Apartment m_Apartment;
 
     private bool m_PlayerWithin;
-    private bool m_NpcWithin;
+    private int m_NpcWithin;
 
     private bool m_PlayerSpy;
 
@@ -27,7 +27,7 @@ public class Room : MonoBehaviour
 
     public bool IsNpcWithin()
     {
-        return m_NpcWithin;
+        return m_NpcWithin > 0;
     }
 
     public bool Contains(Vector3 p)
@@ -54,7 +54,7 @@ public class Room : MonoBehaviour
     {
         if (other.CompareTag("NPC"))
         {
-            m_NpcWithin = true;
+            m_NpcWithin++;
         }
         if (other.CompareTag("Player") && !m_PlayerSpy && !m_PlayerWithin)
         {
@@ -68,7 +68,7 @@ public class Room : MonoBehaviour
     {
         if (other.CompareTag("NPC"))
         {
-            m_NpcWithin = false;
+            m_NpcWithin--;
         }
         if (other.CompareTag("Player") && !m_PlayerSpy && m_PlayerWithin)
         {
