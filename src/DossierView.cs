@@ -50,9 +50,9 @@ public class DossierView : MonoBehaviour
 		m_NpcDossier.unread = false;
 		m_CheatButton.onClick.RemoveAllListeners();
 		m_CheatButton.onClick.AddListener(() => {
-			foreach (Directive.ForbiddenObject obj in BehaviourSingleton<Directives>.instance.directives[0].ForbiddenObjects)
+			foreach (Directive.ForbiddenObject obj in BehaviourSingleton<Directives>.instance.directives[0].ForbiddenObjects ?? new Directive.ForbiddenObject[0])
 				BehaviourSingleton<Dossier>.instance.AddItem(Npc, obj.Object);
-			foreach (Directive.ForbiddenAction obj in BehaviourSingleton<Directives>.instance.directives[0].ForbiddenActions)
+			foreach (Directive.ForbiddenAction obj in BehaviourSingleton<Directives>.instance.directives[0].ForbiddenActions ?? new Directive.ForbiddenAction[0])
 				BehaviourSingleton<Dossier>.instance.AddAction(Npc, obj.Action);
 			foreach (NPCInterest interest in Npc.Data.Interests) {
 				foreach (InventoryItem item in interest.InventoryItems)
