@@ -148,6 +148,6 @@ public class PlayerTests : Play
         Run("click SceneGui/hud/menu", "click OverlappingWindows/InGameMenu/Exit", "click OverlappingWindows/ExitConfirmation/Yes", "wait 3");
         var commands = (System.Delegate)typeof(Yarn.Unity.Example.ExampleDialogueUI).GetField("CommandEvent", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
         Assert.Equal("MainMenu", Scene);
-        Assert.DoesNotContain(commands.GetInvocationList(), d => d.Target is Player);
+        Assert.DoesNotContain(commands?.GetInvocationList() ?? new System.Delegate[0], d => d.Target is Player); // the police, paramedic and dealer leave it too
     }
 }
