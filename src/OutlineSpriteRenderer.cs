@@ -209,11 +209,8 @@ public class OutlineSpriteRenderer : MonoBehaviour
                         }
                         if (i == m_MaskMaterialsBuffer.Length)
                         {
-                            System.Array.Resize(ref m_MaskMaterialsBuffer, i + m_MaskMaterialsSize);
-                            for (int k = i; k < m_MaskMaterialsBuffer.Length; k++)
-                            {
-                                m_MaskMaterialsBuffer[k] = new Material(GreenMaskShader);
-                            }
+                            System.Array.Resize(ref m_MaskMaterialsBuffer, i + 1);
+                            m_MaskMaterialsBuffer[i] = new Material(GreenMaskShader);
                         }
                         m_MaskMaterialsBuffer[i].mainTexture = r.sharedMaterials[j].mainTexture;
                         cb.DrawRenderer(r, m_MaskMaterialsBuffer[i++], j);

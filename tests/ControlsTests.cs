@@ -152,6 +152,7 @@ public class ControlsTests : Play
 
     static GuiManager Gui => GuiManager.instance;
     static string Focused => Gui.m_Closeable.Count > 0 ? Gui.m_Closeable.Peek().name : null;
+    static string Cell => Gui.CurrentSelectable.GetComponent<ShopCell>().m_Item.name;
 
     [Fact]
     public void WithTheStickAtRestThePadsActionButtonClicksTheSelectorsButton()
@@ -165,7 +166,6 @@ public class ControlsTests : Play
         Run("pad Action1");
         Assert.Equal(1, clicks);
     }
-    static string Cell => Gui.CurrentSelectable.GetComponent<ShopCell>().m_Item.name;
 
     [Fact]
     public void ThePadsButtonsOpenTheWindowsAndToggleTimeByThePadsMakeAndTheMouseFreesTheCursor()

@@ -236,10 +236,7 @@ public class PlatformTests : Play
             return b;
         }
         Assert.True(Promo(DateTime.Now.ToString("MM/dd/yy")).Banner.activeSelf);
-        var culture = CultureInfo.CurrentCulture;
-        CultureInfo.CurrentCulture = new CultureInfo("de-DE"); // its dates read 11.14.20
-        try { Assert.True(Promo(DateTime.Now.ToString("MM/dd/yy", CultureInfo.InvariantCulture)).Banner.activeSelf); }
-        finally { CultureInfo.CurrentCulture = culture; }
+        OnLocale("de-DE", () => Assert.True(Promo(DateTime.Now.ToString("MM/dd/yy", CultureInfo.InvariantCulture)).Banner.activeSelf)); // its dates read 11.14.20
         Assert.Equal("Banner", Scene);
         Promo("11/14/20");
         Assert.Equal("Scene: Logo\n", Run("wait 0.1"));
@@ -277,10 +274,7 @@ public class PlatformTests : Play
     public void OnAGermanLocaleAQuestSetsAnAnimatorFloatAsWritten()
     {
         var animator = Kit.Animator(new GameObject("Speaker"), "level:f");
-        var culture = CultureInfo.CurrentCulture;
-        CultureInfo.CurrentCulture = new CultureInfo("de-DE"); // a decimal comma
-        try { new SetAnimatorParams { Animator = animator, Params = new Dictionary<string, string> { { "level", "0.5" } } }.Run(); }
-        finally { CultureInfo.CurrentCulture = culture; }
+        OnLocale("de-DE", new SetAnimatorParams { Animator = animator, Params = new Dictionary<string, string> { { "level", "0.5" } } }.Run); // a decimal comma
         Assert.Equal(0.5f, animator.GetFloat("level"));
     }
 

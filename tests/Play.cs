@@ -92,6 +92,15 @@ public abstract class Play : IDisposable
     /// <summary>Saves by a development build's I+O+P and loads that save (the newest) from the in-game menu.</summary>
     protected void SaveAndLoad() => Run("press I+O+P", "wait 1", "click SceneGui/hud/menu", "click OverlappingWindows/InGameMenu/Load", "click OverlappingWindows/Saves/List0/LoadButtonTemplate(Clone)", "wait 2");
 
+    /// <summary>Runs the code as on a system of the given locale (a decimal comma, dates with dots), and goes back to the test's.</summary>
+    protected static void OnLocale(string name, Action code)
+    {
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo(name);
+        try { code(); }
+        finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+    }
+
     /// <summary>The one save's data file in the personal folder.</summary>
     protected static string SaveFile => Directory.GetFiles(Path.Combine(Home, "Documents", "DefaultCompany", "Game", "Saves"), "*.data").Single();
 }

@@ -165,10 +165,7 @@ public class SaveLoadTests : Play
         Assert.NotEqual(Host.Find("OverlappingWindows/Saves").GetComponent<SavesWindow>().DisabledButtonSprite, tab.GetComponent<UnityEngine.UI.Image>().overrideSprite);
 
         // With a decimal comma the save version still compares (the police's calls and the dossiers' finds are saved by it).
-        var culture = System.Globalization.CultureInfo.CurrentCulture;
-        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
-        try { Assert.True(SaveLoadData.CheckSavesVersion("2.3")); }
-        finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+        OnLocale("fr-FR", () => Assert.True(SaveLoadData.CheckSavesVersion("2.3")));
         NoErrors();
     }
 
