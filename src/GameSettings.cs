@@ -5,7 +5,6 @@ using FullInspector;
 using UnityEngine;
 using UnityEngine.Serialization;
 using UnityEngine.UI;
-using InspectorField = FullInspector.InspectorNameAttribute;
 
 public class GameSettings : BalanceSingleton<GameSettings>
 {
@@ -23,61 +22,61 @@ public class GameSettings : BalanceSingleton<GameSettings>
     [SerializeField]
     private readonly int initialStatePoints = 300;
 
-    [InspectorField("Длительность суток(мин)")] 
+    [InspectorName("Длительность суток(мин)")] 
     public readonly float dayLenght = 3;
-    [InspectorField("Час окончания дня"), Range(0, 24)] public int m_DayEndHour;
-    [InspectorField("Год")] public int m_StartYear = 1984;
-    [InspectorField("Месяц")][SerializeField] private int startMonth = 1;
-    [InspectorField("День")][SerializeField] private int startDay = 1;
-    [InspectorField("Час начала дня"), Range(0, 24)] public int m_DayStartHour = 6;
-    [InspectorField("Час рассвета"), Range(0, 24)] public int m_DawnHour = 6;
-    [InspectorField("Час заката"), Range(0, 24)] public int m_SundownHour = 18;
-    [InspectorField("Иконка поломки")] public Image m_BrokeIcon;
-    [InspectorField("WTF иконка")] public Sprite m_WTFIcon;
+    [InspectorName("Час окончания дня"), Range(0, 24)] public int m_DayEndHour;
+    [InspectorName("Год")] public int m_StartYear = 1984;
+    [InspectorName("Месяц")][SerializeField] private int startMonth = 1;
+    [InspectorName("День")][SerializeField] private int startDay = 1;
+    [InspectorName("Час начала дня"), Range(0, 24)] public int m_DayStartHour = 6;
+    [InspectorName("Час рассвета"), Range(0, 24)] public int m_DawnHour = 6;
+    [InspectorName("Час заката"), Range(0, 24)] public int m_SundownHour = 18;
+    [InspectorName("Иконка поломки")] public Image m_BrokeIcon;
+    [InspectorName("WTF иконка")] public Sprite m_WTFIcon;
     public float m_WTFDelay = 10f;
-    [InspectorField("Время проверки характеристики и рапорта")] public GameTime ReportCheckTime = new GameTime {seconds = 3600};
-    [InspectorField("Действие проверки шантажа")] public readonly NPCCheckBlackmailAction CheckBlackmailAction;
+    [InspectorName("Время проверки характеристики и рапорта")] public GameTime ReportCheckTime = new GameTime {seconds = 3600};
+    [InspectorName("Действие проверки шантажа")] public readonly NPCCheckBlackmailAction CheckBlackmailAction;
     public readonly ShopItems m_ShopItems;
     public readonly NPCTypesSettings m_NpcTypes;
     public InventoryItemsList GeneratedAllItems;
 
     #region NPCActions
-    [InspectorField("Действие на починку"), InspectorMargin(8), InspectorHeader("Глобальные NPCActions")]
+    [InspectorName("Действие на починку"), InspectorMargin(8), InspectorHeader("Глобальные NPCActions")]
     public NPCAction m_RepairedAction;
-    [InspectorField("Осмотреть")] public NPCAction m_SeeIt;
-    [InspectorField("Открыть дверь")] public NPCAction m_OpenDoorAction;
-    [InspectorField("Ругаться на игрока")] public NPCAction m_OffenceAction;
-    [InspectorField("Ненависть на игрока")] public NPCAction m_HatePlayer;
-    [InspectorField("Экшены для диалогов")] public NPCAction[] m_DialogueActions;
-    [InspectorField("Выезд из квартиры")] public NPCAction m_MoveOutAction;
-    [InspectorField("Выезд из квартиры (социальный)")] public NPCAction m_MoveOutSocialAction;
-    [InspectorField("Скорбь по ушедшим")] public NPCAction m_CryAction;
-    [InspectorField("Ждем полицейских")] public NPCAction m_WaitCops;
-    [InspectorField("Обнаружил пропажу")] public NPCAction m_SearchSomething;
-    [InspectorField("Что то случилось")] public NPCAction m_What;
+    [InspectorName("Осмотреть")] public NPCAction m_SeeIt;
+    [InspectorName("Открыть дверь")] public NPCAction m_OpenDoorAction;
+    [InspectorName("Ругаться на игрока")] public NPCAction m_OffenceAction;
+    [InspectorName("Ненависть на игрока")] public NPCAction m_HatePlayer;
+    [InspectorName("Экшены для диалогов")] public NPCAction[] m_DialogueActions;
+    [InspectorName("Выезд из квартиры")] public NPCAction m_MoveOutAction;
+    [InspectorName("Выезд из квартиры (социальный)")] public NPCAction m_MoveOutSocialAction;
+    [InspectorName("Скорбь по ушедшим")] public NPCAction m_CryAction;
+    [InspectorName("Ждем полицейских")] public NPCAction m_WaitCops;
+    [InspectorName("Обнаружил пропажу")] public NPCAction m_SearchSomething;
+    [InspectorName("Что то случилось")] public NPCAction m_What;
     #endregion
 
     #region NonConstants(0 - normal, 1 - easy, etc)
 
-    [InspectorField("ТЕКУЩАЯ СЛОЖНОСТЬ"), InspectorMargin(8), InspectorHeader("NON CONSTANT(0 - normal, 1 - easy, etc)")]    public int CURRENT_MODE;
-    [InspectorField("Плата за лечение"), InspectorMargin(8)]                                                                public readonly List<int> _HealthCost;
-    [InspectorField("Лимит краж")]                                                                                          public readonly List<int> _StealLimit;
-    [InspectorField("Коэффициент продажи")]                                                                                 public readonly List<int> _PriceCoef;
-    [InspectorField("Коэффициент покупки запрещёнки")]                                                                      public readonly List<int> _ForbiddenPriceCoef;
-    [InspectorField("Коэффициент продажи запрещёнки")]                                                                      public readonly List<float> _ForbiddenPriceCoefPlayer;
-    [InspectorField("Награда за собранную в досье информацию")]                                                             public readonly List<int> _InfoReward;
-    [InspectorField("Наказание за неверный рапорт")]                                                                        public readonly List<int> _ReportPenalty;
-    [InspectorField("Награда за верный рапорт")]                                                                            public readonly List<int> _ReportAward;
-    [InspectorField("Наказание за неверную характеристику")]                                                                public readonly List<int> _CharacteristicPenalty;
-    [InspectorField("Награда за верную характеристику")]                                                                    public readonly List<int> _CharacteristicAward;
-    [InspectorField("Коэффициент за каждую информацию в характеристике")]                                                   public readonly List<int> _CharacteristicAwardCoefficient;
-    [InspectorField("Плата за шантаж")]                                                                                     public readonly List<InventoryItemMoney> _BlackmailPaidItem;
+    [InspectorName("ТЕКУЩАЯ СЛОЖНОСТЬ"), InspectorMargin(8), InspectorHeader("NON CONSTANT(0 - normal, 1 - easy, etc)")]     public int CURRENT_MODE;
+    [InspectorName("Плата за лечение"), InspectorMargin(8)]                                                                 public readonly List<int> _HealthCost;
+    [InspectorName("Лимит краж")]                                                                                           public readonly List<int> _StealLimit;
+    [InspectorName("Коэффициент продажи")]                                                                                  public readonly List<int> _PriceCoef;
+    [InspectorName("Коэффициент покупки запрещёнки")]                                                                       public readonly List<int> _ForbiddenPriceCoef;
+    [InspectorName("Коэффициент продажи запрещёнки")]                                                                       public readonly List<float> _ForbiddenPriceCoefPlayer;
+    [InspectorName("Награда за собранную в досье информацию")]                                                              public readonly List<int> _InfoReward;
+    [InspectorName("Наказание за неверный рапорт")]                                                                         public readonly List<int> _ReportPenalty;
+    [InspectorName("Награда за верный рапорт")]                                                                             public readonly List<int> _ReportAward;
+    [InspectorName("Наказание за неверную характеристику")]                                                                 public readonly List<int> _CharacteristicPenalty;
+    [InspectorName("Награда за верную характеристику")]                                                                     public readonly List<int> _CharacteristicAward;
+    [InspectorName("Коэффициент за каждую информацию в характеристике")]                                                    public readonly List<int> _CharacteristicAwardCoefficient;
+    [InspectorName("Плата за шантаж")]                                                                                      public readonly List<InventoryItemMoney> _BlackmailPaidItem;
 
     #endregion
 
-    [InspectorField("Open"), InspectorMargin(8), InspectorHeader("Звуки дверей")]
+    [InspectorName("Open"), InspectorMargin(8), InspectorHeader("Звуки дверей")]
     public readonly ActionAudioSettings DoorOpen;
-    [InspectorField("Close")]                         public readonly ActionAudioSettings DoorClose;
+    [InspectorName("Close")]                          public readonly ActionAudioSettings DoorClose;
     [InspectorMargin(8)]                              public readonly List<DialogueVar> DialogueVariables;
 
     #region constant var Getters
