@@ -84,8 +84,8 @@ public class GameSettings : BalanceSingleton<GameSettings>
 
     public float FindDialogueVar(string name)
     {
-        var var = DialogueVariables.FirstOrDefault(v => v.name == name);
-        return var != null ? var.GetValue() : -1f;
+        var variable = DialogueVariables.FirstOrDefault(v => v.name == name);
+        return variable != null ? variable.GetValue() : -1f;
     }
     #endregion
 
