@@ -15,17 +15,17 @@ using System.Globalization;
 public static class Misc
 {
 
-	public static T RandomElement<T>(this IEnumerable<T> _enumerable)
+	public static T RandomElement<T>(this IEnumerable<T> _collection)
 	{
 		// Null or empty input returns default(T) instead of throwing; otherwise the sequence is
 		// copied to an array and one index is drawn.
-		if(_enumerable == null || !_enumerable.Any())
+		if(_collection == null || !_collection.Any())
 		{
 			return default(T);
 		}
 		else
 		{
-			return RandomElement(_enumerable.ToArray());
+			return RandomElement(_collection.ToArray());
 		}
 	}
 
@@ -64,7 +64,6 @@ public static class Misc
     {
         int hours = seconds / 3600;
         int minutes = (seconds / 60) % 60;
-        int secs = seconds % 60;
 
         string timeString = string.Empty;
         timeString += hours.ToString("00") + ":";
@@ -122,10 +121,10 @@ public static class Misc
 		if (hasPath && path.status == UnityEngine.AI.NavMeshPathStatus.PathComplete)
 		{
 			float dist = 0.0f;
-			int numcorn = path.corners.Length;
-			if (numcorn > 1)
+			int cornerCount = path.corners.Length;
+			if (cornerCount > 1)
 			{
-				for (int i = 1; i < numcorn; i++)
+				for (int i = 1; i < cornerCount; i++)
 				{
 					dist += Vector3.Distance(path.corners[i], path.corners[i - 1]);
 				}
@@ -283,13 +282,13 @@ public static class Misc
 	/// </summary>
 	public static string ToString(this System.DateTime _this, bool withTime)
 	{
-		string str;
+		string format;
 		if (!withTime)
-			str = "d";
+			format = "d";
 		else
-			str = "G";
-		var ci = new CultureInfo(Localization.instance.currentLanguage.ToCultureName());
-		return _this.ToString(str,ci);
+			format = "G";
+		var culture = new CultureInfo(Localization.instance.currentLanguage.ToCultureName());
+		return _this.ToString(format,culture);
 	}
 	
 	/// <summary>
@@ -396,9 +395,9 @@ public static class Misc
 	/// </summary>
 	public static T InstantiateWithUniqueName<T>(this T objectToInstantiate) where T : Object
 	{
-		var obj = Object.Instantiate(objectToInstantiate);
-		obj.name = obj.name + obj.GetInstanceID();
-		return obj;
+		var clone = Object.Instantiate(objectToInstantiate);
+		clone.name = clone.name + clone.GetInstanceID();
+		return clone;
 	}
 
 	public static bool Is<T> ( this object _this )
@@ -411,8 +410,8 @@ public static class Misc
 		return !Is<T>(_this);
 	}
 
-	static bool IsInScene < T >( T obj ) where T : MonoBehaviour
+	static bool IsInScene < T >( T behaviour ) where T : MonoBehaviour
 	{
-		return obj.gameObject.scene.rootCount > 0;
+		return behaviour.gameObject.scene.rootCount > 0;
 	}
 }
