@@ -80,8 +80,7 @@ public static class SaveLoadManager
 
     public static string GetUID(this GameObject _object)
     {
-        var _component = _object.GetComponent<UniqueId>();
-        return _component.UID;
+        return _object.GetComponent<UniqueId>().UID;
     }
 
     public static void Handle(this SaveLoadHandler handler)
@@ -114,9 +113,9 @@ public static class SaveLoadManager
                 var components = (h as MonoBehaviour).GetComponent<SaveLoadComponents>();
                 if (components)
                 {
-                    var values_data = new Queue<object>();
-                    components.OnSave(values_data);
-                    values.Add(m_ComponentsPrefix + h.HandlerID(), values_data);
+                    var componentsData = new Queue<object>();
+                    components.OnSave(componentsData);
+                    values.Add(m_ComponentsPrefix + h.HandlerID(), componentsData);
                 }
             }
 
@@ -306,11 +305,11 @@ public static class SaveLoadManager
                 if (h is MonoBehaviour)
                 {
                     var components = (h as MonoBehaviour).GetComponent<SaveLoadComponents>();
-                    var h_id_prefix = m_ComponentsPrefix + h.HandlerID();
+                    var componentsId = m_ComponentsPrefix + h.HandlerID();
 
-                    if (components && values.ContainsKey(h_id_prefix))
+                    if (components && values.ContainsKey(componentsId))
                     {
-                        components.OnLoad(values[h_id_prefix]);
+                        components.OnLoad(values[componentsId]);
                     }
                 }
             }
