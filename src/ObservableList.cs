@@ -141,12 +141,10 @@ public class ObservableList<T> : IList<T>, IObservableCollection, IObservableCol
             pars.Add(op);
             pars.Add(items);
 
-            var del = (Delegate)ChangedEvent;
-
             // Each subscriber is invoked separately. Delegates with a static or non-Unity target,
             // or whose Unity object has been destroyed, are skipped because Unity's boolean
             // conversion is false for them.
-            del
+            ChangedEvent
                 .GetInvocationList()
                 .Where(d => d.Target is UnityEngine.Object && d.Target as UnityEngine.Object)
                 .Modify(d => d.DynamicInvoke(pars.ToArray()));
