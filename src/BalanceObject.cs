@@ -27,8 +27,8 @@ public class BalanceObject : FullInspector.BaseScriptableObject
         if (obj == null)
             return false;
 
-        var dObject = obj as BalanceObject;
-        return dObject && Equals(dObject);
+        var other = obj as BalanceObject;
+        return other && Equals(other);
     }
 
     public bool Equals(BalanceObject obj)
