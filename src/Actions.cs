@@ -59,18 +59,17 @@ public static class Actions
 	
 	public static IEnumerator SmoothDamp(this Transform transform, Vector3 position, float time, CompleteDelegate complete = null)
 	{
-		Vector3 startPosition = transform.localPosition;
 		Vector3 vel = new Vector3();
 
 		// Stops when every axis is within Mathf.Approximately of the target or the damping
 		// velocity has dropped to about zero, then snaps onto the target; time is SmoothDamp's
 		// smoothing time, not a fixed duration.
-		bool check = Misc.Approximately(position, transform.localPosition);
-		while (!check)
+		bool settled = Misc.Approximately(position, transform.localPosition);
+		while (!settled)
 		{
 			transform.localPosition = Vector3.SmoothDamp(transform.localPosition, position, ref vel, time);
 			yield return new YieldInstruction();
-			check = ( Misc.Approximately(position, transform.localPosition) || Misc.Approximately(vel,Vector3.zero));
+			settled = ( Misc.Approximately(position, transform.localPosition) || Misc.Approximately(vel,Vector3.zero));
 		}
 		transform.localPosition = position;
 		if (complete != null)
