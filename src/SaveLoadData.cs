@@ -69,9 +69,9 @@ public class SaveLoadData
         name = meta[1] as string;
         file = meta[2] as string;
         preview = meta[3] as byte[];
-        int md;
-        if (meta.Length >= 5 && Int32.TryParse(meta[4].ToString(), out md))
-            mode = md;
+        int savedMode;
+        if (meta.Length >= 5 && Int32.TryParse(meta[4].ToString(), out savedMode))
+            mode = savedMode;
         else
             mode = 0;
         chapter = Array.IndexOf(VALID_VERSIONS, version) >= Array.IndexOf(VALID_VERSIONS, VERSION_CHAPTERS) ? (ChaptersSettings.Chapters)Convert.ToInt32(meta[5]) : ChaptersSettings.Chapters.Main;
