@@ -109,8 +109,8 @@ public class TimeManager : BehaviourSingleton<TimeManager>, SaveLoadHandler
 
 	public DateTime GetDate(int day)
 	{
-		DateTimeOffset d = new DateTimeOffset(BalanceSingleton<GameSettings>.instance.m_StartYear, BalanceSingleton<GameSettings>.instance.StartMonth, BalanceSingleton<GameSettings>.instance.StartDay, BalanceSingleton<GameSettings>.instance.m_DayStartHour, 0, 0, TimeSpan.Zero);
-		return d.AddDays(day - 1).DateTime;
+		DateTimeOffset firstDay = new DateTimeOffset(BalanceSingleton<GameSettings>.instance.m_StartYear, BalanceSingleton<GameSettings>.instance.StartMonth, BalanceSingleton<GameSettings>.instance.StartDay, BalanceSingleton<GameSettings>.instance.m_DayStartHour, 0, 0, TimeSpan.Zero);
+		return firstDay.AddDays(day - 1).DateTime;
 	}
 
 	void Update()
