@@ -12,16 +12,16 @@ public class HueCube : MonoBehaviour
   private void Start()
   {
     this.pb = pb_Shape_Generator.CubeGenerator(Vector3.one);
-    int length = this.pb.sharedIndices.Length;
-    Color[] colorArray = new Color[length];
-    for (int index = 0; index < length; ++index)
-      colorArray[index] = HueCube.HSVtoRGB((float) index / (float) length * 360f, 1f, 1f);
+    int groupCount = this.pb.sharedIndices.Length;
+    Color[] groupColors = new Color[groupCount];
+    for (int group = 0; group < groupCount; ++group)
+      groupColors[group] = HueCube.HSVtoRGB((float) group / groupCount * 360f, 1f, 1f);
     Color[] colors = this.pb.colors;
-    for (int index1 = 0; index1 < this.pb.sharedIndices.Length; ++index1)
+    for (int group = 0; group < this.pb.sharedIndices.Length; ++group)
     {
       // Every vertex index in a shared group gets the same colour, so coincident vertices match.
-      foreach (int index2 in this.pb.sharedIndices[index1].array)
-        colors[index2] = colorArray[index1];
+      foreach (int vertex in this.pb.sharedIndices[group].array)
+        colors[vertex] = groupColors[group];
     }
     this.pb.SetColors(colors);
     this.pb.Refresh();
@@ -29,13 +29,13 @@ public class HueCube : MonoBehaviour
 
   private static Color HSVtoRGB(float h, float s, float v)
   {
-    if ((double) s == 0.0)
+    if (s == 0f)
       return new Color(v, v, v, 1f);
     h /= 60f;
-    float f = h - (float) (int) Mathf.Floor(h);
-    float num1 = v * (1f - s);
-    float num2 = v * (1f - s * f);
-    float num3 = v * (1f - s * (1f - f));
+    float f = h - Mathf.Floor(h);
+    float p = v * (1f - s);
+    float q = v * (1f - s * f);
+    float t = v * (1f - s * (1f - f));
     float r;
     float g;
     float b;
@@ -45,33 +45,33 @@ public class HueCube : MonoBehaviour
     {
       case 0:
         r = v;
-        g = num3;
-        b = num1;
+        g = t;
+        b = p;
         break;
       case 1:
-        r = num2;
+        r = q;
         g = v;
-        b = num1;
+        b = p;
         break;
       case 2:
-        r = num1;
+        r = p;
         g = v;
-        b = num3;
+        b = t;
         break;
       case 3:
-        r = num1;
-        g = num2;
+        r = p;
+        g = q;
         b = v;
         break;
       case 4:
-        r = num3;
-        g = num1;
+        r = t;
+        g = p;
         b = v;
         break;
       default:
         r = v;
-        g = num1;
-        b = num2;
+        g = p;
+        b = q;
         break;
     }
     return new Color(r, g, b, 1f);
