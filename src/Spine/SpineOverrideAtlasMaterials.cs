@@ -56,8 +56,8 @@ namespace Spine
 				ExposedList<Slot> drawOrder = _skeletonRenderer.skeleton.drawOrder;
 				// True means the overrides must be rebuilt: either none exist yet or the slot
 				// count changed.
-				bool flag = _attachmentOverrides == null || _attachmentOverrides.Length != drawOrder.Count;
-				if (flag)
+				bool rebuild = _attachmentOverrides == null || _attachmentOverrides.Length != drawOrder.Count;
+				if (rebuild)
 				{
 					_attachmentOverrides = new AttachmentOverride[drawOrder.Count];
 				}
@@ -71,7 +71,7 @@ namespace Spine
 				{
 					Slot slot = drawOrder.Items[i];
 					Attachment attachment = slot.attachment;
-					if (!flag)
+					if (!rebuild)
 					{
 						if (_attachmentOverrides[i] == null)
 						{
