@@ -153,26 +153,26 @@ namespace TheAbyssNet
 
 		public static string GetLibraryVersion()
 		{
-			byte[] array = new byte[64];
-			long num = CheckResult(TheAbyssNative.GetLibraryVersion(array, (uint)array.Length));
+			byte[] buffer = new byte[64];
+			long length = CheckResult(TheAbyssNative.GetLibraryVersion(buffer, (uint)buffer.Length));
 			// The result is the character count written. A result of 5 keeps the first five
 			// characters and drops the rest of the 64-byte buffer.
-			return Encoding.ASCII.GetString(array).Substring(0, (int)num);
+			return Encoding.ASCII.GetString(buffer).Substring(0, (int)length);
 		}
 
 		public string BeginGameSession()
 		{
-			byte[] array = new byte[64];
-			long num = CheckResult(TheAbyssNative.BeginGameSession(array, (uint)array.Length));
-			return Encoding.ASCII.GetString(array).Substring(0, (int)num);
+			byte[] buffer = new byte[64];
+			long length = CheckResult(TheAbyssNative.BeginGameSession(buffer, (uint)buffer.Length));
+			return Encoding.ASCII.GetString(buffer).Substring(0, (int)length);
 		}
 
 		public string GetSdkAuthorizationToken()
 		{
-			byte[] array = new byte[128];
+			byte[] buffer = new byte[128];
 			// Reads the reconnect token into a 128-byte buffer.
-			long num = CheckResult(TheAbyssNative.GetReconnectToken(array, (uint)array.Length));
-			return Encoding.ASCII.GetString(array).Substring(0, (int)num);
+			long length = CheckResult(TheAbyssNative.GetReconnectToken(buffer, (uint)buffer.Length));
+			return Encoding.ASCII.GetString(buffer).Substring(0, (int)length);
 		}
 
 		public void Shutdown()
@@ -221,16 +221,16 @@ namespace TheAbyssNet
 
 		public string GetUserNickname()
 		{
-			byte[] array = new byte[512];
-			long num = CheckResult(TheAbyssNative.GetUserNickname(array, (uint)array.Length));
-			return Encoding.ASCII.GetString(array).Substring(0, (int)num);
+			byte[] buffer = new byte[512];
+			long length = CheckResult(TheAbyssNative.GetUserNickname(buffer, (uint)buffer.Length));
+			return Encoding.ASCII.GetString(buffer).Substring(0, (int)length);
 		}
 
 		public string GetOpenIdConnectToken()
 		{
-			byte[] array = new byte[1024];
-			long num = CheckResult(TheAbyssNative.GetOpenIdConnectToken(array, (uint)array.Length));
-			return Encoding.ASCII.GetString(array).Substring(0, (int)num);
+			byte[] buffer = new byte[1024];
+			long length = CheckResult(TheAbyssNative.GetOpenIdConnectToken(buffer, (uint)buffer.Length));
+			return Encoding.ASCII.GetString(buffer).Substring(0, (int)length);
 		}
 
 		public event InvoiceStatusEventHandler InvoiceStatusChanged;
