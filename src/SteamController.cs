@@ -138,10 +138,10 @@ public class SteamController : BaseBehavior, IServiceController, IAchievementsCo
 		// closing does nothing.
 		if (pCallback.m_bActive != 0)
 		{
-			SceneGui instance = BehaviourSingleton<SceneGui>.instance;
-			if ((bool)instance)
+			SceneGui sceneGui = BehaviourSingleton<SceneGui>.instance;
+			if (sceneGui)
 			{
-				instance.m_IngameMenu.Show();
+				sceneGui.m_IngameMenu.Show();
 			}
 		}
 	}
@@ -161,7 +161,7 @@ public class SteamController : BaseBehavior, IServiceController, IAchievementsCo
 		{
 			if (SteamManager.Initialized && !string.IsNullOrEmpty(id))
 			{
-				bool flag = SteamUserStats.SetAchievement(id);
+				SteamUserStats.SetAchievement(id);
 				// Cleared whatever SetAchievement returned, so the next Update stores stats.
 				m_StoreStats = false;
 			}
