@@ -115,24 +115,24 @@ public class LocalizedText : Text {
     void UpdateIcons() {
         m_Icons.Clear();
         var images = GetComponentsInChildren<Image>();
-        var d = images.GroupBy(img => img.name).ToDictionary(k => k.Key, k => k.First());
+        var imagesByName = images.GroupBy(img => img.name).ToDictionary(k => k.Key, k => k.First());
 
         int offset = 0;
         int i = 1;
         foreach (Match m in m_IconTag.Matches(localizedText)) {
             var name = m.GetStringValue(1);
-            if (string.IsNullOrEmpty(name) || !d.ContainsKey(name)) {
+            if (string.IsNullOrEmpty(name) || !imagesByName.ContainsKey(name)) {
                 Debug.LogError("Can't get image with name " + name);
                 continue;
             }
 
-            var m_Image = d[name];
+            var image = imagesByName[name];
 
-            var iconSetting = m_Image.GetComponent<TextIconSettings>();
+            var iconSetting = image.GetComponent<TextIconSettings>();
 
             var icon = new Icon
                        {
-				Image = m_Image,
+				Image = image,
 				Scale = iconSetting == null ? Vector2.one : iconSetting.scale,
 				Offset = iconSetting == null ? Vector2.zero : iconSetting.offset,
 				VertexIndex = (m.Index - offset) * 4 + 3
