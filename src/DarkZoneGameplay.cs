@@ -1,6 +1,6 @@
 /*
  * Temporarily hides a dark zone while the player, a cop, a paramedic, or an NPC busy with an
- * action of priority above HIGH stands in its trigger. Each physics step spent inside restarts a
+ * important action stands in its trigger. Each physics step spent inside restarts a
  * five-second hidden period. Once that period runs out, the zone shows itself again and runs any
  * queued callbacks. Hide and Show only act on a real change of state, and they keep the
  * DarkZoneController registration, the tag and the layer in step.
