@@ -17,8 +17,7 @@ public class SpineAudioProxy : BaseBehavior
 
     void Start()
     {
-        var sa = GetComponent<SkeletonAnimation>();
-        sa.state.Event += OnEvent;
+        GetComponent<SkeletonAnimation>().state.Event += OnEvent;
 
         m_Audio = GetComponent<AudioSource>();
     }
