@@ -108,10 +108,10 @@ public class SteamController : BaseBehavior, IServiceController, IAchievementsCo
 	/// </summary>
 	private void UpdateAutoUnlocks()
 	{
-		bool pbAchieved = default(bool);
+		bool achieved;
 		foreach (ServicesSettings.MappingId item in m_Settings.AutoUnlockedMap)
 		{
-			if (SteamUserStats.GetAchievement(item.Key, out pbAchieved) && pbAchieved)
+			if (SteamUserStats.GetAchievement(item.Key, out achieved) && achieved)
 			{
 				UnlockAchievement(item.Value);
 			}
