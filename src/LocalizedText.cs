@@ -90,7 +90,7 @@ public class LocalizedText : Text {
 
         m_Icons.Modify(icon => {
             var idx = icon.VertexIndex;
-            var l = idx - 3;
+            var firstVertex = idx - 3;
             var rt = icon.Image.rectTransform;
             var size = rt.sizeDelta;
             if (idx < toFill.currentVertCount) {
@@ -99,10 +99,10 @@ public class LocalizedText : Text {
                 rt.anchoredPosition = new Vector2(vert.position.x + size.x/2, vert.position.y + size.y/2) +
                                       icon.Offset;
 
-                toFill.PopulateUIVertex(ref vert, l);
+                toFill.PopulateUIVertex(ref vert, firstVertex);
                 Vector3 pos = vert.position;
 
-                for (var i = idx; i > l; i--) {
+                for (var i = idx; i > firstVertex; i--) {
                     toFill.PopulateUIVertex(ref vert, idx);
                     vert.position = pos;
 
