@@ -77,13 +77,13 @@ public class InventoryWindow : InventoryDropHandler
 		{
 			EventSystem.current.SetSelectedGameObject(null);
 		}
-		bool @bool = this.m_Animator.GetBool("visible");
-		if (show && !@bool)
+		bool wasVisible = this.m_Animator.GetBool("visible");
+		if (show && !wasVisible)
 		{
 			base.GetComponent<CloseableWindow>().AddToStack();
 			GuiManager.instance.FocusLeft(this.m_WindowOutline, true, true);
 		}
-		else if (!show && @bool)
+		else if (!show && wasVisible)
 		{
 			base.GetComponent<CloseableWindow>().RemoveFromStack();
 			GuiManager.instance.CloseLeft();
@@ -104,8 +104,7 @@ public class InventoryWindow : InventoryDropHandler
 		InventoryItemView[] inventoryItems = this.InventoryItems;
 		for (int i = 0; i < inventoryItems.Length; i++)
 		{
-			InventoryItemView inventoryItemView = inventoryItems[i];
-			inventoryItemView.m_BuyButton.SetActive(true);
+			inventoryItems[i].m_BuyButton.SetActive(true);
 		}
 	}
 
@@ -114,8 +113,7 @@ public class InventoryWindow : InventoryDropHandler
 		InventoryItemView[] inventoryItems = this.InventoryItems;
 		for (int i = 0; i < inventoryItems.Length; i++)
 		{
-			InventoryItemView inventoryItemView = inventoryItems[i];
-			inventoryItemView.m_BuyButton.SetActive(false);
+			inventoryItems[i].m_BuyButton.SetActive(false);
 		}
 	}
 
@@ -150,8 +148,8 @@ public class InventoryWindow : InventoryDropHandler
 
 	protected override void OnDragEnter()
 	{
-		InventoryItemView[] componentsInChildren = base.GetComponentsInChildren<InventoryItemView>();
-		if (componentsInChildren.Count((InventoryItemView i) => i.item.Equals(DropHandler<InventoryItemBase>.draggingItem)) == 0)
+		InventoryItemView[] itemViews = base.GetComponentsInChildren<InventoryItemView>();
+		if (itemViews.Count((InventoryItemView i) => i.item.Equals(DropHandler<InventoryItemBase>.draggingItem)) == 0)
 		{
 			this.m_SelectEffect.enabled = true;
 		}

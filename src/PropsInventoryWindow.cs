@@ -122,8 +122,8 @@ public class PropsInventoryWindow : InventoryDropHandler
 
 	protected override void OnDragEnter()
 	{
-		InventoryItemView[] componentsInChildren = base.GetComponentsInChildren<InventoryItemView>();
-		if (componentsInChildren.Count((InventoryItemView i) => i.item.Equals(DropHandler<InventoryItemBase>.draggingItem)) == 0)
+		InventoryItemView[] itemViews = base.GetComponentsInChildren<InventoryItemView>();
+		if (itemViews.Count((InventoryItemView i) => i.item.Equals(DropHandler<InventoryItemBase>.draggingItem)) == 0)
 		{
 			this.m_SelectEffect.enabled = true;
 		}
