@@ -6,7 +6,7 @@ public class GuiBinder : MonoBehaviour {
 
 	public void Init(){
 		if (gui == null && m_GuiPrefab != null){
-			gui = (GameObject) Instantiate(m_GuiPrefab);
+			gui = Instantiate(m_GuiPrefab);
 
 			gui.transform.parent = BehaviourSingleton<SceneGui>.instance.transform;
 			gui.transform.localScale = new Vector3(1, 1, 1);

@@ -66,11 +66,11 @@ public class TelegramsController : MonoBehaviour
         }
     }
 
-    public void ShowNext(int _day)
+    public void ShowNext(int day)
     {
         gameObject.SetActive(true);
         TimeManager.instance.Pause(true);
-        var telegram = Telegrams[_day - 1];
+        var telegram = Telegrams[day - 1];
         MainText.text = LC.T(telegram.MainText, false) +
             (m_Money <= 0 ? LC.T(telegram.ThanksText, false) : LC.T(telegram.TroubleText, false));
 
@@ -83,7 +83,7 @@ public class TelegramsController : MonoBehaviour
 
         foreach (var item in telegram.Items)
         {
-            var toggle = (Toggle)Instantiate(ItemSample);
+            var toggle = Instantiate(ItemSample);
             toggle.transform.Find("Image").GetComponent<Image>().sprite = item.icon;
             toggle.transform.Find("Label").GetComponent<Text>().text = LC.T(item.Name, false);
             toggle.transform.SetParent(ItemSample.transform.parent);
@@ -94,9 +94,9 @@ public class TelegramsController : MonoBehaviour
 
         foreach (var pair in Items)
         {
-            bool enabled = Player.instance.inventory.Find(pair.Value.name) != null;
-            pair.Key.interactable = enabled;
-            pair.Key.transform.Find("enable").gameObject.SetActive(!enabled);
+            bool owned = Player.instance.inventory.Find(pair.Value.name) != null;
+            pair.Key.interactable = owned;
+            pair.Key.transform.Find("enable").gameObject.SetActive(!owned);
         }
     }
 }
