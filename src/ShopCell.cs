@@ -77,11 +77,10 @@ public class ShopCell : MonoBehaviour, IGamepadSelectable {
         }
         else if (m_Item is InventoryItemFurniture)
         {
-            InventoryItemFurniture iDef = m_Item as InventoryItemFurniture;
             var npcs = Npc.GetAllNpcs();
-            foreach (var it in npcs)
+            foreach (var npc in npcs)
             {
-                if (it.Settler)
+                if (npc.Settler)
                 {
                     show = true;
                 }
@@ -168,7 +167,7 @@ public class ShopCell : MonoBehaviour, IGamepadSelectable {
 
     void ShowDescription( bool _value, bool brief = false)
     {
-        Sprite spr = null;
+        Sprite sprite = null;
         string name = string.Empty;
         string desc = string.Empty;
 
@@ -176,11 +175,11 @@ public class ShopCell : MonoBehaviour, IGamepadSelectable {
         // HasSelectedItem.
         if (_value)
         {
-            spr = m_Item.Preview;
+            sprite = m_Item.Preview;
             name = LC.T(m_Item.Name);
             desc = LC.T(m_Item.Description);
         }
-        m_ShopWindow.ShowDescription(spr, name, desc, brief);
+        m_ShopWindow.ShowDescription(sprite, name, desc, brief);
     }
 
     public void OnPointerEnter()

@@ -47,12 +47,11 @@ public class ShopWindow : MonoBehaviour {
                 var cell = go.GetComponent<ShopCell>();
                 cell.m_Item = item;
                 m_Cells.Add(cell);
-                var toggleDis = cell.m_SelectButtonDisabled; 
                 // The window's group is set here, though ShopCell.Start later assigns both toggles
                 // to the SceneGui group.
                 ToggleGroup group = GetComponent<ToggleGroup>();
                 cell.m_SelectButton.group = group;
-                toggleDis.group = group;
+                cell.m_SelectButtonDisabled.group = group;
             }
         }
     }
