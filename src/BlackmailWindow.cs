@@ -46,9 +46,9 @@ public class BlackmailWindow : DropHandler<DossierItem>
 				m_DatesList.options.Add(date);
 		}
 
-		string settings_test = String.Format(m_PlaceText.text, BalanceSingleton<GameSettings>.instance.BlackmailPaidItem.Nominal);
+		string placeText = String.Format(m_PlaceText.text, BalanceSingleton<GameSettings>.instance.BlackmailPaidItem.Nominal);
 		m_PlaceText.localizeAllMatches = false;
-		m_PlaceText.text = settings_test;
+		m_PlaceText.text = placeText;
 
 		m_ItemsList.SetDataSource<DossierForbiddenItemView, DossierItem>(m_Items, (DossierForbiddenItemView view, DossierItem item) => { view.Init(item, true); });
 

@@ -78,7 +78,7 @@ public class Book : BehaviourSingleton<Book>
         };
 
         m_DossierApartmentsList.Clear();
-        foreach (var apartment in m_Apartments.Where(aa => aa.m_Settings.m_Visible))
+        foreach (var apartment in m_Apartments.Where(a => a.m_Settings.m_Visible))
         {
             var item = m_DossierApartmentsList.CreateItem<DossierApartmentInfo>(null);
             item.SetApartment(apartment);
@@ -358,9 +358,9 @@ public class Book : BehaviourSingleton<Book>
     private void OnDirectiveAdded(Directive d)
     {
         m_DirectivesButtonAnimator.SetTrigger("Show");
-        foreach (Transform list in m_DirectivesList.transform)
+        foreach (Transform child in m_DirectivesList.transform)
         {
-            list.GetComponent<DirectiveView>().UpdateBack(d);
+            child.GetComponent<DirectiveView>().UpdateBack(d);
         }
     }
 

@@ -50,9 +50,9 @@ public class CharacteristicsWindow : DropHandler<DossierInterest>
 		UpdateFamilyList(null);
 
 		m_InterestsList.SetDataSource<DossierInterestView, DossierInterest>(m_Interests,
-		(view, i) =>
+		(view, interest) =>
 		{
-			view.Init(i, true);
+			view.Init(interest, true);
 		}, false);
 
 		UpdateState(0);

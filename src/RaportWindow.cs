@@ -41,10 +41,10 @@ public class RaportWindow : DropHandler<DossierItem>
         foreach (var directive in BehaviourSingleton<Directives>.instance.publishedDirectives)
         {
             m_DirectivesList.options.Add(new DropdownEx.OptionData(directive.number.ToString()));
-            var item = new DropdownEx.OptionData(Misc.ToString(directive.Date, false));
-            if(!m_DatesList.options.Contains(item))
+            var date = new DropdownEx.OptionData(Misc.ToString(directive.Date, false));
+            if(!m_DatesList.options.Contains(date))
             {
-                m_DatesList.options.Add(item);
+                m_DatesList.options.Add(date);
             }
         }
         m_ItemsList.SetDataSource(m_Items, (DossierForbiddenItemView view, DossierItem item) =>
