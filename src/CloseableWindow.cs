@@ -27,11 +27,11 @@ public class CloseableWindow : MonoBehaviour
 
 		if (InputService.IsGamepad())
 		{
-			Selectable b = GetComponentsInChildren<Selectable>()
+			Selectable first = GetComponentsInChildren<Selectable>()
 				.Where(s => s.IsInteractable() && !s.CompareTag("Unselectable"))
 				.FirstOrDefault();
-			if (b != null)
-				EventSystem.current.SetSelectedGameObject(b.gameObject);
+			if (first != null)
+				EventSystem.current.SetSelectedGameObject(first.gameObject);
 		}
 	}
 

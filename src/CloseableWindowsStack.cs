@@ -38,11 +38,11 @@ public class CloseableWindowsStack : BehaviourSingleton<CloseableWindowsStack>
         if (DontClose)
             return false;
 
-        bool v = !IsEmpty();
-        if (v)
+        bool hasWindow = !IsEmpty();
+        if (hasWindow)
             m_Windows[m_Windows.Count - 1].OnEscape.Invoke();
 
-        return v;
+        return hasWindow;
     }
 
     public void CloseAllWindows()

@@ -15,20 +15,20 @@ public class DayStatisticsView : MonoBehaviour
     public DayStatisticsText m_TotalMoney;
     public DayStatisticsText m_TotalState;
 
-    public void Init(DateTime? day, Funds s)
+    public void Init(DateTime? day, Funds funds)
     {
         m_Title.text = day.HasValue ? string.Format(LC.T(399), day.Value.Day + " " + Misc.MonthToString(day.Value.Month)) : LC.T("DayStatisticsTitle");
 
-        m_ProfitMoney.Init(() => s.dailyProfitMoney.ToString(), null, day == null);
+        m_ProfitMoney.Init(() => funds.dailyProfitMoney.ToString(), null, day == null);
 
-        m_CostsMoney.Init(() => s.dailyCostsMoney.ToString(), null, day == null);
+        m_CostsMoney.Init(() => funds.dailyCostsMoney.ToString(), null, day == null);
         
-        m_ProfitState.Init(() => s.dailyProfitSP.ToString(), null, day == null);
+        m_ProfitState.Init(() => funds.dailyProfitSP.ToString(), null, day == null);
 
-        m_CostsState.Init(() => s.dailyCostsSP.ToString(), null, day == null);
+        m_CostsState.Init(() => funds.dailyCostsSP.ToString(), null, day == null);
         
-        m_TotalMoney.Init(() => s.Money.ToString(), null, day == null);
+        m_TotalMoney.Init(() => funds.Money.ToString(), null, day == null);
         
-        m_TotalState.Init(() => s.StatePoints.ToString(), null, day == null);
+        m_TotalState.Init(() => funds.StatePoints.ToString(), null, day == null);
     }
 }

@@ -88,7 +88,7 @@ public class EndGameController : BaseBehavior, SaveLoadHandler
             int rowY = 20;
 
             const int colW = 200;
-            const int rowW = 20;
+            const int rowH = 20;
 
             const int paddingX = 30;
             const int paddingY = 20;
@@ -96,11 +96,11 @@ public class EndGameController : BaseBehavior, SaveLoadHandler
             for (int i = 0; i < Endings.Count; ++i)
             {
                 rowY += paddingY;
-                GUI.Label(new Rect(colX, rowY, colW, rowW), Endings[i].Name);
+                GUI.Label(new Rect(colX, rowY, colW, rowH), Endings[i].Name);
                 for (int j = 0; j < Endings[i].Values.Count; ++j)
                 {
                     rowY += paddingY;
-                    GUI.Label(new Rect(paddingX + colX, rowY, colW, rowW), Endings[i].Values[j].Value.ToString() + " - " + Endings[i].Values[j].Id.ToString());
+                    GUI.Label(new Rect(paddingX + colX, rowY, colW, rowH), Endings[i].Values[j].Value.ToString() + " - " + Endings[i].Values[j].Id.ToString());
                 }
             }
         }

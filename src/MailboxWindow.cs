@@ -174,15 +174,15 @@ public class MailboxWindow : BaseBehaviour, SaveLoadHandler
         return res;
     }
 
-    public void SetIndex(int _idx)
+    public void SetIndex(int index)
     {
-        if (m_CurrentIndex == _idx)
+        if (m_CurrentIndex == index)
         {
-            Pages[_idx].GetComponentInChildren<MailboxPage>().Flip();
+            Pages[index].GetComponentInChildren<MailboxPage>().Flip();
         }
         else
         {
-            m_CurrentIndex = _idx;
+            m_CurrentIndex = index;
             Refresh();
         }
     }
@@ -204,9 +204,9 @@ public class MailboxWindow : BaseBehaviour, SaveLoadHandler
 
     void SaveLoadHandler.OnLoad(Queue<object> data)
     {
-        var sname = (string)data.Dequeue();
+        var spriteName = (string)data.Dequeue();
         var sprites = Resources.LoadAll<Sprite>(NewspaperSpritesPath);
-        NewspaperImage.overrideSprite = sprites.FirstOrDefault((s) => s.name == sname);
+        NewspaperImage.overrideSprite = sprites.FirstOrDefault((s) => s.name == spriteName);
     }
 
     void SaveLoadHandler.OnSave(Queue<object> data)

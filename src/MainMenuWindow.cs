@@ -43,10 +43,10 @@ public class MainMenuWindow : MonoBehaviour
 		NewGameButton.Select();
 		Time.timeScale = 1;
 		// Fix game over for main menu
-		var gameOverController = FindObjectOfType<EndGameController>();
-		if (gameOverController)
+		var endGameController = FindObjectOfType<EndGameController>();
+		if (endGameController)
 		{
-			DestroyImmediate(gameOverController.gameObject);
+			DestroyImmediate(endGameController.gameObject);
 		}
 		if (BalanceSingleton<ChaptersSettings>.instance.CurrentChapter != ChaptersSettings.Chapters.Main
 			&& !SaveLoadManager.UserSettings.GetValue("blissful_sleep_started", false)

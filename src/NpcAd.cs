@@ -5,9 +5,9 @@ using UnityEngine;
 /// </summary>
 public class NpcAd
 {
-    public NpcAd(Npc[] _npc)
+    public NpcAd(Npc[] npcs)
     {
-        Npc = _npc;
+        Npc = npcs;
     }
 
 

@@ -146,8 +146,8 @@ public class Popup : BehaviourSingleton<Popup>, IPointerDownHandler
             view.OnNewEvent(o);
         }
         var rectTransform = GetComponent<RectTransform>();
-        var view1 = GetComponentInChildren<PopupView>();
-        rectTransform.sizeDelta = view1.size;
+        var shownView = GetComponentInChildren<PopupView>();
+        rectTransform.sizeDelta = shownView.size;
         Vector3 p = transform.localPosition;
         p.y -= rectTransform.sizeDelta.y;
         m_State = State.Show;
@@ -155,7 +155,7 @@ public class Popup : BehaviourSingleton<Popup>, IPointerDownHandler
         {
             m_State = State.Visible;
             m_Timer = m_VisibleTime;
-            view1.OnShown();
+            shownView.OnShown();
         }));
     }
 
@@ -171,9 +171,9 @@ public class Popup : BehaviourSingleton<Popup>, IPointerDownHandler
         {
             m_State = State.Hidden;
             transform.localPosition = m_InitalPos;
-            foreach (var kvp in GetComponentsInChildren<CanvasRenderer>())
+            foreach (var canvasRenderer in GetComponentsInChildren<CanvasRenderer>())
             {
-                kvp.SetAlpha(1);
+                canvasRenderer.SetAlpha(1);
             }
         }));
     }

@@ -51,15 +51,15 @@ public class SettingsWindow : MonoBehaviour
 
         Resolution.ClearValues();
 
-        var saveResolution = SaveLoadManager.UserSettings.GetValue<string>(
+        var savedSize = SaveLoadManager.UserSettings.GetValue<string>(
             "resolution", 
             "0x0").Split('x')
             .Select(int.Parse)
             .ToArray();
         var savedResolution = new UnityEngine.Resolution()
         {
-            width = saveResolution[0],
-            height = saveResolution[1],
+            width = savedSize[0],
+            height = savedSize[1],
         };
 
         var maxResolution =  Screen.resolutions.Last();
