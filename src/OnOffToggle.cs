@@ -5,7 +5,7 @@ public class OnOffToggle : StateMachineBehaviour
 {
 	public override void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
 	{
-		InventoryWindow component = animator.transform.GetComponent<InventoryWindow>();
-		component.InventoryToggle.isOn = animator.GetBool("visible");
+		InventoryWindow window = animator.transform.GetComponent<InventoryWindow>();
+		window.InventoryToggle.isOn = animator.GetBool("visible");
 	}
 }

@@ -37,9 +37,9 @@ public class PropsInventoryItemView : MonoBehaviour, IGamepadSelectable
 	{
 		this.item = item;
 		this.UpdateState();
-		PropsInventoryWindow componentInParent = base.GetComponentInParent<PropsInventoryWindow>();
-		this.m_Description = componentInParent.m_Description;
-		this.m_Npcs = componentInParent.npcs;
+		PropsInventoryWindow window = base.GetComponentInParent<PropsInventoryWindow>();
+		this.m_Description = window.m_Description;
+		this.m_Npcs = window.npcs;
 		this.m_Toggle.group = BehaviourSingleton<SceneGui>.instance.GetComponent<ToggleGroup>();
 	}
 

@@ -31,10 +31,10 @@ public class PropsItemDescription : MonoBehaviour
 			return;
 		}
 		this.m_Info.GetComponentInChildren<HyperLink>().enabled = false;
-		Animator component = base.GetComponent<Animator>();
-		if (component)
+		Animator animator = base.GetComponent<Animator>();
+		if (animator)
 		{
-			component.SetTrigger("clicked");
+			animator.SetTrigger("clicked");
 		}
 		Npc infoOwner = null;
 		foreach (Npc npc in this.m_Npcs)
@@ -84,30 +84,30 @@ public class PropsItemDescription : MonoBehaviour
 		this.m_ItemView = itemView;
 		this.m_Npcs = npcs;
 		this.m_BriefView = brief;
-		InventoryItemBase inventoryItemBase = (!itemView) ? null : itemView.item;
+		InventoryItemBase item = (!itemView) ? null : itemView.item;
 		this.UpdateTakeAllButton();
-		if (inventoryItemBase != null)
+		if (item != null)
 		{
 			base.gameObject.SetActive(true);
-			bool flag = BehaviourSingleton<Player>.instance.IsItemStolen(inventoryItemBase);
-			this.TakeContainer.SetActive(!flag && !brief);
-			this.StealContainer.SetActive(flag && !brief);
-			this.m_Descr.text = inventoryItemBase.Description;
-			this.m_ItemName.text = inventoryItemBase.Name;
-			bool flag2 = false;
-			if (this.m_Npcs != null && !brief && inventoryItemBase is InventoryItem)
+			bool stolen = BehaviourSingleton<Player>.instance.IsItemStolen(item);
+			this.TakeContainer.SetActive(!stolen && !brief);
+			this.StealContainer.SetActive(stolen && !brief);
+			this.m_Descr.text = item.Description;
+			this.m_ItemName.text = item.Name;
+			bool showInfo = false;
+			if (this.m_Npcs != null && !brief && item is InventoryItem)
 			{
-				InventoryItem inventoryItem = inventoryItemBase as InventoryItem;
-				flag2 = this.m_Npcs.Any((Npc npc) => (inventoryItem.Info && NpcDossier.CheckInterests(npc, inventoryItemBase) || BehaviourSingleton<Directives>.instance.IsItemForbidden(inventoryItemBase)) && !BehaviourSingleton<Dossier>.instance.GetDossier(npc).IsInterestInDossierAlready(inventoryItemBase) && !BehaviourSingleton<Dossier>.instance.GetDossier(npc).HasItem(inventoryItemBase));
-				this.m_Info.GetComponentInChildren<Text>().text = ((!flag2) ? string.Empty : LC.T(inventoryItem.InfoText, false));
+				InventoryItem inventoryItem = item as InventoryItem;
+				showInfo = this.m_Npcs.Any((Npc npc) => (inventoryItem.Info && NpcDossier.CheckInterests(npc, item) || BehaviourSingleton<Directives>.instance.IsItemForbidden(item)) && !BehaviourSingleton<Dossier>.instance.GetDossier(npc).IsInterestInDossierAlready(item) && !BehaviourSingleton<Dossier>.instance.GetDossier(npc).HasItem(item));
+				this.m_Info.GetComponentInChildren<Text>().text = ((!showInfo) ? string.Empty : LC.T(inventoryItem.InfoText, false));
 			}
-			this.m_Descr.gameObject.SetActive(!flag2);
-			this.m_Info.SetActive(flag2);
-			this.m_Info.GetComponentInChildren<HyperLink>().enabled = flag2;
-			Animator component = base.GetComponent<Animator>();
-			if (component)
+			this.m_Descr.gameObject.SetActive(!showInfo);
+			this.m_Info.SetActive(showInfo);
+			this.m_Info.GetComponentInChildren<HyperLink>().enabled = showInfo;
+			Animator animator = base.GetComponent<Animator>();
+			if (animator)
 			{
-				component.enabled = flag2;
+				animator.enabled = showInfo;
 			}
 		}
 		else
