@@ -64,18 +64,18 @@ public class BubbleController : MonoBehaviour
 		m_Npc = _npc;
 		m_IsHidden = true;
 
-		Transform[] obj = new Transform[3];
-		obj[0] = transform.Find("action");
-		obj[1] = transform.Find("conversation");
-		obj[2] = transform.Find("thoughts");
+		Transform[] bubbles = new Transform[3];
+		bubbles[0] = transform.Find("action");
+		bubbles[1] = transform.Find("conversation");
+		bubbles[2] = transform.Find("thoughts");
 
 		for (int i = 0; i < 3; ++i)
 		{
-			m_Frame[i] = obj[i].transform.Find("frame").GetComponent<CanvasRenderer>();
-			m_Icon[i] = obj[i].transform.Find("icon").GetComponent<CanvasRenderer>();
-			m_Negative[i] = obj[i].transform.Find("negative").GetComponent<CanvasRenderer>();
-			m_Effect[i] = obj[i].transform.Find("effect").gameObject;
-			m_FrameEffect[i] = obj[i].transform.Find("interactive_effect").gameObject;
+			m_Frame[i] = bubbles[i].transform.Find("frame").GetComponent<CanvasRenderer>();
+			m_Icon[i] = bubbles[i].transform.Find("icon").GetComponent<CanvasRenderer>();
+			m_Negative[i] = bubbles[i].transform.Find("negative").GetComponent<CanvasRenderer>();
+			m_Effect[i] = bubbles[i].transform.Find("effect").gameObject;
+			m_FrameEffect[i] = bubbles[i].transform.Find("interactive_effect").gameObject;
 		}
 
 		HideAll();

@@ -34,11 +34,11 @@ public class DebugSelectionController : MonoBehaviour
 
 	void Update()
 	{
-		var currect = EventSystem.current.currentSelectedGameObject;
+		var selected = EventSystem.current.currentSelectedGameObject;
 
-		if (currect)
+		if (selected)
 		{
-			var npc = currect.GetComponent<Npc>();
+			var npc = selected.GetComponent<Npc>();
 
 			if (npc && npc.IsVisible())
 			{

@@ -43,17 +43,17 @@ public class DossierView : MonoBehaviour
 			view.Init(item);
 		});
 
-		m_Interests.SetDataSource<DossierInterestView, DossierInterest>(m_NpcDossier.interests, (DossierInterestView view, DossierInterest i) => {
-			view.Init(i);
+		m_Interests.SetDataSource<DossierInterestView, DossierInterest>(m_NpcDossier.interests, (DossierInterestView view, DossierInterest interest) => {
+			view.Init(interest);
 		});
 
 		m_NpcDossier.unread = false;
 		m_CheatButton.onClick.RemoveAllListeners();
 		m_CheatButton.onClick.AddListener(() => {
-			foreach (Directive.ForbiddenObject obj in BehaviourSingleton<Directives>.instance.directives[0].ForbiddenObjects ?? new Directive.ForbiddenObject[0])
-				BehaviourSingleton<Dossier>.instance.AddItem(Npc, obj.Object);
-			foreach (Directive.ForbiddenAction obj in BehaviourSingleton<Directives>.instance.directives[0].ForbiddenActions ?? new Directive.ForbiddenAction[0])
-				BehaviourSingleton<Dossier>.instance.AddAction(Npc, obj.Action);
+			foreach (Directive.ForbiddenObject forbidden in BehaviourSingleton<Directives>.instance.directives[0].ForbiddenObjects ?? new Directive.ForbiddenObject[0])
+				BehaviourSingleton<Dossier>.instance.AddItem(Npc, forbidden.Object);
+			foreach (Directive.ForbiddenAction forbidden in BehaviourSingleton<Directives>.instance.directives[0].ForbiddenActions ?? new Directive.ForbiddenAction[0])
+				BehaviourSingleton<Dossier>.instance.AddAction(Npc, forbidden.Action);
 			foreach (NPCInterest interest in Npc.Data.Interests) {
 				foreach (InventoryItem item in interest.InventoryItems)
 					BehaviourSingleton<Dossier>.instance.AddItem(Npc, item);

@@ -110,11 +110,11 @@ public class GamepadCameraController : MonoBehaviour
 
     public void SelectD( Vector2 _dir )
     {
-        var objPos = FindNearestObject( _dir );
+        var target = FindNearestObject( _dir );
 
-        if( objPos )
+        if( target )
         {
-            m_SelectedObject = objPos;
+            m_SelectedObject = target;
             RTSCameraController.instance.SmoothToTarget( BehaviourSingleton<Player>.instance.Anchor );
             InteractionArea.instance.SelectManually(m_SelectedObject.GetComponent<Collider>());
         }

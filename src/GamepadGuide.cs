@@ -100,7 +100,7 @@ public class GamepadGuide : MonoBehaviour
             m_Selectable.OnSelectionChanged -= UpdateScheme;
     }
 
-    void UpdateScheme(bool p = false)
+    void UpdateScheme(bool selected = false)
     {
         if (AutoLegend)
             UpdateLegend();

@@ -207,10 +207,10 @@ public class IconsLayer : MonoBehaviour
 		public Transform Anchor;
 		public Vector3 Delta;
 
-		public Data(Transform _a, Vector3 _d)
+		public Data(Transform _anchor, Vector3 _delta)
 		{
-			Anchor = _a;
-			Delta = _d;
+			Anchor = _anchor;
+			Delta = _delta;
 		}
 	}
 }

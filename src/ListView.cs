@@ -200,12 +200,12 @@ public class ListView: MonoBehaviour {
     /// <param name="item">Item to remove</param>
     public void RemoveItem(object item)
     {
-        var obj = GetItem(item);
+        var view = GetItem(item);
 
-        if (obj != null)
+        if (view != null)
         {
-            obj.parent = null;
-            Destroy(obj.gameObject);
+            view.parent = null;
+            Destroy(view.gameObject);
         }
 
         var gridLayoutGroup = GetComponent<GridLayoutGroup>();

@@ -18,8 +18,8 @@ public class NavigationArrows : MonoBehaviour
         if (InputService.action.LeftTrigger && !GuiManager.instance.IsActivated())
         {
             m_Arrows.SetActive(true);
-            var s = Camera.main.WorldToScreenPoint(Player.instance.transform.position + m_Delta);
-            m_Arrows.transform.position = new Vector3(s.x, s.y, 0);
+            var screenPos = Camera.main.WorldToScreenPoint(Player.instance.transform.position + m_Delta);
+            m_Arrows.transform.position = new Vector3(screenPos.x, screenPos.y, 0);
         }
         else if (InputService.action.LeftTrigger.WasReleased)
         {

@@ -13,7 +13,7 @@ public static class PulseImageExtensions
 	public static void PulseImage(this IPulseImage _this, Action callback = null)
 	{
 		var image = _this.GetImage();
-		var obj = _this.GetObject();
+		var behaviour = _this.GetObject();
 
 		float t1 = 0.4f;
 		float t2 = 0.2f;
@@ -24,9 +24,9 @@ public static class PulseImageExtensions
 		image.GetComponent<CanvasRenderer>().SetAlpha(0.0f);
 		image.CrossFadeAlpha(1.0f, t1 + t2, true);
 
-		if (obj.gameObject.activeInHierarchy)
+		if (behaviour.gameObject.activeInHierarchy)
 		{
-			obj.StartCoroutine(
+			behaviour.StartCoroutine(
 				Actions.Lerp( 
 					v1, 
 					v2, 
@@ -35,7 +35,7 @@ public static class PulseImageExtensions
 					{
 						if (finished)
 						{
-							obj.StartCoroutine(
+							behaviour.StartCoroutine(
 								Actions.Lerp(
 									v2, 
 									v1, 

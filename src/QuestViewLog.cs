@@ -229,7 +229,7 @@ public class QuestViewLog : GroupedQuestView
 
 	void Start()
 	{
-		var clip = ConditionCompletion.runtimeAnimatorController.animationClips;
-		questAnimationTime = clip.FirstOrDefault(c => c.name == "animation_line_select").length;
+		var clips = ConditionCompletion.runtimeAnimatorController.animationClips;
+		questAnimationTime = clips.FirstOrDefault(c => c.name == "animation_line_select").length;
 	}
 }

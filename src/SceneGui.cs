@@ -133,10 +133,10 @@ public class SceneGui : BehaviourSingleton<SceneGui>
 		return this.transform.Find(path).gameObject;
 	}
 
-	public void ShowPropsInventoty(SearchableProps o)
+	public void ShowPropsInventoty(SearchableProps props)
 	{
 		AccelerationOff();
-		m_PropsInventoryWindow.Show(o);
+		m_PropsInventoryWindow.Show(props);
 	}
 
 	public void ClosePropsInventory()
