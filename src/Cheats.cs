@@ -50,8 +50,8 @@ public class Cheats : BehaviourSingleton<Cheats> {
     public void AddBomb() {
         BehaviourSingleton<Player>.instance.inventory.Add(InventoryItemBase.FindItem("bomb"));
 
-        BehaviourSingleton<Player>.instance.inventory.Add((InventoryItemBase)(Resources.FindObjectsOfTypeAll<InventoryItemFurniture>().FirstOrDefault(i => { return i.name.Equals("picture"); })));
-        BehaviourSingleton<Player>.instance.inventory.Add((InventoryItemBase)(Resources.FindObjectsOfTypeAll<InventoryItemFurniture>().FirstOrDefault(i => { return i.name.Equals("piano"); })));
+        BehaviourSingleton<Player>.instance.inventory.Add(Resources.FindObjectsOfTypeAll<InventoryItemFurniture>().FirstOrDefault(i => { return i.name.Equals("picture"); }));
+        BehaviourSingleton<Player>.instance.inventory.Add(Resources.FindObjectsOfTypeAll<InventoryItemFurniture>().FirstOrDefault(i => { return i.name.Equals("piano"); }));
     }
 
     public void AddMoney() {

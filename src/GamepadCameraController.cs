@@ -28,7 +28,7 @@ public class GamepadCameraController : MonoBehaviour
 
             m_Selected = true;
             
-            var dir = (Vector3)new Vector2((float)moveX, (float)moveY);
+            var dir = new Vector2((float)moveX, (float)moveY);
             SelectD(dir);
         }
         else if(!InputService.action.DPad)

@@ -40,8 +40,7 @@ public class IconsLayer : MonoBehaviour
 
 	public BubbleController CreateBubbles()
 	{
-		BubbleController bubble = Instantiate(Bubbles).GetComponent<BubbleController>();
-		return bubble;
+		return Instantiate(Bubbles).GetComponent<BubbleController>();
 	}
 
 	void OnDestroy()

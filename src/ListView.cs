@@ -44,7 +44,7 @@ public class ListView: MonoBehaviour {
 
     private void OnDestroy()
     {
-        if (!(m_DataSource is UnityEngine.Object) || !(UnityEngine.Object)(m_DataSource as UnityEngine.Object))
+        if (!(m_DataSource is UnityEngine.Object) || !(m_DataSource as UnityEngine.Object))
         {
             return; // Mono Null reference hacks
         }

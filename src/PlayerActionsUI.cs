@@ -174,9 +174,9 @@ public class PlayerActionsUI : MonoBehaviour
 	{
 		if (!_button)
 		{
-			Misc.Modify(m_Button, (Action<Button>)((Button b) => {
+			Misc.Modify(m_Button, (Button b) => {
 				b.GetComponent<Outline>().enabled = false;
-			}));
+			});
 		}
 		else
 		{
@@ -362,8 +362,7 @@ public class PlayerActionsUI : MonoBehaviour
 		{
 			if (_action.MarkIcon != null)
 			{
-				var image_component = mark.GetComponent<Image>();
-				image_component.overrideSprite = _action.MarkIcon;
+				mark.GetComponent<Image>().overrideSprite = _action.MarkIcon;
 				mark.SetActive(!_button.interactable);
 			}
 			else

@@ -38,7 +38,7 @@ public class ScrollByStick : MonoBehaviour {
                 if (normalized > 1.0f) normalized = 1.0f;
                 if (normalized < 0.0f) normalized = 0;
 
-				m_ScrollRect.normalizedPosition = Vector2.Lerp(m_ScrollRect.normalizedPosition, new Vector2(0, (float)normalized), scrollSpeed * Time.unscaledDeltaTime);
+				m_ScrollRect.normalizedPosition = Vector2.Lerp(m_ScrollRect.normalizedPosition, new Vector2(0, normalized), scrollSpeed * Time.unscaledDeltaTime);
             }
         }
 
