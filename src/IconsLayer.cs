@@ -40,8 +40,7 @@ public class IconsLayer : MonoBehaviour
 
 	public BubbleController CreateBubbles()
 	{
-		BubbleController bubble = Instantiate(Bubbles).GetComponent<BubbleController>();
-		return bubble;
+		return Instantiate(Bubbles).GetComponent<BubbleController>();
 	}
 
 	void OnDestroy()
@@ -207,10 +206,10 @@ public class IconsLayer : MonoBehaviour
 		public Transform Anchor;
 		public Vector3 Delta;
 
-		public Data(Transform _a, Vector3 _d)
+		public Data(Transform _anchor, Vector3 _delta)
 		{
-			Anchor = _a;
-			Delta = _d;
+			Anchor = _anchor;
+			Delta = _delta;
 		}
 	}
 }

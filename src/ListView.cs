@@ -44,7 +44,7 @@ public class ListView: MonoBehaviour {
 
     private void OnDestroy()
     {
-        if (!(m_DataSource is UnityEngine.Object) || !(UnityEngine.Object)(m_DataSource as UnityEngine.Object))
+        if (!(m_DataSource is UnityEngine.Object) || !(m_DataSource as UnityEngine.Object))
         {
             return; // Mono Null reference hacks
         }
@@ -200,12 +200,12 @@ public class ListView: MonoBehaviour {
     /// <param name="item">Item to remove</param>
     public void RemoveItem(object item)
     {
-        var obj = GetItem(item);
+        var view = GetItem(item);
 
-        if (obj != null)
+        if (view != null)
         {
-            obj.parent = null;
-            Destroy(obj.gameObject);
+            view.parent = null;
+            Destroy(view.gameObject);
         }
 
         var gridLayoutGroup = GetComponent<GridLayoutGroup>();
