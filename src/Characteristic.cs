@@ -36,46 +36,46 @@ public class Characteristic
 
 	public ReportResult Check(int num)
 	{
-		string text = "$833 ";
-		bool flag = false;
-		DossierInterest[] array = npc == null ? new DossierInterest[0] : BehaviourSingleton<Dossier>.instance.GetDossier(npc).interests.Intersect(interests).ToArray();
+		string message = "$833 ";
+		bool valid = false;
+		DossierInterest[] confirmedInterests = npc == null ? new DossierInterest[0] : BehaviourSingleton<Dossier>.instance.GetDossier(npc).interests.Intersect(interests).ToArray();
 		if (npc == null || !Apartment.GetAllRoomers().Any((Npc n) => n.Data.Equals(npc.Data)))
 		{
-			text += "$13605";
+			message += "$13605";
 		}
 		else if (!LC.T(578).Equals(department))
 		{
-			text += "$838";
+			message += "$838";
 		}
 		else if (apartment != npc.apartment.number)
 		{
-			text += "$834";
+			message += "$834";
 		}
 		else if (npc.Data.Gender != gender)
 		{
-			text += "$835";
+			message += "$835";
 		}
 		else if (!npc.Job.Equals(job))
 		{
-			text += "$837";
+			message += "$837";
 		}
-		else if (array.Length != 0)
+		else if (confirmedInterests.Length != 0)
 		{
-			IEnumerable<Npc> enumerable = npc.apartment.roomers.Where((Npc n) => !n.Equals(npc));
-			flag = (spouse != null) ? enumerable.Contains(spouse) : (!enumerable.Any());
-			if (!flag)
+			IEnumerable<Npc> flatmates = npc.apartment.roomers.Where((Npc n) => !n.Equals(npc));
+			valid = (spouse != null) ? flatmates.Contains(spouse) : (!flatmates.Any());
+			if (!valid)
 			{
-				text += "$836";
+				message += "$836";
 			}
 		}
-		if (flag)
+		if (valid)
 		{
-			array.Modify(delegate(DossierInterest i)
+			confirmedInterests.Modify(delegate(DossierInterest i)
 			{
 				i.usedInCharacteristic = true;
 			});
 		}
-		string[] evidences = array.Select(delegate(DossierInterest i)
+		string[] evidences = confirmedInterests.Select(delegate(DossierInterest i)
 		{
 			if (i.item != null)
 			{
@@ -83,7 +83,7 @@ public class Characteristic
 			}
 			return (!(i.action != null)) ? null : i.action.name;
 		}).Where((string i) => i != null).ToArray();
-		return new ReportResult(num, flag, npc, department, text, date, apartment, ReportResult.RaportType.Characteristic, evidences, ReportResult.NpcPunishment.None, false);
+		return new ReportResult(num, valid, npc, department, message, date, apartment, ReportResult.RaportType.Characteristic, evidences, ReportResult.NpcPunishment.None, false);
 	}
 
 	public static int CalculateAward(int evidencesCount)

@@ -29,68 +29,68 @@ public class Raport
     public ReportResult Check(int num)
     {
         bool valid = false;
-        string str = "$833 ";
+        string message = "$833 ";
         IEnumerable<Npc> all = Apartment.GetAllRoomers();
         if (npc == null || !all.Any(n => n.Data.Equals(npc.Data)))
         {
-            str += "$13605";
+            message += "$13605";
         }
         else if (!LC.T(577).Equals(department))
         {
-            str += "$838";
+            message += "$838";
         }
         else if (apartment != npc.apartment.number)
         {
-            str += "$834";
+            message += "$834";
         }
         else if (npc.ArrestImmune)
         {
-            str += !string.IsNullOrEmpty(npc.Data.ImmuneMessage) ? npc.Data.ImmuneMessage : "$9182";
+            message += !string.IsNullOrEmpty(npc.Data.ImmuneMessage) ? npc.Data.ImmuneMessage : "$9182";
         }
         else
         {
             Directive publishedDirective = BehaviourSingleton<Directives>.instance.publishedDirectives.FirstOrDefault(d => d.number == directive);
             if (publishedDirective == null)
             {
-                str += "$839";
+                message += "$839";
             }
             else if (!Misc.ToString(publishedDirective.Date, false).Equals(date))
             {
-                str += "$840";
+                message += "$840";
             }
             else
             {
-                bool flag = items.Length > 0;
+                bool proven = items.Length > 0;
                 foreach (DossierItem item in items)
                 {
                     if (item.Npc != npc)
                     {
-                        flag = false;
+                        proven = false;
                         break;
                     }
                     if (item.Action != null && (publishedDirective.ForbiddenActions ?? new Directive.ForbiddenAction[0]).FirstOrDefault(a => a.Action.name.Equals(item.Action.name)) == null)
                     {
-                        flag = false;
+                        proven = false;
                         break;
                     }
                     if (item.Item != null && (publishedDirective.ForbiddenObjects ?? new Directive.ForbiddenObject[0]).FirstOrDefault(i => item.Item.name.Equals(i.Object.name)) == null)
                     {
-                        flag = false;
+                        proven = false;
                         break;
                     }
                 }
-                if (flag)
+                if (proven)
                 {
                     valid = true;
                     npc.apartment.roomers.Modify(n => BehaviourSingleton<Dossier>.instance.GetDossier(n).RemoveAll(item => items.Any(i => i.Action != null && item.Action != null && i.Action.name == item.Action.name || i.Item != null && item.Item != null && i.Item.name == item.Item.name)));
                 }
                 else
                 {
-                    str += "$841";
+                    message += "$841";
                 }
             }
         }
-        string[] array = items.Select(i =>
+        string[] evidences = items.Select(i =>
         {
             if (i.Item != null)
             {
@@ -99,6 +99,6 @@ public class Raport
             return i.Action != null ? i.Action.name : null;
         }).Where(i => i != null).ToArray();
         bool hasActions = items.Any(i => i.Action != null);
-        return new ReportResult(num, valid, npc, department, str, BehaviourSingleton<TimeManager>.instance.DateTime, apartment, ReportResult.RaportType.Raport, array, ReportResult.NpcPunishment.Arrest, hasActions);
+        return new ReportResult(num, valid, npc, department, message, BehaviourSingleton<TimeManager>.instance.DateTime, apartment, ReportResult.RaportType.Raport, evidences, ReportResult.NpcPunishment.Arrest, hasActions);
     }
 }
