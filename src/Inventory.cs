@@ -28,21 +28,20 @@ public class Inventory<T> : IEnumerable<T>, IEnumerable where T : InventoryItemB
 	public void OnSave(Queue<object> data)
 	{
 		data.Enqueue(this.m_Items.Count<T>());
-		foreach (T current in this.m_Items)
+		foreach (T item in this.m_Items)
 		{
-			data.Enqueue(current.name);
-			data.Enqueue(current.count);
+			data.Enqueue(item.name);
+			data.Enqueue(item.count);
 		}
 	}
 
 	public void OnLoad(Queue<object> data)
 	{
 		this.Clear();
-		int num = (int)data.Dequeue();
-		while (num-- > 0)
+		int itemCount = (int)data.Dequeue();
+		while (itemCount-- > 0)
 		{
-			InventoryItemBase inventoryItemBase = InventoryItemBase.FindItem((string)data.Dequeue());
-			T item = (T)((object)inventoryItemBase.Clone());
+			T item = (T)InventoryItemBase.FindItem((string)data.Dequeue()).Clone();
 			int count = (int)data.Dequeue();
 			this.Add(item, count);
 		}
@@ -77,7 +76,7 @@ public class Inventory<T> : IEnumerable<T>, IEnumerable where T : InventoryItemB
 		}
 		else
 		{
-			t = (T)((object)item.Clone());
+			t = (T)item.Clone();
 			this.AddInternal(t);
 		}
 		if (this.ItemAddedEvent != null)
@@ -100,7 +99,7 @@ public class Inventory<T> : IEnumerable<T>, IEnumerable where T : InventoryItemB
 		}
 		else
 		{
-			t = (T)((object)item.Clone());
+			t = (T)item.Clone();
 			t.count = count;
 			this.AddInternal(t);
 		}
@@ -120,14 +119,14 @@ public class Inventory<T> : IEnumerable<T>, IEnumerable where T : InventoryItemB
 		return this.m_Items.Find((T i) => i.name.Equals(id));
 	}
 
-	public T[] Remove(T[] item, bool invokeCallback = false)
+	public T[] Remove(T[] items, bool invokeCallback = false)
 	{
-		List<T> list = new List<T>();
-		foreach (T item2 in item)
+		List<T> removed = new List<T>();
+		foreach (T item in items)
 		{
-			list.Add(this.Remove(item2, invokeCallback));
+			removed.Add(this.Remove(item, invokeCallback));
 		}
-		return list.ToArray();
+		return removed.ToArray();
 	}
 
 	public T Remove(T item, bool invokeCallback = false)
@@ -162,7 +161,7 @@ public class Inventory<T> : IEnumerable<T>, IEnumerable where T : InventoryItemB
 	{
 		foreach (T t in this.m_Items)
 		{
-			t.CountChangedEvent -= new Action<InventoryItemBase>(this.CountChanged);
+			t.CountChangedEvent -= this.CountChanged;
 		}
 		this.m_Items.Clear();
 	}
@@ -184,12 +183,12 @@ public class Inventory<T> : IEnumerable<T>, IEnumerable where T : InventoryItemB
 			item.count = 1;
 		}
 		this.m_Items.Insert(0, item);
-		item.CountChangedEvent += new Action<InventoryItemBase>(this.CountChanged);
+		item.CountChangedEvent += this.CountChanged;
 	}
 
 	private void RemoveInternal(T item)
 	{
-		item.CountChangedEvent -= new Action<InventoryItemBase>(this.CountChanged);
+		item.CountChangedEvent -= this.CountChanged;
 		this.m_Items.Remove(item);
 	}
 
@@ -201,7 +200,7 @@ public class Inventory<T> : IEnumerable<T>, IEnumerable where T : InventoryItemB
 		}
 		if (item.count == 0)
 		{
-			this.RemoveInternal((T)((object)item));
+			this.RemoveInternal((T)item);
 		}
 	}
 }
