@@ -23,7 +23,7 @@ public class PosterController : SelectableBehaviour, SaveLoadHandler
 
   private void Awake()
   {
-    SaveLoadManager.Handle((SaveLoadHandler) this);
+    SaveLoadManager.Handle(this);
   }
 
   private void Start()
@@ -37,32 +37,32 @@ public class PosterController : SelectableBehaviour, SaveLoadHandler
   public bool IsEmpty()
   {
     // A slot with no poster item counts as empty.
-    return this.m_Poster == (BalanceObject) null;
+    return this.m_Poster == null;
   }
 
   public void AddPoster(InventoryItemFurniture _poster)
   {
-    GameObject gameObject = Object.Instantiate<GameObject>(_poster.Prefab);
-    gameObject.transform.SetParent(this.Content.transform);
-    gameObject.transform.localPosition = Vector3.zero;
+    GameObject visual = Object.Instantiate<GameObject>(_poster.Prefab);
+    visual.transform.SetParent(this.Content.transform);
+    visual.transform.localPosition = Vector3.zero;
     this.m_Poster = _poster;
   }
 
   public InventoryItemFurniture TakePoster()
   {
     // The poster's visual is expected to be Content's first child, as placed by AddPoster.
-    Object.Destroy((Object) this.Content.transform.GetChild(0).gameObject);
-    InventoryItemFurniture inventoryItemFurniture = this.m_Poster;
-    this.m_Poster = (InventoryItemFurniture) null;
-    return inventoryItemFurniture;
+    Object.Destroy(this.Content.transform.GetChild(0).gameObject);
+    InventoryItemFurniture poster = this.m_Poster;
+    this.m_Poster = null;
+    return poster;
   }
 
   void SaveLoadHandler.OnSave(Queue<object> data)
   {
     if (this.IsEmpty())
-      data.Enqueue((object) "null");
+      data.Enqueue("null");
     else
-      data.Enqueue((object) this.m_Poster.name);
+      data.Enqueue(this.m_Poster.name);
   }
 
   void SaveLoadHandler.OnLoad(Queue<object> data)
@@ -75,7 +75,7 @@ public class PosterController : SelectableBehaviour, SaveLoadHandler
       return;
     // The item is looked up by name across every loaded InventoryItemFurniture asset, and the
     // first match is used.
-    this.AddPoster(((IEnumerable<InventoryItemFurniture>) Resources.FindObjectsOfTypeAll<InventoryItemFurniture>()).FirstOrDefault<InventoryItemFurniture>((System.Func<InventoryItemFurniture, bool>) (i => ((Object) i).name.Equals(name))));
+    this.AddPoster(Resources.FindObjectsOfTypeAll<InventoryItemFurniture>().FirstOrDefault(i => i.name.Equals(name)));
   }
 
   string SaveLoadHandler.HandlerID()
