@@ -65,7 +65,7 @@ public class ReportResult
         this.Punishment = (ReportResult.NpcPunishment)data.Dequeue();
         this.Evidences = (string[])data.Dequeue();
         this.Pending = !this.Complete;
-        this.m_Npc = Misc.GetAllObjectsInScene<Npc>().FirstOrDefault<Npc>(n => SaveLoadManager.GetUID(n.gameObject) == this.NpcId);
+        this.m_Npc = Misc.GetAllObjectsInScene<Npc>().FirstOrDefault(n => SaveLoadManager.GetUID(n.gameObject) == this.NpcId);
     }
 
     public string NpcName => this.npc.GetName();
@@ -82,20 +82,20 @@ public class ReportResult
     {
         get
         {
-            int num = 0;
+            int textId = 0;
             switch (this.Type)
             {
                 case ReportResult.RaportType.Raport:
-                    num = 823;
+                    textId = 823;
                     break;
                 case ReportResult.RaportType.Characteristic:
-                    num = 598;
+                    textId = 598;
                     break;
                 case ReportResult.RaportType.Blackmail:
-                    num = 824;
+                    textId = 824;
                     break;
             }
-            return string.Format(LC.T(num), (object)this.npc.GetName());
+            return string.Format(LC.T(textId), this.npc.GetName());
         }
     }
 
@@ -107,18 +107,18 @@ public class ReportResult
 
     public void OnSave(Queue<object> data)
     {
-        data.Enqueue((object)this.Number);
-        data.Enqueue((object)this.Success);
-        data.Enqueue((object)this.NpcId);
-        data.Enqueue((object)this.Department);
-        data.Enqueue((object)this.m_Message);
-        data.Enqueue((object)this.Date);
-        data.Enqueue((object)this.ApartmentNum);
-        data.Enqueue((object)this.Type);
-        data.Enqueue((object)this.HasActions);
-        data.Enqueue((object)this.Complete);
-        data.Enqueue((object)this.Punishment);
-        data.Enqueue((object)this.Evidences);
+        data.Enqueue(this.Number);
+        data.Enqueue(this.Success);
+        data.Enqueue(this.NpcId);
+        data.Enqueue(this.Department);
+        data.Enqueue(this.m_Message);
+        data.Enqueue(this.Date);
+        data.Enqueue(this.ApartmentNum);
+        data.Enqueue(this.Type);
+        data.Enqueue(this.HasActions);
+        data.Enqueue(this.Complete);
+        data.Enqueue(this.Punishment);
+        data.Enqueue(this.Evidences);
     }
 
     public enum RaportType
