@@ -132,69 +132,69 @@ public class ReportChecker : BehaviourSingleton<ReportChecker>, SaveLoadHandler
 
     private void Update()
     {
-        var func = new Func<ReportResult, Action<bool, ReportResult.NpcPunishment>>(reportResult => (res, np) =>
+        var onPoliceChecked = new Func<ReportResult, Action<bool, ReportResult.NpcPunishment>>(reportResult => (success, punishment) =>
         {
-            reportResult.OnPoliceChecking(res, np);
+            reportResult.OnPoliceChecking(success, punishment);
             OnCheckComplete(reportResult);
-            BehaviourSingleton<QuestManager>.instance.InvokeCondition<SendReportCondition>(new object[] { reportResult.npc, reportResult.evidences, res ? SendReportCondition.ReportState.Success : SendReportCondition.ReportState.Fail });
+            BehaviourSingleton<QuestManager>.instance.InvokeCondition<SendReportCondition>(new object[] { reportResult.npc, reportResult.evidences, success ? SendReportCondition.ReportState.Success : SendReportCondition.ReportState.Fail });
         });
         using (var enumerator = m_Results.Where(rr => !rr.Processed && !rr.Complete).GetEnumerator())
         {
             while (enumerator.MoveNext())
             {
-                ReportResult reportResult2 = enumerator.Current;
-                reportResult2.Processed = true;
-                switch (reportResult2.Type)
+                ReportResult report = enumerator.Current;
+                report.Processed = true;
+                switch (report.Type)
                 {
                     case ReportResult.RaportType.Blackmail:
-                        InventoryItem inventoryItem = reportResult2.npc.Data.BlackmailCraftedItems.RandomElement();
-                        InventoryItem payItem = !(inventoryItem != null) ? BalanceSingleton<GameSettings>.instance.BlackmailPaidItem : inventoryItem;
-                        NPCCheckBlackmailAction npccheckBlackmailAction = Misc.InstantiateWithUniqueName(BalanceSingleton<GameSettings>.instance.CheckBlackmailAction);
-                        npccheckBlackmailAction.PayItem = payItem;
-                        npccheckBlackmailAction.WayPoints = new GameObject[]
+                        InventoryItem craftedItem = report.npc.Data.BlackmailCraftedItems.RandomElement();
+                        InventoryItem payItem = !(craftedItem != null) ? BalanceSingleton<GameSettings>.instance.BlackmailPaidItem : craftedItem;
+                        NPCCheckBlackmailAction checkAction = Misc.InstantiateWithUniqueName(BalanceSingleton<GameSettings>.instance.CheckBlackmailAction);
+                        checkAction.PayItem = payItem;
+                        checkAction.WayPoints = new GameObject[]
                         {
-                            reportResult2.npc.apartment.m_Blackmail.GetComponentsInChildren<WayPoint>().First().gameObject
+                            report.npc.apartment.m_Blackmail.GetComponentsInChildren<WayPoint>().First().gameObject
                         };
-                        npccheckBlackmailAction.CorrectBlackmail = reportResult2.Success;
-                        reportResult2.npc.ForceApplyAction(npccheckBlackmailAction);
+                        checkAction.CorrectBlackmail = report.Success;
+                        report.npc.ForceApplyAction(checkAction);
                         break;
                     case ReportResult.RaportType.Characteristic:
-                        if (reportResult2.Success)
+                        if (report.Success)
                         {
-                            BehaviourSingleton<QuestManager>.instance.InvokeCondition<SendCharacteristicCondition>(new object[] { reportResult2.npc, reportResult2.evidences, -1 });
+                            BehaviourSingleton<QuestManager>.instance.InvokeCondition<SendCharacteristicCondition>(new object[] { report.npc, report.evidences, -1 });
                         }
-                        OnCheckComplete(reportResult2);
+                        OnCheckComplete(report);
                         break;
                     case ReportResult.RaportType.Raport:
-                        if (reportResult2.Success)
+                        if (report.Success)
                         {
-                            if (reportResult2.HasActions)
+                            if (report.HasActions)
                             {
-                                BehaviourSingleton<QuestManager>.instance.InvokeCondition<SendReportCondition>(new object[] { reportResult2.npc, reportResult2.evidences, SendReportCondition.ReportState.Send });
+                                BehaviourSingleton<QuestManager>.instance.InvokeCondition<SendReportCondition>(new object[] { report.npc, report.evidences, SendReportCondition.ReportState.Send });
 
-                                PoliceCall policeCall = reportResult2.npc.Data.NpcKind == NPCData.NPCKind.Adult ? (PoliceCall)BehaviourSingleton<Police>.instance.StartArrest(reportResult2.npc) : BehaviourSingleton<Police>.instance.StartArrestOnly(reportResult2.npc);
+                                PoliceCall policeCall = report.npc.Data.NpcKind == NPCData.NPCKind.Adult ? (PoliceCall)BehaviourSingleton<Police>.instance.StartArrest(report.npc) : BehaviourSingleton<Police>.instance.StartArrestOnly(report.npc);
                                 policeCall.CompleteCallback += c =>
                                 {
-                      reportResult2.Success = !c.Cancelled;
-                                    OnCheckComplete(reportResult2);
-                                    BehaviourSingleton<QuestManager>.instance.InvokeCondition<SendReportCondition>(new object[] { reportResult2.npc, reportResult2.evidences, reportResult2.Success ? SendReportCondition.ReportState.Success : SendReportCondition.ReportState.Fail });
+                      report.Success = !c.Cancelled;
+                                    OnCheckComplete(report);
+                                    BehaviourSingleton<QuestManager>.instance.InvokeCondition<SendReportCondition>(new object[] { report.npc, report.evidences, report.Success ? SendReportCondition.ReportState.Success : SendReportCondition.ReportState.Fail });
                                 };
                             }
                             else
                             {
-                                InventoryItemBase[] items = new InventoryItemBase[reportResult2.evidences.Count()];
-                                for (int i = 0; i < reportResult2.evidences.Count(); i++)
+                                InventoryItemBase[] items = new InventoryItemBase[report.evidences.Count()];
+                                for (int i = 0; i < report.evidences.Count(); i++)
                                 {
-                                    items[i] = InventoryItemBase.FindItem(reportResult2.evidences[i]);
+                                    items[i] = InventoryItemBase.FindItem(report.evidences[i]);
                                 }
-                                BehaviourSingleton<QuestManager>.instance.InvokeCondition<SendReportCondition>(new object[] { reportResult2.npc, reportResult2.evidences, SendReportCondition.ReportState.Send });
-                                BehaviourSingleton<Police>.instance.StartReportSearch(reportResult2.apartment, reportResult2.npc, items, func(reportResult2));
+                                BehaviourSingleton<QuestManager>.instance.InvokeCondition<SendReportCondition>(new object[] { report.npc, report.evidences, SendReportCondition.ReportState.Send });
+                                BehaviourSingleton<Police>.instance.StartReportSearch(report.apartment, report.npc, items, onPoliceChecked(report));
                             }
                         }
                         else
                         {
-                                BehaviourSingleton<QuestManager>.instance.InvokeCondition<SendReportCondition>(new object[] { reportResult2.npc, reportResult2.evidences, SendReportCondition.ReportState.Fail });
-                            OnCheckComplete(reportResult2);
+                                BehaviourSingleton<QuestManager>.instance.InvokeCondition<SendReportCondition>(new object[] { report.npc, report.evidences, SendReportCondition.ReportState.Fail });
+                            OnCheckComplete(report);
                         }
                         break;
                 }
@@ -236,8 +236,8 @@ public class ReportChecker : BehaviourSingleton<ReportChecker>, SaveLoadHandler
     {
         reportNumber = (int)data.Dequeue();
         characteristicNumber = (int)data.Dequeue();
-        int num = (int)data.Dequeue();
-        while (num-- > 0)
+        int count = (int)data.Dequeue();
+        while (count-- > 0)
         {
             m_Results.Add(new ReportResult(data));
         }
