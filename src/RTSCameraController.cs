@@ -65,9 +65,9 @@ public class RTSCameraController : MonoBehaviour, SaveLoadHandler
 
 		m_CameraZ = new Vector2( ZMin, ZMax );
 
-		var boxs = GetComponents<BoxCollider2D>();
-		m_Box = boxs[0];
-		m_LockBox = boxs[1];
+		var boxes = GetComponents<BoxCollider2D>();
+		m_Box = boxes[0];
+		m_LockBox = boxes[1];
 		ApplyBox( m_Box );
 
 		m_SmoothDamp = CameraObj.transform.localPosition;
@@ -233,8 +233,8 @@ public class RTSCameraController : MonoBehaviour, SaveLoadHandler
 
 				m_SmoothDamp.z += zoomDelta;
 
-				var mousePos = CameraObj.ScreenPointToRay( !m_Target ? Input.mousePosition : m_Target.position );
-				var move = mousePos.GetPoint(-cameraPos.z + zoomDelta) - mousePos.GetPoint(-cameraPos.z);
+				var ray = CameraObj.ScreenPointToRay( !m_Target ? Input.mousePosition : m_Target.position );
+				var move = ray.GetPoint(-cameraPos.z + zoomDelta) - ray.GetPoint(-cameraPos.z);
 				m_SmoothDamp.x += move.x;
 				m_SmoothDamp.y += move.y;
 
@@ -247,14 +247,14 @@ public class RTSCameraController : MonoBehaviour, SaveLoadHandler
 			SmoothToTarget( m_Target );
 		}
 
-		var tan = Mathf.Tan( 0.0174532924f * (fov / 2f) );
+		var tan = Mathf.Tan( Mathf.Deg2Rad * (fov / 2f) );
 
-		float vXMax = Mathf.Abs( m_SmoothDamp.z * tan );
-		float vYMax = tan * aspect;
-		float vY = Mathf.Abs( m_SmoothDamp.z * vYMax );
+		float halfHeight = Mathf.Abs( m_SmoothDamp.z * tan );
+		float tanWidth = tan * aspect;
+		float halfWidth = Mathf.Abs( m_SmoothDamp.z * tanWidth );
 
-		m_SmoothDamp.x = Mathf.Clamp( m_SmoothDamp.x, m_CameraX.x + vY, m_CameraX.y - vY );
-		m_SmoothDamp.y = Mathf.Clamp( m_SmoothDamp.y, m_CameraY.x + vXMax, m_CameraY.y - vXMax );
+		m_SmoothDamp.x = Mathf.Clamp( m_SmoothDamp.x, m_CameraX.x + halfWidth, m_CameraX.y - halfWidth );
+		m_SmoothDamp.y = Mathf.Clamp( m_SmoothDamp.y, m_CameraY.x + halfHeight, m_CameraY.y - halfHeight );
 		m_SmoothDamp.z = Mathf.Clamp( m_SmoothDamp.z, m_CameraZ.x, CalcMaxZ() );
 
 		Vector3 velocity = Vector3.zero;
@@ -318,8 +318,6 @@ public class RTSCameraController : MonoBehaviour, SaveLoadHandler
 		{
 			return;
 		}
-
-		var mousePos = Input.mousePosition;
 
 		var moveBy = CameraObj.ScreenToViewportPoint( _delta ) * DragSpeed;
 		m_SmoothDamp.x += moveBy.x;
