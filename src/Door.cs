@@ -24,7 +24,7 @@ public class Door : SelectableBehaviour, SaveLoadHandler
 
     private Collider m_DoorCollider;
 
-    private Vector3 m_PeepConeDump;
+    private Vector3 m_PeepConeTarget;
     private Vector3 m_PeepConeScale;
 
     private NavMeshObstacle m_Obstacle;
@@ -89,18 +89,18 @@ public class Door : SelectableBehaviour, SaveLoadHandler
             }
 
             float currentAngle = DoorMesh.transform.eulerAngles.y;
-            float delta = Mathf.MoveTowardsAngle(currentAngle, (OpenCounter > 0 || m_Delay > 0) ? m_Angle : 0, Time.deltaTime * AnimationSpeed);
+            float angle = Mathf.MoveTowardsAngle(currentAngle, (OpenCounter > 0 || m_Delay > 0) ? m_Angle : 0, Time.deltaTime * AnimationSpeed);
 
-            DoorMesh.transform.eulerAngles = new Vector3(0, delta, 0);
-            bool IsActive = DoorMesh.transform.eulerAngles.magnitude > 0.1f;
-            m_Obstacle.enabled = IsActive;
-            m_DoorCollider.gameObject.layer = IsActive ? 2 : 0;
+            DoorMesh.transform.eulerAngles = new Vector3(0, angle, 0);
+            bool isOpen = DoorMesh.transform.eulerAngles.magnitude > 0.1f;
+            m_Obstacle.enabled = isOpen;
+            m_DoorCollider.gameObject.layer = isOpen ? 2 : 0;
         }
 
         if (PeepCone && PeepCone.activeSelf)
         {
             Vector3 velocity = Vector3.zero;
-            PeepCone.transform.localScale = Vector3.SmoothDamp(PeepCone.transform.localScale, m_PeepConeDump, ref velocity, PeepSpeed);
+            PeepCone.transform.localScale = Vector3.SmoothDamp(PeepCone.transform.localScale, m_PeepConeTarget, ref velocity, PeepSpeed);
         }
     }
     public bool IsVisualOpened()
@@ -142,7 +142,7 @@ public class Door : SelectableBehaviour, SaveLoadHandler
         {
             PeepCone.SetActive(true);
             DarkZoneRenderer.instance.NeedRefresh = true;
-            m_PeepConeDump = m_PeepConeScale;
+            m_PeepConeTarget = m_PeepConeScale;
             PeepCone.transform.localScale = new Vector3(m_PeepConeScale.x, 0.1f, 0.1f);
             m_CancelCallback = _hide_callback;
         }
@@ -153,7 +153,7 @@ public class Door : SelectableBehaviour, SaveLoadHandler
         {
             PeepCone.SetActive(false);
             DarkZoneRenderer.instance.NeedRefresh = true;
-            m_PeepConeDump = m_PeepConeScale;
+            m_PeepConeTarget = m_PeepConeScale;
             PeepCone.transform.localScale = m_PeepConeScale;
             m_CancelCallback = null;
         }
@@ -188,11 +188,11 @@ public class Door : SelectableBehaviour, SaveLoadHandler
     }
     public void OnLoad(Queue<object> data)
     {
-        int OpenCounter = (int)data.Dequeue();
-        if (OpenCounter > 0)
+        int savedCount = (int)data.Dequeue();
+        if (savedCount > 0)
         {
             Open();
-            this.OpenCounter = OpenCounter;
+            OpenCounter = savedCount;
         }
     }
     public string HandlerID()
