@@ -62,8 +62,8 @@ public class Directive : fiStateBehaviour {
 	}
 
 	public bool IsForbidden(InventoryItemBase item) {
-		foreach (var obj in ForbiddenObjects ?? new ForbiddenObject[0]) {
-			if (obj.Object.Compare(item))
+		foreach (var forbidden in ForbiddenObjects ?? new ForbiddenObject[0]) {
+			if (forbidden.Object.Compare(item))
 				return true;
 		}
 		
@@ -71,8 +71,8 @@ public class Directive : fiStateBehaviour {
 	}
 
 	public bool IsForbidden(NPCAction action) {
-		foreach (var obj in ForbiddenActions ?? new ForbiddenAction[0]) {
-			if (obj.Action.Equals(action))
+		foreach (var forbidden in ForbiddenActions ?? new ForbiddenAction[0]) {
+			if (forbidden.Action.Equals(action))
 				return true;
 		}
 		
@@ -94,15 +94,15 @@ public class Directive : fiStateBehaviour {
 		start_day = TimeManager.instance.day;
 		number = Directives.instance.GenerateNextNumber();
 
-		Npc[] nps = FindObjectsOfType<Npc>();
-		if(nps != null) {
-			foreach(Npc np in nps) {
-				if(!np.Settler) continue;
+		Npc[] npcs = FindObjectsOfType<Npc>();
+		if(npcs != null) {
+			foreach(Npc npc in npcs) {
+				if(!npc.Settler) continue;
 
 				float mood_effect = 0;
 				float patriotism_effect = 0;
 
-				switch(np.NpcType.Id) {
+				switch(npc.NpcType.Id) {
 				case NPCType.NPCTypes.Holeric:
 					mood_effect = MoodEffect.Holeric;
 					patriotism_effect = PatriotismEffect.Holeric;
@@ -121,8 +121,8 @@ public class Directive : fiStateBehaviour {
 					break;
 				}
 
-				np.ChangeMood(mood_effect);
-				np.ChangePatriotism(patriotism_effect);
+				npc.ChangeMood(mood_effect);
+				npc.ChangePatriotism(patriotism_effect);
 			}
 		}
 

@@ -10,10 +10,10 @@ public class DirectiveItemView : MonoBehaviour
 	public Sprite[] m_ActionSprites;
 	public float m_ActionScale = 0.9f;
 
-	public void UpdateObject(Directive.ForbiddenObject obj)
+	public void UpdateObject(Directive.ForbiddenObject forbidden)
 	{
-		m_Icon.sprite = obj.Object.icon;
-		m_Tooltip.text = LC.T(obj.Object.Name);
+		m_Icon.sprite = forbidden.Object.icon;
+		m_Tooltip.text = LC.T(forbidden.Object.Name);
 	}
 
 	public void UpdateAction(Directive.ForbiddenAction action)

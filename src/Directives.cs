@@ -36,11 +36,11 @@ public class Directives : BehaviourSingleton<Directives>, SaveLoadHandler {
 					DirectiveCanceledEvent(dir);
 			};
 
-			directive.CancelDirectivesEvent += (dirs) => {
-				foreach(var d in dirs) {
-					var dir = m_Directives.FirstOrDefault(dd => dd.stateName == d);
+			directive.CancelDirectivesEvent += (ids) => {
+				foreach(var id in ids) {
+					var dir = m_Directives.FirstOrDefault(d => d.stateName == id);
 					if (dir == null) {
-						Debug.LogError("Wrong id for canceled directive " + d);
+						Debug.LogError("Wrong id for canceled directive " + id);
 						continue;
 					}
 
@@ -61,11 +61,11 @@ public class Directives : BehaviourSingleton<Directives>, SaveLoadHandler {
 
 	public Directive[] activeDirectives {
 		get {
-			var arr = m_Directives.Where(d => d.active).ToArray();
+			var active = m_Directives.Where(d => d.active).ToArray();
 
-			Array.Sort(arr, (d1, d2) => d2.number - d1.number);
+			Array.Sort(active, (d1, d2) => d2.number - d1.number);
 
-			return arr;
+			return active;
 		}
 	}
 
