@@ -114,24 +114,24 @@ public class InteractionArea : MonoBehaviour
             from o in colliders
             where
             ViewTags.Contains(o.tag) && IsValidObject(o) &&
-            (Physics.Linecast(Player.instance.transform.position, o.transform.position + new Vector3(0, 0.5f), out hit, -5,
+            (Physics.Linecast(Player.instance.transform.position, o.transform.position + new Vector3(0, 0.5f), out hit, Physics.DefaultRaycastLayers,
                 QueryTriggerInteraction.Collide) &&
              hit.collider == o || !Physics.Linecast(Player.instance.transform.position,
-                 o.transform.position + new Vector3(0, 0.5f), out hit, -5, QueryTriggerInteraction.Collide))
+                 o.transform.position + new Vector3(0, 0.5f), out hit, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Collide))
             select o;
     }
 
     private void OnDrawGizmos()
     {
         Gizmos.color = Color.red;
-        var array = FindVisibleObjects().ToArray();
-        array.Modify(col => { Gizmos.DrawCube(col.transform.position, Vector3.one / 2); });
+        var visible = FindVisibleObjects().ToArray();
+        visible.Modify(col => { Gizmos.DrawCube(col.transform.position, Vector3.one / 2); });
 
-        if (array.Any())
+        if (visible.Any())
         {
             Gizmos.color = Color.blue;
 
-            Gizmos.DrawLine(Player.instance.transform.position, array[0].transform.position + new Vector3(0, 0.5f));
+            Gizmos.DrawLine(Player.instance.transform.position, visible[0].transform.position + new Vector3(0, 0.5f));
         }
     }
 
@@ -231,8 +231,8 @@ public class InteractionArea : MonoBehaviour
                 position.y += m_Current.bounds.size.y*0.9f;
             }
             
-            var temp = Camera.main.WorldToScreenPoint(position);
-            m_IconValue.position = new Vector3(temp.x, temp.y, 0);
+            var screenPoint = Camera.main.WorldToScreenPoint(position);
+            m_IconValue.position = new Vector3(screenPoint.x, screenPoint.y, 0);
         }
     }
 
@@ -266,11 +266,11 @@ public class InteractionArea : MonoBehaviour
 
     private bool IsColliderAvailable(Collider collider, bool horizontalDirection)
     {
-        bool isCameraCollider = m_Current.tag.Equals("Camera");
+        bool currentIsCamera = m_Current.tag.Equals("Camera");
         bool colliderTagIsCamera = collider.tag.Equals("Camera");
 
-        bool matchingTags = isCameraCollider ^ colliderTagIsCamera;
-        return !horizontalDirection ? matchingTags : !matchingTags;
+        bool tagsDiffer = currentIsCamera ^ colliderTagIsCamera;
+        return !horizontalDirection ? tagsDiffer : !tagsDiffer;
     }
 
     public Collider GetCurrentObject()
