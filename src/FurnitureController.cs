@@ -83,9 +83,8 @@ public class FurnitureController : MonoBehaviour {
         m_Cells = GetComponentsInChildren<FurnitureCell>(true);
         foreach (FurnitureCell cell in m_Cells)
         {
-            FurnitureCell c = cell;
             cell.ShopButton.onClick.AddListener(() => {
-                ShopWindow.ShowFCell(c);
+                ShopWindow.ShowFCell(cell);
             });
         }
     }
@@ -96,12 +95,12 @@ public class FurnitureController : MonoBehaviour {
         {
             return true;
         }
-        Npc[] NPCs = GetComponentsInChildren<Npc>();
-        foreach(Npc p in NPCs)
+        Npc[] npcs = GetComponentsInChildren<Npc>();
+        foreach(Npc npc in npcs)
         {
-            if(p.Target!= null)
+            if(npc.Target!= null)
             {
-                if(p.Target == _item || p.Target.parent == _item)
+                if(npc.Target == _item || npc.Target.parent == _item)
                 {
                     return false;
                 }

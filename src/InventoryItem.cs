@@ -26,15 +26,15 @@ public class InventoryItem : InventoryItemBase
 	public override int GetPresentReaction(Npc npc)
 	{
 		int result = 0;
-		List<NPCAction> list = new List<NPCAction>();
-		list.AddRange(npc.ActionsList.UsualActions);
-		foreach (NPCInterest nPCInterest in npc.Data.Interests)
+		List<NPCAction> actions = new List<NPCAction>();
+		actions.AddRange(npc.ActionsList.UsualActions);
+		foreach (NPCInterest interest in npc.Data.Interests)
 		{
-			list.AddRange(nPCInterest.Actions);
+			actions.AddRange(interest.Actions);
 		}
-		foreach (NPCAction nPCAction in list)
+		foreach (NPCAction action in actions)
 		{
-			if (nPCAction.ExpendItems != null && nPCAction.ExpendItems.Count((InventoryItemBase i) => i.name.Equals(base.name)) > 0)
+			if (action.ExpendItems != null && action.ExpendItems.Count((InventoryItemBase i) => i.name.Equals(base.name)) > 0)
 			{
 				result = 1;
 				break;

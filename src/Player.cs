@@ -911,9 +911,7 @@ public class Player : BehaviourSingleton<Player>, SaveLoadHandler
 
                 Move(hit.point);
 
-                Vector3 newVelocity = m_NavAgent.velocity;
-
-                if (newVelocity.sqrMagnitude > 0.0F)
+                if (m_NavAgent.velocity.sqrMagnitude > 0.0F)
                 {
                     if ((oldDest - m_NavAgent.destination).sqrMagnitude < RunSpeedEpsilon)
                     {

@@ -37,8 +37,8 @@ public class SpyPhone : MonoBehaviour
     public void UpdateState()
     {
         bool questAvailable = System.Linq.Enumerable.Any(BehaviourSingleton<QuestManager>.instance.activeQuests as IObservableCollection<Quest>, q => q.GiverFlag && data.Equals(q.Giver));
-        bool idle = InUse ? false : questAvailable;
-        animator.SetInteger("state", idle ? 1 : 0);
+        bool questWaiting = InUse ? false : questAvailable;
+        animator.SetInteger("state", questWaiting ? 1 : 0);
     }
 
 }
