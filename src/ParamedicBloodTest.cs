@@ -28,7 +28,7 @@ public class ParamedicBloodTest : ParamedicCall
     // the NPC rather than a fixed point.
     this.m_Action = BehaviourSingleton<Paramedic>.instance.NewBloodTestAction;
     this.m_Action.FindTarget = new NPCPersistenTarget() { NPCTarget = this.m_Npc.Data };
-    this.Cop.ApplyAction((NPCAction) this.m_Action, (Transform) null, (Npc) null, (UnityEngine.Events.UnityAction) (() => this.Complete()));
+    this.Cop.ApplyAction(this.m_Action, null, null, () => this.Complete());
   }
 
   public override void Update()
@@ -49,7 +49,7 @@ public class ParamedicBloodTest : ParamedicCall
   {
     base.OnComplete();
     // The base completion runs first, then the quest condition is raised with the NPC and -1.
-    BehaviourSingleton<QuestManager>.instance.InvokeCondition<BloodTestCondition>((object) this.m_Npc, (object) -1);
+    BehaviourSingleton<QuestManager>.instance.InvokeCondition<BloodTestCondition>(this.m_Npc, -1);
   }
 
   public override bool IsSavable()
@@ -59,13 +59,13 @@ public class ParamedicBloodTest : ParamedicCall
 
   public override void OnSave(Queue<object> data)
   {
-    data.Enqueue((object) this.m_Npc.Data.name);
+    data.Enqueue(this.m_Npc.Data.name);
   }
 
   public override void OnLoad(Queue<object> data)
   {
     string npcDataName = (string) data.Dequeue();
     // Loading only restores m_Npc. The action is built later, in OnRun.
-    this.m_Npc = ((IEnumerable<Npc>) Misc.GetAllObjectsInScene<Npc>()).FirstOrDefault<Npc>((System.Func<Npc, bool>) (n => n.Data.name.Equals(npcDataName)));
+    this.m_Npc = Misc.GetAllObjectsInScene<Npc>().FirstOrDefault(n => n.Data.name.Equals(npcDataName));
   }
 }

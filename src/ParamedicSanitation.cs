@@ -21,21 +21,21 @@ public class ParamedicSanitation : ParamedicCall
 
   protected override void OnRun()
   {
-    this.TryOpenDoor(this.m_Apartment, (System.Action) (() =>
+    this.TryOpenDoor(this.m_Apartment, () =>
     {
-      IEnumerable<string> actionWaysNames = this.m_Action.WayPoints.Select<GameObject, string>((System.Func<GameObject, string>) (w => w.name));
+      IEnumerable<string> actionWaysNames = this.m_Action.WayPoints.Select(w => w.name);
       // Waypoints are matched by GameObject name only. Any WayPoint under the apartment's parent
       // with a matching name qualifies.
-      WayPoint[] array = this.m_Apartment.transform.parent.GetComponentsInChildren<WayPoint>().Where<WayPoint>((System.Func<WayPoint, bool>) (wp => actionWaysNames.Contains<string>(wp.name))).ToArray<WayPoint>();
-      WayPoint nearest = Misc.GetNearestValid((IEnumerable<WayPoint>) array, this.Cop.transform.position, -1);
+      WayPoint[] array = this.m_Apartment.transform.parent.GetComponentsInChildren<WayPoint>().Where(wp => actionWaysNames.Contains(wp.name)).ToArray();
+      WayPoint nearest = Misc.GetNearestValid(array, this.Cop.transform.position, -1);
       // When no matching valid waypoint exists, no action is applied, and the call completes at once.
-      if (!((Object) nearest != (Object) null))
+      if (nearest == null)
       {
         this.Complete();
         return;
       }
-      this.Cop.ApplyAction(this.m_Action, nearest.transform, (Npc) null, (UnityEngine.Events.UnityAction) (() => this.Complete()));
-    }));
+      this.Cop.ApplyAction(this.m_Action, nearest.transform, null, () => this.Complete());
+    });
   }
 
   public override void Update()

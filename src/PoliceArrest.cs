@@ -7,7 +7,6 @@
  * Update hands control to OnDoorUpdate whenever escorting is off, and the call completes once the
  * NPC is no longer a Settler.
  */
-using System.Collections.Generic;
 using UnityEngine;
 
 public class PoliceArrest : PoliceCall
@@ -46,15 +45,15 @@ public class PoliceArrest : PoliceCall
     this.m_CopSpeed = this.m_CopAgent.speed;
     this.m_Npc.Pause();
     this.m_Npc.Arrest = true;
-    this.TryOpenDoor(this.m_Npc.CurrentApatment, (System.Action) (() =>
+    this.TryOpenDoor(this.m_Npc.CurrentApatment, () =>
     {
       this.m_Npc.Resume();
-      this.Cop.ForceApplyAction(this.m_Beat, (Transform) null, this.m_Npc, (UnityEngine.Events.UnityAction) (() =>
+      this.Cop.ForceApplyAction(this.m_Beat, null, this.m_Npc, () =>
       {
         this.m_Escort = true;
         this.m_Started = true;
-      }));
-    }));
+      });
+    });
   }
 
   public override void Update()
@@ -73,7 +72,7 @@ public class PoliceArrest : PoliceCall
       {
         // The speed loses 0.1 per second. For example, starting at 3.5 it reaches the 0.4 kick
         // threshold after (3.5 - 0.4) / 0.1 = 31 seconds.
-        if ((double) this.m_NpcAgent.speed > (double) PoliceArrest.KICK_THRESHOLD)
+        if (this.m_NpcAgent.speed > PoliceArrest.KICK_THRESHOLD)
         {
           if (this.m_NpcAgent.isOnOffMeshLink)
           {
@@ -96,18 +95,18 @@ public class PoliceArrest : PoliceCall
           this.m_NpcAgent.speed = 0.0f;
           this.m_Escort = false;
           this.m_Npc.SetAnimatorState((int)Npc.NPCActions.Cry);
-          this.Cop.ApplyAction(this.m_Kick, Misc.GetNearestValid((IEnumerable<WayPoint>) this.m_NpcAgent.GetComponentsInChildren<WayPoint>(), this.Cop.transform.position, -1).transform, (Npc) null, (UnityEngine.Events.UnityAction) (() =>
+          this.Cop.ApplyAction(this.m_Kick, Misc.GetNearestValid(this.m_NpcAgent.GetComponentsInChildren<WayPoint>(), this.Cop.transform.position, -1).transform, null, () =>
           {
             this.m_NpcAgent.speed = this.m_NpcSpeed;
             this.m_Escort = true;
-          }));
+          });
         }
         this.Cop.LookAtTarget(this.m_Npc.transform);
         // Within 1 unit of the NPC the cop keeps its current path and does not re-target.
-        if ((double) (this.Cop.transform.position - this.m_Npc.transform.position).magnitude <= (double) PoliceArrest.ESCORT_EPSILON)
+        if ((this.Cop.transform.position - this.m_Npc.transform.position).magnitude <= PoliceArrest.ESCORT_EPSILON)
           return;
         // Re-pathing to the NPC is limited to once per 0.01 seconds of countdown.
-        if ((double) this.m_EscortUpdateDelay > 0.0)
+        if (this.m_EscortUpdateDelay > 0f)
         {
           this.m_EscortUpdateDelay -= Time.deltaTime;
         }

@@ -50,17 +50,17 @@ public class PoliceArrestOnly : PoliceCall
     this.m_CopSpeed = this.m_CopAgent.speed;
     this.m_Npc.Pause();
     this.m_Npc.Arrest = true;
-    this.TryOpenDoor(this.m_Npc.CurrentApatment, (System.Action) (() =>
+    this.TryOpenDoor(this.m_Npc.CurrentApatment, () =>
     {
       this.m_Npc.Resume();
-      this.Cop.ForceApplyAction(this.m_Arrest, (Transform) null, this.m_Npc, (UnityEngine.Events.UnityAction) (() =>
+      this.Cop.ForceApplyAction(this.m_Arrest, null, this.m_Npc, () =>
       {
         this.m_Escort = true;
         // The cop slows to the NPC's speed so the two move together. The cop's own speed comes
         // back when the escort ends.
         this.m_CopAgent.speed = this.m_NpcAgent.speed;
-      }));
-    }));
+      });
+    });
   }
 
   public override void Update()
@@ -78,9 +78,9 @@ public class PoliceArrestOnly : PoliceCall
         this.Cop.LookAtTarget(this.m_Npc.transform);
         // Within 1 unit of the NPC the cop skips re-targeting. Beyond that distance, re-pathing
         // happens at most once every 0.01 seconds.
-        if ((double) (this.Cop.transform.position - this.m_Npc.transform.position).magnitude <= (double) PoliceArrestOnly.ESCORT_EPSILON)
+        if ((this.Cop.transform.position - this.m_Npc.transform.position).magnitude <= PoliceArrestOnly.ESCORT_EPSILON)
           return;
-        if ((double) this.m_EscortUpdateDelay > 0.0)
+        if (this.m_EscortUpdateDelay > 0f)
         {
           this.m_EscortUpdateDelay -= Time.deltaTime;
         }
@@ -110,7 +110,7 @@ public class PoliceArrestOnly : PoliceCall
   {
     // A single string is written to the save, and OnLoad reads back exactly one value in the same
     // order.
-    data.Enqueue((object) this.m_Npc.Data.name);
+    data.Enqueue(this.m_Npc.Data.name);
   }
 
   public override void OnLoad(Queue<object> data)
@@ -118,6 +118,6 @@ public class PoliceArrestOnly : PoliceCall
     string npcDataName = (string) data.Dequeue();
     // The NPC is found again by matching Data names across every Npc in the scene, and the first
     // match is used.
-    this.Init(((IEnumerable<Npc>) Misc.GetAllObjectsInScene<Npc>()).FirstOrDefault<Npc>((System.Func<Npc, bool>) (n => n.Data.name.Equals(npcDataName))));
+    this.Init(Misc.GetAllObjectsInScene<Npc>().FirstOrDefault(n => n.Data.name.Equals(npcDataName)));
   }
 }

@@ -42,9 +42,9 @@ public class PoliceArrestPlayer : PoliceCall
     if (this.m_Escort)
     {
       this.Cop.LookAtTarget(this.m_Player.transform);
-      if ((double) (this.Cop.transform.position - this.m_Player.transform.position).magnitude <= (double) PoliceArrestPlayer.ESCORT_EPSILON)
+      if ((this.Cop.transform.position - this.m_Player.transform.position).magnitude <= PoliceArrestPlayer.ESCORT_EPSILON)
         return;
-      if ((double) this.m_EscortUpdateDelay > 0.0)
+      if (this.m_EscortUpdateDelay > 0f)
       {
         this.m_EscortUpdateDelay -= Time.deltaTime;
       }
@@ -63,7 +63,7 @@ public class PoliceArrestPlayer : PoliceCall
 
   protected override void OnRun()
   {
-    WayPoint a = this.TryOpenDoor(this.m_Apartment, (System.Action) (() => this.Cop.ApplyAction(this.m_BeatPlayer, (Transform) null, (Npc) null, (UnityEngine.Events.UnityAction) (() =>
+    WayPoint a = this.TryOpenDoor(this.m_Apartment, () => this.Cop.ApplyAction(this.m_BeatPlayer, null, null, () =>
     {
       // The camera follows the cop's anchor, and dragging stays locked until the break-free
       // callback passes null and unlocks it.
@@ -80,16 +80,16 @@ public class PoliceArrestPlayer : PoliceCall
       Player player = this.m_Player;
       Transform waypoint = BehaviourSingleton<Police>.instance.PlayerWaypoint.transform;
       PlayerAction escortAction = this.m_PlayerEscort;
-      System.Action breakFreeAction = (System.Action) (() =>
+      System.Action breakFreeAction = () =>
       {
-        RTSCameraController.instance.SetTarget((Transform) null);
+        RTSCameraController.instance.SetTarget(null);
         RTSCameraController.instance.LockDrag = false;
-      });
+      };
       // Escort order: the waypoint comes first, then the escort action, then the break-free
       // callback; the final callback is null.
-      player.ApplyAction(waypoint, escortAction, breakFreeAction, (System.Action) null);
-    }))));
-    if (!((Object) a != (Object) null))
+      player.ApplyAction(waypoint, escortAction, breakFreeAction, null);
+    }));
+    if (a == null)
       return;
     this.Cop.GetComponent<UnityEngine.AI.NavMeshAgent>().Warp(a.transform.position);
   }

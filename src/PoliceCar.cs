@@ -28,7 +28,7 @@ public class PoliceCar : MonoBehaviour
 
   public void AddPrisoners(Npc[] npcs)
   {
-    this.m_Prisoners.AddRange((IEnumerable<Npc>) npcs);
+    this.m_Prisoners.AddRange(npcs);
   }
 
   public int prisonersCount
@@ -48,11 +48,11 @@ public class PoliceCar : MonoBehaviour
 
   public void RaceOut(System.Action action)
   {
-    this.Race((System.Action) (() =>
+    this.Race(() =>
     {
       action();
       this.m_Animator.gameObject.SetActive(false);
-    }), this.m_EndWayPoint, false);
+    }, this.m_EndWayPoint, false);
     // The prisoner list is cleared at once, not when the car arrives at the end point.
     this.m_Prisoners.Clear();
   }
@@ -80,13 +80,13 @@ public class PoliceCar : MonoBehaviour
   {
     // Arrival means a waypoint is pending, no path is being computed, and the remaining distance
     // is within the stopping distance.
-    if (!((Object) this.m_CurrentWaypoint != (Object) null) || this.m_NavAgent.pathPending || (double) this.m_NavAgent.remainingDistance > (double) this.m_NavAgent.stoppingDistance)
+    if (this.m_CurrentWaypoint == null || this.m_NavAgent.pathPending || this.m_NavAgent.remainingDistance > this.m_NavAgent.stoppingDistance)
       return;
-    this.m_CurrentWaypoint = (Transform) null;
+    this.m_CurrentWaypoint = null;
     if (this.m_Callback == null)
       return;
     this.m_Callback();
-    this.m_Callback = (System.Action) null;
+    this.m_Callback = null;
     // The callback is cleared before the agent is disabled, so a later frame cannot fire it again.
     // The agent stays off until the next Race.
     this.m_NavAgent.enabled = false;

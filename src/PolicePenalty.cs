@@ -19,11 +19,11 @@ public class PolicePenalty : PoliceCall
   protected override void OnRun()
   {
     this.m_Npc.Pause();
-    this.TryOpenDoor(this.m_Npc.CurrentApatment, (System.Action) (() =>
+    this.TryOpenDoor(this.m_Npc.CurrentApatment, () =>
     {
       this.m_Npc.Resume();
-      this.Cop.ForceApplyAction(this.m_Penalty, (Transform) null, this.m_Npc, (UnityEngine.Events.UnityAction) (() => this.Complete()));
-    }));
+      this.Cop.ForceApplyAction(this.m_Penalty, null, this.m_Npc, () => this.Complete());
+    });
   }
 
   public override void Update()

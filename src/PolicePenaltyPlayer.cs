@@ -27,10 +27,10 @@ public class PolicePenaltyPlayer : PoliceCall
 
   protected override void OnRun()
   {
-    WayPoint a = this.TryOpenDoor(this.m_Apartment, (System.Action) (() => this.Cop.ApplyAction(this.m_OffencePlayer, (Transform) null, (Npc) null, (UnityEngine.Events.UnityAction) (() => this.Complete()))));
+    WayPoint a = this.TryOpenDoor(this.m_Apartment, () => this.Cop.ApplyAction(this.m_OffencePlayer, null, null, () => this.Complete()));
     // TryOpenDoor returns a WayPoint. When it is not null, the cop is teleported there instead of
     // walking.
-    if (!((Object) a != (Object) null))
+    if (a == null)
       return;
     this.Cop.GetComponent<UnityEngine.AI.NavMeshAgent>().Warp(a.transform.position);
   }

@@ -3,7 +3,6 @@
  * action at the body's nearest valid child WayPoint. When that action finishes, the body is moved
  * out and disabled, and the call completes.
  */
-using System.Collections.Generic;
 using UnityEngine;
 
 public class PoliceRemoveBody : PoliceCall
@@ -30,11 +29,11 @@ public class PoliceRemoveBody : PoliceCall
 
   protected override void OnRun()
   {
-    this.TryOpenDoor(this.m_Npc.CurrentApatment, (System.Action) (() => this.Cop.ForceApplyAction(this.m_RemoveBody, Misc.GetNearestValid((IEnumerable<WayPoint>) this.m_Npc.GetComponentsInChildren<WayPoint>(), this.Cop.transform.position, -1).transform, (Npc) null, (UnityEngine.Events.UnityAction) (() =>
+    this.TryOpenDoor(this.m_Npc.CurrentApatment, () => this.Cop.ForceApplyAction(this.m_RemoveBody, Misc.GetNearestValid(this.m_Npc.GetComponentsInChildren<WayPoint>(), this.Cop.transform.position, -1).transform, null, () =>
     {
       new NPCCallbacks.NPCMoveOut().Run(this.m_Npc, null);
       new NPCCallbacks.NPCDisable().Run(this.m_Npc, null);
       this.Complete();
-    }))));
+    }));
   }
 }
