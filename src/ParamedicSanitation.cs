@@ -26,8 +26,8 @@ public class ParamedicSanitation : ParamedicCall
       IEnumerable<string> actionWaysNames = this.m_Action.WayPoints.Select(w => w.name);
       // Waypoints are matched by GameObject name only. Any WayPoint under the apartment's parent
       // with a matching name qualifies.
-      WayPoint[] array = this.m_Apartment.transform.parent.GetComponentsInChildren<WayPoint>().Where(wp => actionWaysNames.Contains(wp.name)).ToArray();
-      WayPoint nearest = Misc.GetNearestValid(array, this.Cop.transform.position, -1);
+      WayPoint[] matchingWaypoints = this.m_Apartment.transform.parent.GetComponentsInChildren<WayPoint>().Where(wp => actionWaysNames.Contains(wp.name)).ToArray();
+      WayPoint nearest = Misc.GetNearestValid(matchingWaypoints, this.Cop.transform.position, -1);
       // When no matching valid waypoint exists, no action is applied, and the call completes at once.
       if (nearest == null)
       {

@@ -63,7 +63,7 @@ public class PoliceArrestPlayer : PoliceCall
 
   protected override void OnRun()
   {
-    WayPoint a = this.TryOpenDoor(this.m_Apartment, () => this.Cop.ApplyAction(this.m_BeatPlayer, null, null, () =>
+    WayPoint doorWaypoint = this.TryOpenDoor(this.m_Apartment, () => this.Cop.ApplyAction(this.m_BeatPlayer, null, null, () =>
     {
       // The camera follows the cop's anchor, and dragging stays locked until the break-free
       // callback passes null and unlocks it.
@@ -77,9 +77,7 @@ public class PoliceArrestPlayer : PoliceCall
         this.Complete();
       else
         FiredWindow.Show(112);
-      Player player = this.m_Player;
       Transform waypoint = BehaviourSingleton<Police>.instance.PlayerWaypoint.transform;
-      PlayerAction escortAction = this.m_PlayerEscort;
       System.Action breakFreeAction = () =>
       {
         RTSCameraController.instance.SetTarget(null);
@@ -87,10 +85,10 @@ public class PoliceArrestPlayer : PoliceCall
       };
       // Escort order: the waypoint comes first, then the escort action, then the break-free
       // callback; the final callback is null.
-      player.ApplyAction(waypoint, escortAction, breakFreeAction, null);
+      this.m_Player.ApplyAction(waypoint, this.m_PlayerEscort, breakFreeAction, null);
     }));
-    if (a == null)
+    if (doorWaypoint == null)
       return;
-    this.Cop.GetComponent<UnityEngine.AI.NavMeshAgent>().Warp(a.transform.position);
+    this.Cop.GetComponent<UnityEngine.AI.NavMeshAgent>().Warp(doorWaypoint.transform.position);
   }
 }

@@ -31,15 +31,15 @@ public class PoliceBeatPlayer : PoliceCall
 
   protected override void OnRun()
   {
-    WayPoint a = this.TryOpenDoor(this.m_Apartment, () => this.Cop.ApplyAction(this.m_BeatPlayer, null, null, () =>
+    WayPoint doorWaypoint = this.TryOpenDoor(this.m_Apartment, () => this.Cop.ApplyAction(this.m_BeatPlayer, null, null, () =>
     {
       // The bill amount is taken from GameSettings.HealthCost.
       BehaviourSingleton<SceneGui>.instance.GetComponentInChildren<BillWindow>(true).Show("$10923", BalanceSingleton<GameSettings>.instance.HealthCost);
       BehaviourSingleton<Player>.instance.MoveFromApartment(this.Cop.CurrentApatment);
       this.Complete();
     }));
-    if (a == null)
+    if (doorWaypoint == null)
       return;
-    this.Cop.GetComponent<UnityEngine.AI.NavMeshAgent>().Warp(a.transform.position);
+    this.Cop.GetComponent<UnityEngine.AI.NavMeshAgent>().Warp(doorWaypoint.transform.position);
   }
 }

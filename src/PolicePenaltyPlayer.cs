@@ -27,11 +27,11 @@ public class PolicePenaltyPlayer : PoliceCall
 
   protected override void OnRun()
   {
-    WayPoint a = this.TryOpenDoor(this.m_Apartment, () => this.Cop.ApplyAction(this.m_OffencePlayer, null, null, () => this.Complete()));
+    WayPoint doorWaypoint = this.TryOpenDoor(this.m_Apartment, () => this.Cop.ApplyAction(this.m_OffencePlayer, null, null, () => this.Complete()));
     // TryOpenDoor returns a WayPoint. When it is not null, the cop is teleported there instead of
     // walking.
-    if (a == null)
+    if (doorWaypoint == null)
       return;
-    this.Cop.GetComponent<UnityEngine.AI.NavMeshAgent>().Warp(a.transform.position);
+    this.Cop.GetComponent<UnityEngine.AI.NavMeshAgent>().Warp(doorWaypoint.transform.position);
   }
 }
