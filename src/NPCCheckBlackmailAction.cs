@@ -23,16 +23,16 @@ public class NPCCheckBlackmailAction : NPCAction
 			}
 			if (CorrectBlackmail)
 			{
-				NPCAction nPCAction = Misc.InstantiateWithUniqueName(PaidAction);
-				nPCAction.CraftedItems = new InventoryItem[1] { PayItem };
-				_npc.ForceApplyAction(nPCAction, null, null, delegate
+				NPCAction paidAction = Misc.InstantiateWithUniqueName(PaidAction);
+				paidAction.CraftedItems = new InventoryItem[1] { PayItem };
+				_npc.ForceApplyAction(paidAction, null, null, delegate
 				{
 					_npc.apartment.RemoveBlackmail(_npc, false);
 					BehaviourSingleton<ReportChecker>.instance.CheckBlackmail(_npc, CorrectBlackmail, false);
 					BehaviourSingleton<QuestManager>.instance.InvokeCondition<SendBlackmailCondition>(new object[1] { _npc });
 				});
 			}
-			else if ((bool)NextAction)
+			else if (NextAction)
 			{
 				_npc.ForceApplyAction(NextAction);
 			}

@@ -16,7 +16,7 @@ public class PenaltyNpc : QuestAction
 	public override void Run()
 	{
 		Npc npc = Npc.GetAllNpcs().FirstOrDefault((Npc n) => n.Data.Equals(Data));
-		if ((bool)npc)
+		if (npc)
 		{
 			switch (Anim)
 			{

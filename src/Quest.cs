@@ -40,7 +40,7 @@ public class Quest : fiStateBehaviour
     #region Unity events
     private void Start()
     {
-        int array_desc = 0;
+        int completionIndex = 0;
         foreach (QuestCompletion c in Completions)
         {
             if (!c.IsValid())
@@ -50,7 +50,7 @@ public class Quest : fiStateBehaviour
             }
             else
             {
-                c.Init(++array_desc, OnCompletionComplete);
+                c.Init(++completionIndex, OnCompletionComplete);
             }
         }
     }

@@ -64,10 +64,10 @@ public class AddItemsToNpcApartment : QuestAction
     public List<InventoryItemBase> Items;
     public override void Run()
     {
-        Npc p = Apartment.GetAllRoomers().FirstOrDefault(n => n.Data.Equals(Npc));
-        if (p)
+        Npc npc = Apartment.GetAllRoomers().FirstOrDefault(n => n.Data.Equals(Npc));
+        if (npc)
         {
-            var props = p.apartment.GetProps().Where(pr => PropsU == null || PropsU.Equals(pr.m_Settings));
+            var props = npc.apartment.GetProps().Where(pr => PropsU == null || PropsU.Equals(pr.m_Settings));
             Items.Modify(item => props.RandomElement().Inventory.Add(item));
         }
         else Debug.LogError("can't found npc");
@@ -199,10 +199,10 @@ public class ChangeNpcData : QuestAction
     public NPCData To;
     public override void Run()
     {
-        Npc f = Npc.GetAllNpcs().FirstOrDefault(p => p.Data.Equals(From));
-        if (f)
+        Npc npc = Npc.GetAllNpcs().FirstOrDefault(p => p.Data.Equals(From));
+        if (npc)
         {
-            f.ChangeNPCData(To);
+            npc.ChangeNPCData(To);
         }
     }
 }

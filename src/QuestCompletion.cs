@@ -51,8 +51,7 @@ public class QuestCompletion
 	{
 		for (int i = 0; i < CompleteConditions.Length; i++)
 		{
-			QuestCondition questCondition = CompleteConditions[i];
-			if (questCondition == null)
+			if (CompleteConditions[i] == null)
 			{
 				return false;
 			}
@@ -116,18 +115,16 @@ public class QuestCompletion
 		data.Enqueue(id);
 		for (int i = 0; i < CompleteConditions.Length; i++)
 		{
-			QuestCondition questCondition = CompleteConditions[i];
-			questCondition.OnSave(data);
+			CompleteConditions[i].OnSave(data);
 		}
 	}
 
 	public void OnLoad(Queue<object> data)
 	{
-		string text = (string)data.Dequeue();
+		string savedId = (string)data.Dequeue();
 		for (int i = 0; i < CompleteConditions.Length; i++)
 		{
-			QuestCondition questCondition = CompleteConditions[i];
-			questCondition.OnLoad(data);
+			CompleteConditions[i].OnLoad(data);
 		}
 	}
 }

@@ -266,10 +266,10 @@ public class FindInfoCondition : QuestCondition
     }
     
 
-    public bool CheckCondition(NPCData _data, NPCAction _acton)
+    public bool CheckCondition(NPCData _data, NPCAction _action)
     {
         return (DataU == null || DataU.Equals(_data)) &&
-            (ItemU == null && InterestU == null && (ActionU == null || ActionU.Equals(_acton)));
+            (ItemU == null && InterestU == null && (ActionU == null || ActionU.Equals(_action)));
     }
 }
 

@@ -43,8 +43,7 @@ public class QuestManager : BehaviourSingleton<QuestManager>, SaveLoadHandler
 	private void Start()
 	{
 		m_Quests = GetComponentsInChildren<Quest>(true);
-		Quest[] quests = m_Quests;
-		foreach (Quest quest in quests)
+		foreach (Quest quest in m_Quests)
 		{
 			if (quest.Completions != null)
 			{
@@ -62,8 +61,7 @@ public class QuestManager : BehaviourSingleton<QuestManager>, SaveLoadHandler
 	{
 		for (int i = 0; i < m_Quests.Length; i++)
 		{
-			Quest quest = m_Quests[i];
-			quest.InvokeCondition(typeof(T), parameters);
+			m_Quests[i].InvokeCondition(typeof(T), parameters);
 		}
 	}
 
@@ -103,13 +101,11 @@ public class QuestManager : BehaviourSingleton<QuestManager>, SaveLoadHandler
 		}
 		data.Enqueue(ActiveQuest);
 		SaveChildObjects(base.transform, data);
-		Quest[] quests = m_Quests;
-		foreach (Quest quest in quests)
+		foreach (Quest quest in m_Quests)
 		{
 			quest.OnSave(data);
 		}
-		AutoInvoke[] autoInvokes = m_AutoInvokes;
-		foreach (AutoInvoke autoInvoke in autoInvokes)
+		foreach (AutoInvoke autoInvoke in m_AutoInvokes)
 		{
 			autoInvoke.OnSave(data);
 		}
@@ -123,26 +119,24 @@ public class QuestManager : BehaviourSingleton<QuestManager>, SaveLoadHandler
 		}
 		ActiveQuest = (string)data.Dequeue();
 		LoadChildObjects(base.transform, data);
-		Quest[] quests = m_Quests;
-		foreach (Quest quest in quests)
+		foreach (Quest quest in m_Quests)
 		{
 			quest.OnLoad(data);
 		}
-		AutoInvoke[] autoInvokes = m_AutoInvokes;
-		foreach (AutoInvoke autoInvoke in autoInvokes)
+		foreach (AutoInvoke autoInvoke in m_AutoInvokes)
 		{
 			autoInvoke.OnLoad(data);
 		}
-		Quest[] array = (from q in m_Quests
+		Quest[] active = (from q in m_Quests
 			where q.active
 			select q).ToArray();
-		Array.Sort(array, (Quest q1, Quest q2) => q2.activateTime.CompareTo(q1.activateTime));
-		m_ActiveQuests.AddRange(array);
-		Quest[] array2 = (from q in m_Quests
+		Array.Sort(active, (Quest q1, Quest q2) => q2.activateTime.CompareTo(q1.activateTime));
+		m_ActiveQuests.AddRange(active);
+		Quest[] finished = (from q in m_Quests
 			where q.complete && !q.enabled
 			select q).ToArray();
-		Array.Sort(array2, (Quest q1, Quest q2) => q2.activateTime.CompareTo(q1.activateTime));
-		m_InactiveQuests.AddRange(array2);
+		Array.Sort(finished, (Quest q1, Quest q2) => q2.activateTime.CompareTo(q1.activateTime));
+		m_InactiveQuests.AddRange(finished);
 	}
 
 	private void SaveChildObjects(Transform obj, Queue<object> data)
@@ -172,8 +166,7 @@ public class QuestManager : BehaviourSingleton<QuestManager>, SaveLoadHandler
 
 	private void OnValidate()
 	{
-		StateMachine[] componentsInChildren = GetComponentsInChildren<StateMachine>(true);
-		foreach (StateMachine stateMachine in componentsInChildren)
+		foreach (StateMachine stateMachine in GetComponentsInChildren<StateMachine>(true))
 		{
 			if (stateMachine.GetComponent<AutoFinish>() == null)
 			{

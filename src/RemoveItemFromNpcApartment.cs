@@ -10,7 +10,7 @@ public class RemoveItemFromNpcApartment : QuestAction
 	public override void Run()
 	{
 		Npc npc = Apartment.GetAllRoomers().FirstOrDefault((Npc n) => n.Data.Equals(Npc));
-		if ((bool)npc)
+		if (npc)
 		{
 			SearchableProps[] props = npc.apartment.GetProps();
 			props.Modify(delegate(SearchableProps p)

@@ -13,20 +13,20 @@ public class SetAnimatorParams : QuestAction
 		{
 			if (Params.ContainsKey(p.name))
 			{
-				string text = Params[p.name];
+				string value = Params[p.name];
 				switch (p.type)
 				{
 				case AnimatorControllerParameterType.Trigger:
 					Animator.SetTrigger(p.name);
 					break;
 				case AnimatorControllerParameterType.Bool:
-					Animator.SetBool(p.name, bool.Parse(text));
+					Animator.SetBool(p.name, bool.Parse(value));
 					break;
 				case AnimatorControllerParameterType.Int:
-					Animator.SetInteger(p.name, int.Parse(text));
+					Animator.SetInteger(p.name, int.Parse(value));
 					break;
 				case AnimatorControllerParameterType.Float:
-					Animator.SetFloat(p.name, float.Parse(text, System.Globalization.CultureInfo.InvariantCulture));
+					Animator.SetFloat(p.name, float.Parse(value, System.Globalization.CultureInfo.InvariantCulture));
 					break;
 				}
 			}

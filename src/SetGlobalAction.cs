@@ -11,7 +11,7 @@ public class SetGlobalAction : QuestAction
 	{
 		Npc.GetAllNpcs().Modify(delegate(Npc n)
 		{
-			if (n.Settler && ((bool)n.apartment || (bool)n.CurrentApatment) && n.CompareTag("NPC") && (ExcludedNpcs == null || !ExcludedNpcs.Contains(n.Data)))
+			if (n.Settler && (n.apartment || n.CurrentApatment) && n.CompareTag("NPC") && (ExcludedNpcs == null || !ExcludedNpcs.Contains(n.Data)))
 			{
 				n.ForceApplyAction(Action);
 			}

@@ -10,7 +10,7 @@ public class SetNpcAction : QuestAction
 	public override void Run()
 	{
 		Npc npc = Npc.GetAllNpcs().FirstOrDefault((Npc n) => n.Data.Equals(NpcData));
-		if ((bool)npc)
+		if (npc)
 		{
 			npc.ForceApplyAction(Action);
 		}
