@@ -366,8 +366,7 @@ IPointerClickHandler, IPointerEnterHandler, IPointerExitHandler, SaveLoadHandler
 
         if (transform.parent)
         {
-            var apart = transform.parent.GetComponentInChildren<Apartment>();
-            apartment = apart;
+            apartment = transform.parent.GetComponentInChildren<Apartment>();
             
             if (apartment != null)
             {
@@ -704,7 +703,7 @@ IPointerClickHandler, IPointerEnterHandler, IPointerExitHandler, SaveLoadHandler
                     else
                     {
                         UpdateItems();
-                        ApplyStats(CurrentAction.Modifiers as NPCActionModifier[]);
+                        ApplyStats(CurrentAction.Modifiers);
 
                         if (CurrentAction.Hide) { SetAlpha(1); }
 
@@ -963,7 +962,7 @@ IPointerClickHandler, IPointerEnterHandler, IPointerExitHandler, SaveLoadHandler
 
         // Than in personal items
         var FoundPersonalItem = Data.Items.FirstOrDefault(i => i.name == _id);
-        return (InventoryItemBase)FoundPersonalItem;
+        return FoundPersonalItem;
     }
 
     /// <summary>
@@ -1088,7 +1087,7 @@ IPointerClickHandler, IPointerEnterHandler, IPointerExitHandler, SaveLoadHandler
         if (_modifiers == null) { return; }
 
         foreach (var mod in _modifiers) {
-            if (mod.Id == this.NpcType.Id || (int)mod.Id == 0)
+            if (mod.Id == this.NpcType.Id || mod.Id == NPCType.NPCTypes.None)
             {
                 ChangeMood(mod.Stats.Mood);
                 ChangePatriotism(mod.Stats.Patriotism);
@@ -1142,7 +1141,7 @@ IPointerClickHandler, IPointerEnterHandler, IPointerExitHandler, SaveLoadHandler
         foreach (var condition in _conditions)
         {
             if (condition == null) { continue; }
-            if (condition.Id == this.NpcType.Id || (int)condition.Id == 0)
+            if (condition.Id == this.NpcType.Id || condition.Id == NPCType.NPCTypes.None)
             {
                 if (CompareTime(condition.Left, condition.Right) &&
                     CompareState(Stats.Mood, condition.Mood) &&
@@ -1814,7 +1813,7 @@ IPointerClickHandler, IPointerEnterHandler, IPointerExitHandler, SaveLoadHandler
             data.Enqueue(m_SkeletonAnimator.AnimationName);
 
             var animationTime = m_SkeletonAnimator.skeleton.Time;
-            if ((m_SkeletonAnimator).state != null && (m_SkeletonAnimator).state.GetCurrent(0) != null) {
+            if (m_SkeletonAnimator.state != null && m_SkeletonAnimator.state.GetCurrent(0) != null) {
                 animationTime = m_SkeletonAnimator.state.GetCurrent(0).Time;
             }
 
@@ -1853,8 +1852,7 @@ IPointerClickHandler, IPointerEnterHandler, IPointerExitHandler, SaveLoadHandler
         }
         else
         {
-            var apart = Apartment.GetAllApartments().FirstOrDefault(a => a.m_Settings.name == apartment_name);
-            apartment = apart;
+            apartment = Apartment.GetAllApartments().FirstOrDefault(a => a.m_Settings.name == apartment_name);
             if (apartment != null)
             {
                 transform.SetParent(apartment.transform.parent, true);
@@ -1892,8 +1890,8 @@ IPointerClickHandler, IPointerEnterHandler, IPointerExitHandler, SaveLoadHandler
             m_WaitActionPartner = (bool)data.Dequeue();
         }
 
-        int num = (int)data.Dequeue();
-        while (num-- > 0) {
+        int queueCount = (int)data.Dequeue();
+        while (queueCount-- > 0) {
             string ac = (string)data.Dequeue();
             if (ac == "null") {
                 Debug.Log("Npc (" + name + ") try to load wrong queue element");
@@ -1903,7 +1901,7 @@ IPointerClickHandler, IPointerEnterHandler, IPointerExitHandler, SaveLoadHandler
         }
 
         int animation = (int)data.Dequeue();
-        if (!currentActionSkipped) { SetAnimatorState((int)animation); }
+        if (!currentActionSkipped) { SetAnimatorState(animation); }
 
         if (m_SkeletonAnimator != null)
         {
