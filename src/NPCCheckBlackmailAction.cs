@@ -24,12 +24,12 @@ public class NPCCheckBlackmailAction : NPCAction
 			if (CorrectBlackmail)
 			{
 				NPCAction paidAction = Misc.InstantiateWithUniqueName(PaidAction);
-				paidAction.CraftedItems = new InventoryItem[1] { PayItem };
+				paidAction.CraftedItems = new[] { PayItem };
 				_npc.ForceApplyAction(paidAction, null, null, delegate
 				{
 					_npc.apartment.RemoveBlackmail(_npc, false);
 					BehaviourSingleton<ReportChecker>.instance.CheckBlackmail(_npc, CorrectBlackmail, false);
-					BehaviourSingleton<QuestManager>.instance.InvokeCondition<SendBlackmailCondition>(new object[1] { _npc });
+					BehaviourSingleton<QuestManager>.instance.InvokeCondition<SendBlackmailCondition>(_npc);
 				});
 			}
 			else if (NextAction)

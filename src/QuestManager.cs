@@ -36,7 +36,7 @@ public class QuestManager : BehaviourSingleton<QuestManager>, SaveLoadHandler
 
 	private void Awake()
 	{
-		base.gameObject.SetActive(SaveLoadData.VERSION == Version);
+		gameObject.SetActive(SaveLoadData.VERSION == Version);
 		SaveLoadManager.Handle(this);
 	}
 
@@ -95,12 +95,12 @@ public class QuestManager : BehaviourSingleton<QuestManager>, SaveLoadHandler
 
 	void SaveLoadHandler.OnSave(Queue<object> data)
 	{
-		if (!base.gameObject.activeSelf)
+		if (!gameObject.activeSelf)
 		{
 			return;
 		}
 		data.Enqueue(ActiveQuest);
-		SaveChildObjects(base.transform, data);
+		SaveChildObjects(transform, data);
 		foreach (Quest quest in m_Quests)
 		{
 			quest.OnSave(data);
@@ -113,12 +113,12 @@ public class QuestManager : BehaviourSingleton<QuestManager>, SaveLoadHandler
 
 	void SaveLoadHandler.OnLoad(Queue<object> data)
 	{
-		if (!base.gameObject.activeSelf)
+		if (!gameObject.activeSelf)
 		{
 			return;
 		}
 		ActiveQuest = (string)data.Dequeue();
-		LoadChildObjects(base.transform, data);
+		LoadChildObjects(transform, data);
 		foreach (Quest quest in m_Quests)
 		{
 			quest.OnLoad(data);
@@ -161,7 +161,7 @@ public class QuestManager : BehaviourSingleton<QuestManager>, SaveLoadHandler
 
 	string SaveLoadHandler.HandlerID()
 	{
-		return SaveLoadManager.GetUID(base.gameObject) + GetType();
+		return SaveLoadManager.GetUID(gameObject) + GetType();
 	}
 
 	private void OnValidate()
