@@ -36,15 +36,14 @@ public class QuestManager : BehaviourSingleton<QuestManager>, SaveLoadHandler
 
 	private void Awake()
 	{
-		base.gameObject.SetActive(SaveLoadData.VERSION == Version);
+		gameObject.SetActive(SaveLoadData.VERSION == Version);
 		SaveLoadManager.Handle(this);
 	}
 
 	private void Start()
 	{
 		m_Quests = GetComponentsInChildren<Quest>(true);
-		Quest[] quests = m_Quests;
-		foreach (Quest quest in quests)
+		foreach (Quest quest in m_Quests)
 		{
 			if (quest.Completions != null)
 			{
@@ -62,8 +61,7 @@ public class QuestManager : BehaviourSingleton<QuestManager>, SaveLoadHandler
 	{
 		for (int i = 0; i < m_Quests.Length; i++)
 		{
-			Quest quest = m_Quests[i];
-			quest.InvokeCondition(typeof(T), parameters);
+			m_Quests[i].InvokeCondition(typeof(T), parameters);
 		}
 	}
 
@@ -97,19 +95,17 @@ public class QuestManager : BehaviourSingleton<QuestManager>, SaveLoadHandler
 
 	void SaveLoadHandler.OnSave(Queue<object> data)
 	{
-		if (!base.gameObject.activeSelf)
+		if (!gameObject.activeSelf)
 		{
 			return;
 		}
 		data.Enqueue(ActiveQuest);
-		SaveChildObjects(base.transform, data);
-		Quest[] quests = m_Quests;
-		foreach (Quest quest in quests)
+		SaveChildObjects(transform, data);
+		foreach (Quest quest in m_Quests)
 		{
 			quest.OnSave(data);
 		}
-		AutoInvoke[] autoInvokes = m_AutoInvokes;
-		foreach (AutoInvoke autoInvoke in autoInvokes)
+		foreach (AutoInvoke autoInvoke in m_AutoInvokes)
 		{
 			autoInvoke.OnSave(data);
 		}
@@ -117,32 +113,30 @@ public class QuestManager : BehaviourSingleton<QuestManager>, SaveLoadHandler
 
 	void SaveLoadHandler.OnLoad(Queue<object> data)
 	{
-		if (!base.gameObject.activeSelf)
+		if (!gameObject.activeSelf)
 		{
 			return;
 		}
 		ActiveQuest = (string)data.Dequeue();
-		LoadChildObjects(base.transform, data);
-		Quest[] quests = m_Quests;
-		foreach (Quest quest in quests)
+		LoadChildObjects(transform, data);
+		foreach (Quest quest in m_Quests)
 		{
 			quest.OnLoad(data);
 		}
-		AutoInvoke[] autoInvokes = m_AutoInvokes;
-		foreach (AutoInvoke autoInvoke in autoInvokes)
+		foreach (AutoInvoke autoInvoke in m_AutoInvokes)
 		{
 			autoInvoke.OnLoad(data);
 		}
-		Quest[] array = (from q in m_Quests
+		Quest[] active = (from q in m_Quests
 			where q.active
 			select q).ToArray();
-		Array.Sort(array, (Quest q1, Quest q2) => q2.activateTime.CompareTo(q1.activateTime));
-		m_ActiveQuests.AddRange(array);
-		Quest[] array2 = (from q in m_Quests
+		Array.Sort(active, (Quest q1, Quest q2) => q2.activateTime.CompareTo(q1.activateTime));
+		m_ActiveQuests.AddRange(active);
+		Quest[] finished = (from q in m_Quests
 			where q.complete && !q.enabled
 			select q).ToArray();
-		Array.Sort(array2, (Quest q1, Quest q2) => q2.activateTime.CompareTo(q1.activateTime));
-		m_InactiveQuests.AddRange(array2);
+		Array.Sort(finished, (Quest q1, Quest q2) => q2.activateTime.CompareTo(q1.activateTime));
+		m_InactiveQuests.AddRange(finished);
 	}
 
 	private void SaveChildObjects(Transform obj, Queue<object> data)
@@ -167,13 +161,12 @@ public class QuestManager : BehaviourSingleton<QuestManager>, SaveLoadHandler
 
 	string SaveLoadHandler.HandlerID()
 	{
-		return SaveLoadManager.GetUID(base.gameObject) + GetType();
+		return SaveLoadManager.GetUID(gameObject) + GetType();
 	}
 
 	private void OnValidate()
 	{
-		StateMachine[] componentsInChildren = GetComponentsInChildren<StateMachine>(true);
-		foreach (StateMachine stateMachine in componentsInChildren)
+		foreach (StateMachine stateMachine in GetComponentsInChildren<StateMachine>(true))
 		{
 			if (stateMachine.GetComponent<AutoFinish>() == null)
 			{
