@@ -369,15 +369,15 @@ namespace UnityEngine
         public static float SmoothDamp(float current, float target, ref float velocity, float smoothTime, float maxSpeed, float deltaTime)
         {
             smoothTime = Max(0.0001f, smoothTime);
-            float num = 2f / smoothTime, num2 = num * deltaTime;
-            float num3 = 1f / (1f + num2 + 0.48f * num2 * num2 + 0.235f * num2 * num2 * num2);
-            float num4 = current - target, num5 = target, num6 = maxSpeed * smoothTime;
-            num4 = Clamp(num4, -num6, num6); target = current - num4;
-            float num7 = (velocity + num * num4) * deltaTime;
-            velocity = (velocity - num * num7) * num3;
-            float num8 = target + (num4 + num7) * num3;
-            if (num5 - current > 0f == num8 > num5) { num8 = num5; velocity = (num8 - num5) / deltaTime; }
-            return num8;
+            float omega = 2f / smoothTime, x = omega * deltaTime;
+            float exp = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
+            float change = current - target, originalTo = target, maxChange = maxSpeed * smoothTime;
+            change = Clamp(change, -maxChange, maxChange); target = current - change;
+            float temp = (velocity + omega * change) * deltaTime;
+            velocity = (velocity - omega * temp) * exp;
+            float output = target + (change + temp) * exp;
+            if (originalTo - current > 0f == output > originalTo) { output = originalTo; velocity = (output - originalTo) / deltaTime; }
+            return output;
         }
         public static float SmoothDamp(float c, float t, ref float v, float st) => SmoothDamp(c, t, ref v, st, Infinity, Time.deltaTime);
         public static float SmoothDamp(float c, float t, ref float v, float st, float maxSpeed) => SmoothDamp(c, t, ref v, st, maxSpeed, Time.deltaTime);
