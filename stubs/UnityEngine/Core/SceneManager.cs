@@ -176,8 +176,7 @@ namespace UnityEngine.SceneManagement
             var data = new SceneData { name = sceneName, buildIndex = Array.IndexOf(EngineLoop.BuildScenes, sceneName), isLoaded = true };
             s_Scenes.Add(data);
             var previous = s_Active;
-            if (mode == LoadSceneMode.Single || s_Active == null) s_Active = data;
-            else s_Active = data;
+            s_Active = data;
             EngineLoop.Deferring(() => EngineLoop.SceneBuilder?.Invoke(sceneName));
             if (mode == LoadSceneMode.Additive && previous != null && previous.isLoaded) s_Active = previous;
             Debug.Log("Scene loaded: " + sceneName);
