@@ -22,8 +22,7 @@ namespace UnityEngine
             this.name = name;
             m_IsAsset = EngineLoop.BuildingAsset;
             if (!m_IsAsset) SceneManagement.SceneManager.AddRoot(this);
-            var rt = components.Contains(typeof(RectTransform));
-            Attach(rt ? new RectTransform() : new Transform());
+            Attach(components.Contains(typeof(RectTransform)) ? new RectTransform() : new Transform());
             foreach (var c in components)
                 if (c != typeof(RectTransform) && c != typeof(Transform)) AddComponent(c);
         }

@@ -272,8 +272,8 @@ namespace UnityEngine
             // An exception in a message is logged, as Unity's console does, and the frame goes on.
             try { r = m.Invoke(target, m.GetParameters().Length == 0 ? null : args); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return true; }
-            if (r is IEnumerator e2 && target is MonoBehaviour mb && mb.gameObject.activeInHierarchy)
-                mb.StartCoroutine(e2);
+            if (r is IEnumerator routine && target is MonoBehaviour mb && mb.gameObject.activeInHierarchy)
+                mb.StartCoroutine(routine);
             return true;
         }
     }
