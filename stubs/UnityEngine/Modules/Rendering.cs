@@ -96,7 +96,7 @@ namespace UnityEngine
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public Texture mainTexture { get => m_Textures.TryGetValue("_MainTex", out var t) ? t : null; set => m_Textures["_MainTex"] = value; }
         public void SetColor(string name, Color value) => m_Values[name] = value;
-        public Color GetColor(string name) => m_Values.TryGetValue(name, out var v) ? (Color)v : new Color(1, 1, 1, 1);
+        public Color GetColor(string name) => m_Values.TryGetValue(name, out var v) ? (Color)v : Color.white;
         public void SetVector(string name, Vector4 value) => m_Values[name] = value;
         public Vector4 GetVector(string name) => m_Values.TryGetValue(name, out var v) ? v : default;
     }
