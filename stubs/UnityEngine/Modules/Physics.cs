@@ -173,9 +173,9 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// The frame's physics step, called once a frame by the engine loop. It first steps the modules that move
-        /// on their own (agents, animators, sounds, web requests), then sends OnTriggerExit, then Enter/Stay, as Unity does:
-        /// for a pair of overlapping colliders, at least one a trigger and at least one with a Rigidbody.
+        /// The frame's physics step, called once a frame by the engine loop. It first moves the agents, then sends
+        /// OnTriggerExit, then Enter/Stay, as Unity does: for a pair of overlapping colliders, at least one a trigger and
+        /// at least one with a Rigidbody; last it steps the other modules that move on their own (animators, sounds, web requests).
         /// </summary>
         internal static void Simulate(float step)
         {
