@@ -1,4 +1,4 @@
-// Jobs J35–J38: the camera, the gamepad and focus, popups/tooltips/message box/Book tabs, and a development build.
+// The camera, the gamepad and focus, popups/tooltips/message box/Book tabs, and a development build.
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -10,7 +10,7 @@ public class ControlsTests : Play
     static Vector3 Cam => RTSCameraController.instance.CameraObj.transform.localPosition;
     static int Money => Funds.instance.money;
 
-    // ---------- J35 camera ----------
+    // ---------- camera ----------
 
     static void Near(float expected, float actual, float within = 0.5f) => Assert.InRange(actual, expected - within, expected + within);
 
@@ -148,7 +148,7 @@ public class ControlsTests : Play
         NoErrors();
     }
 
-    // ---------- J36 gamepad and focus ----------
+    // ---------- gamepad and focus ----------
 
     static GuiManager Gui => GuiManager.instance;
     static string Focused => Gui.m_Closeable.Count > 0 ? Gui.m_Closeable.Peek().name : null;
@@ -349,7 +349,7 @@ public class ControlsTests : Play
         NoErrors();
     }
 
-    // ---------- J37 popups, tooltips, message box, Book tabs ----------
+    // ---------- popups, tooltips, message box, Book tabs ----------
 
     // A popup slides down into view by its height and back up, out of view, when it hides.
     static bool PopupShown => Popup.instance.transform.localPosition.y < -40;
@@ -440,7 +440,7 @@ public class ControlsTests : Play
         NoErrors();
     }
 
-    // ---------- J38 development build ----------
+    // ---------- development build ----------
 
     [Fact]
     public void ADevelopmentBuildHasTheCheatsAndDebugPanelsAndKeys()

@@ -34,7 +34,7 @@ public class DevicesTests : Play
         Assert.Equal("Game", Scene);
     }
 
-    // ---------- J22 shop ----------
+    // ---------- shop ----------
 
     [Fact]
     public void TheShopSellsForMoneyOrStatePointsAndItsBuyButtonIsOnOnlyWhileThePriceCanBePaid()
@@ -68,7 +68,7 @@ public class DevicesTests : Play
         NoErrors();
     }
 
-    // ---------- J23 dealer ----------
+    // ---------- dealer ----------
 
     [Fact]
     public void TheDealersWaresOpenFromHisDialogueSellAtTheCoefficientsAndNeedTheMoney()
@@ -109,7 +109,7 @@ public class DevicesTests : Play
         NoErrors();
     }
 
-    // ---------- J24 spy cameras and dark zones ----------
+    // ---------- spy cameras and dark zones ----------
 
     [Fact]
     public void ASpyCameraInAnEmptyFlatLightsItsDarkZoneAndShowsWhatItsTenantDoesBackHome()
@@ -164,7 +164,7 @@ public class DevicesTests : Play
         Assert.Equal(new[] { "Cannot load camera device camera_lvl9" }, Errors);
     }
 
-    // ---------- J25 mailbox ----------
+    // ---------- mailbox ----------
 
     [Fact]
     public void TheMailboxTurnsItsPagesCountsTheLetterReadPopsUpNewMailAndSavesTheNewspaper()
@@ -201,7 +201,7 @@ public class DevicesTests : Play
         NoErrors();
     }
 
-    // ---------- J26 telegrams ----------
+    // ---------- telegrams ----------
 
     [Fact]
     public void AfterThePhonesOrderATelegramComesEachDayAndTheToolsSentHomeEndTheGame()
@@ -247,7 +247,7 @@ public class DevicesTests : Play
         NoErrors();
     }
 
-    // ---------- J27 posters and the phone ----------
+    // ---------- posters and the phone ----------
 
     void Call() => Run("click Building/flat_00/PlayerStuff/phone", "wait 1", "click " + Action + "1", "wait 5");
 

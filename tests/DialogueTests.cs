@@ -1,4 +1,4 @@
-// Jobs J33–J34: talking to the tenants through their Yarn scripts, and the endings, played from a new game.
+// Talking to the tenants through their Yarn scripts, and the endings, played from a new game.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -37,7 +37,7 @@ public class DialogueTests : Play
         return Enumerable.Range(0, presses).Select(i => (i == 0 ? "" : Run("press Space", "wait 1")) + Run("show SceneGui/dialogue")).ToArray();
     }
 
-    // ---------- J33 dialogue ----------
+    // ---------- dialogue ----------
 
     [Fact]
     public void TalkingToATenantShowsTheLinesBySpeakerRunsTheChosenOptionAndItsCommands()
@@ -158,7 +158,7 @@ public class DialogueTests : Play
         Assert.False(Player.instance.IsLocked || TimeManager.instance.paused);
     }
 
-    // ---------- J34 endings ----------
+    // ---------- endings ----------
 
     [Fact]
     public void FleeingAbroadFadesOutIntoTheComicsOfTheNoMansSkyEndingThenTheMenu()

@@ -35,7 +35,7 @@ public class GameQuestsTests : Play
         NoErrors();
     }
 
-    // ---------- J11 quests ----------
+    // ---------- quests ----------
 
     [Fact]
     public void TalkingToTheTenantEndsTheIntroWhichPaysGivesACameraAndMovesTheLineOnToTheSpyQuest()
@@ -81,7 +81,7 @@ public class GameQuestsTests : Play
         NoErrors();
     }
 
-    // ---------- J12 quest actions ----------
+    // ---------- quest actions ----------
 
     [Fact]
     public void TheParadeLightsTheLoudspeakerPlaysTheAnthemAndDressesThePlayerUntilItEndsAndTheLightAndAnthemAreSaved()
@@ -165,7 +165,7 @@ public class GameQuestsTests : Play
         NoErrors();
     }
 
-    // ---------- J13 directives ----------
+    // ---------- directives ----------
 
     [Fact]
     public void TheSecondDirectiveIsNumberedNextCancelsTheFirstForbidsMoreAndChangesTheTenantsMood()

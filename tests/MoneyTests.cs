@@ -1,4 +1,4 @@
-// Jobs J6–J8: the game clock, money and bills, played from a new game through the HUD, the shop and the Book.
+// The game clock, money and bills, played from a new game through the HUD, the shop and the Book.
 using System;
 using System.Linq;
 using UnityEngine;

@@ -41,7 +41,7 @@ public class PlatformTests : Play
         finally { Service.SetValue(null, steam); }
     }
 
-    // --- J39: the services facade ---
+    // --- the services facade ---
 
     [Fact]
     public void AtTheStartTheServicesPickSteamAndTheChapterIsForSale()
@@ -161,7 +161,7 @@ public class PlatformTests : Play
         Assert.True(Shown("Canvas/publisher"));
     }
 
-    // --- J40: Steam ---
+    // --- Steam ---
 
     [Fact]
     public void SteamsLaunchCheckRefusesSoTheGameQuits()
@@ -334,7 +334,7 @@ public class PlatformTests : Play
         Assert.Equal(SystemLanguage.English, settings.lang.Lang);
     }
 
-    // --- J41: launchers ---
+    // --- launchers ---
 
     [Fact]
     public void TheSnailLauncherRefusesSoStoneQuits()

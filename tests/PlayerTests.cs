@@ -1,4 +1,4 @@
-// Jobs J19 and J21: click-to-move, floors and the context menu; the inventory window and money items — from a new game.
+// Click-to-move, floors and the context menu; the inventory window and money items — from a new game.
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -12,7 +12,7 @@ public class PlayerTests : Play
     static string MenuIcons() => string.Join(" ", PlayerActionsUI.instance.GetComponentsInChildren<Button>()
         .Select(b => b.transform.Find("image").GetComponent<Image>().overrideSprite.name + (b.interactable ? "" : "(x)")));
 
-    // ---------- J19 click-to-move, floors, the context menu ----------
+    // ---------- click-to-move, floors, the context menu ----------
 
     [Fact]
     public void ClicksWalkToAFloorSpotAndOtherFloorsAndTheDoorsMenuRunsItsActionsByAccess()
@@ -113,7 +113,7 @@ public class PlayerTests : Play
         NoErrors();
     }
 
-    // ---------- J21 the inventory window ----------
+    // ---------- the inventory window ----------
 
     static string Listed() => string.Join(" ", InventoryWindow.instance.InventoryItems.Select(v => v.item.name + ":" + v.item.count).OrderBy(x => x));
 

@@ -1,5 +1,6 @@
-// Jobs J28–J32 through the host from a new game, as a player plays them: the Ministry's phone gives the evidence (an
-// informer's tips) and the orders; the worktable's forms take the evidence dragged from the Book's dossier.
+// Reports, blackmail, characteristics, the police and the paramedic, through the host from a new game, as a player plays
+// them: the Ministry's phone gives the evidence (an informer's tips) and the orders; the worktable's forms take the
+// evidence dragged from the Book's dossier.
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -40,7 +41,7 @@ public class ReportsTests : Play
         return shown;
     }
 
-    // ---------- J28 report ----------
+    // ---------- report ----------
 
     [Fact]
     public void AReportedBottleIsSearchedForTheTenantArrestedTheAwardPaidAndTheTutorialStepsOn()
@@ -138,7 +139,7 @@ public class ReportsTests : Play
         NoErrors();
     }
 
-    // ---------- J29 blackmail ----------
+    // ---------- blackmail ----------
 
     [Fact]
     public void ABlackmailOnADirectiveOrOnCompromatMakesTheTenantPayAndAWrongOneIsRefused()
@@ -168,7 +169,7 @@ public class ReportsTests : Play
         NoErrors();
     }
 
-    // ---------- J30 characteristics ----------
+    // ---------- characteristics ----------
 
     [Fact]
     public void ACharacteristicIsAcceptedPaidAndItsInterestStampedAndAWrongJobIsRejectedWithAPenalty()
@@ -207,7 +208,7 @@ public class ReportsTests : Play
         NoErrors();
     }
 
-    // ---------- J31 police ----------
+    // ---------- police ----------
 
     static bool CarGone(PoliceCar car) => car.transform.position.x == 30 && !car.m_Animator.gameObject.activeSelf;
 
@@ -313,7 +314,7 @@ public class ReportsTests : Play
         NoErrors();
     }
 
-    // ---------- J32 paramedic ----------
+    // ---------- paramedic ----------
 
     [Fact]
     public void TheHealthInspectionDisinfectsTheFlatsAndTestsEachTenantsBlood()

@@ -1,4 +1,4 @@
-// Jobs J9–J10: a savable quest's autosave and the saves window's load, Continue, and the files the game keeps.
+// A savable quest's autosave and the saves window's load, Continue, and the files the game keeps.
 using System.IO;
 using System.Linq;
 using UnityEngine;

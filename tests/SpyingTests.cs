@@ -1,4 +1,4 @@
-// Jobs J18–J21: the dossier, the player and the context menu, props, the inventory — played from a new game.
+// The dossier, the player and the context menu, props, the inventory — played from a new game.
 using System;
 using System.Linq;
 using System.Reflection;

@@ -15,7 +15,7 @@ public class TenantsTests : Play
         Run("click SceneGui/hud/speed_up", "click SceneGui/hud/book", "wait 1", "click SceneGui/book/pages/dossier/tab");
     }
 
-    // ---------- J14 rent, J15 repair ----------
+    // ---------- rent, repair ----------
 
     [Fact]
     public void RepairingTheBrokenFlatThenRentingItBringsTheCandidateByBusWhoAfterALoadGoesOutInTheEvening()
@@ -73,7 +73,7 @@ public class TenantsTests : Play
         Run(new[] { "click Building/flat_00/PlayerStuff/phone", "wait 0.5", "click " + Actions + "1", Fast, "wait 2", "press Space", "wait 0.5" }
             .Concat(options.SelectMany(n => new[] { "click " + Options + n, "wait 0.5" })).Concat(new[] { "press Space", "wait 0.5" }).ToArray());
 
-    // ---------- J16 move out ----------
+    // ---------- move out ----------
 
 
     [Fact]
@@ -112,7 +112,7 @@ public class TenantsTests : Play
         Assert.Contains("phone.order_evict", Quests);
     }
 
-    // ---------- J17 tenants' life ----------
+    // ---------- tenants' life ----------
 
     /// <summary>Runs the game (ten times as fast, unless told not to) until the condition holds, in steps of a quarter second.</summary>
     void Until(System.Func<bool> done, int steps = 60, bool fast = true)
