@@ -7,8 +7,8 @@ using Xunit.Abstractions;
 
 public class DevicesTests : Play
 {
-    readonly ITestOutputHelper o;
-    public DevicesTests(ITestOutputHelper o) { this.o = o; }
+    readonly ITestOutputHelper output;
+    public DevicesTests(ITestOutputHelper output) { this.output = output; }
     const string Cell = "SceneGui/shop/items/ShopCell(Clone)#", Action = "SceneGui/player_actions/ActionButton(Clone)#";
     const string Spot = "Building/flat_01/apartment_01/CameraSpot", Options = "SceneGui/dialogue/container/options_right/option(Clone)#";
 
@@ -160,7 +160,7 @@ public class DevicesTests : Play
         Assert.True(Host.Find("Building/flat_02/apartment_02/DarkZone").transform.Find("light_zone").gameObject.activeSelf);
         var broken = GameObject.Find("Building/flat_03/apartment_03").transform.Find("CameraSpot").GetComponent<CameraDeviceController>();
         Assert.Equal(-1, broken.CurrentLevel());
-        o.WriteLine(string.Join("\n", Errors));
+        output.WriteLine(string.Join("\n", Errors));
         Assert.Equal(new[] { "Cannot load camera device camera_lvl9" }, Errors);
     }
 

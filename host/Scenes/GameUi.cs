@@ -407,12 +407,12 @@ public static partial class GameUi
     {
         var w = Common.Window<T>(name, root, false);
         var t = w.transform;
-        var f = typeof(T);
-        f.GetField("m_WindowOutline").SetValue(w, w.GetComponent<WindowOutline>());
-        f.GetField("m_SelectEffect").SetValue(w, Effect(w.gameObject));
-        f.GetField("m_DropText").SetValue(w, L(t, "drop", "$21038").gameObject);
-        f.GetField(f == typeof(CharacteristicsWindow) ? "m_InterestsList" : "m_ItemsList").SetValue(w, List(t, "evidence", item));
-        f.GetField("m_SendButton").SetValue(w, Btn(t, "Send", "$21037", (UnityEngine.Events.UnityAction)System.Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), w, "Send")).Pad());
+        var type = typeof(T);
+        type.GetField("m_WindowOutline").SetValue(w, w.GetComponent<WindowOutline>());
+        type.GetField("m_SelectEffect").SetValue(w, Effect(w.gameObject));
+        type.GetField("m_DropText").SetValue(w, L(t, "drop", "$21038").gameObject);
+        type.GetField(type == typeof(CharacteristicsWindow) ? "m_InterestsList" : "m_ItemsList").SetValue(w, List(t, "evidence", item));
+        type.GetField("m_SendButton").SetValue(w, Btn(t, "Send", "$21037", (UnityEngine.Events.UnityAction)System.Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), w, "Send")).Pad());
         t.Grid();
         return w;
     }

@@ -423,13 +423,13 @@ public static class GameWorld
 
         var medic = Saved(Kit.Go("Paramedic"), "paramedic");
         var doctor = Person(refs, "doctor", medic.transform, new Vector3(-20, 0, -1), "no_actions", "Paramedic", true, true);
-        var p2 = medic.With<Paramedic>();
-        Private(p2, "m_CarWaypoint", Wp(street, "ambulance_point", new Vector3(-20, 0, -1)));
-        Private(p2, "m_Doctors", new[] { doctor });
-        Private(p2, "m_Car", Car("Ambulance", new Vector3(-40, 0, -3), new Vector3(-21, 0, -3), new Vector3(30, 0, -3)));
-        Private(p2, "m_OpenDoorAction", Asset<NPCAction>("medic_open_door"));
-        Private(p2, "m_SanitationAction", Asset<NPCAction>("medic_sanitation"));
-        Private(p2, "m_GotoCarAction", Asset<NPCAction>("medic_goto_car"));
-        Private(p2, "m_BloodTestAction", Asset<NPCSocialAction>("blood_test"));
+        var paramedic = medic.With<Paramedic>();
+        Private(paramedic, "m_CarWaypoint", Wp(street, "ambulance_point", new Vector3(-20, 0, -1)));
+        Private(paramedic, "m_Doctors", new[] { doctor });
+        Private(paramedic, "m_Car", Car("Ambulance", new Vector3(-40, 0, -3), new Vector3(-21, 0, -3), new Vector3(30, 0, -3)));
+        Private(paramedic, "m_OpenDoorAction", Asset<NPCAction>("medic_open_door"));
+        Private(paramedic, "m_SanitationAction", Asset<NPCAction>("medic_sanitation"));
+        Private(paramedic, "m_GotoCarAction", Asset<NPCAction>("medic_goto_car"));
+        Private(paramedic, "m_BloodTestAction", Asset<NPCSocialAction>("blood_test"));
     }
 }
