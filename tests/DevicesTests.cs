@@ -7,8 +7,8 @@ using Xunit.Abstractions;
 
 public class DevicesTests : Play
 {
-    readonly ITestOutputHelper o;
-    public DevicesTests(ITestOutputHelper o) { this.o = o; }
+    readonly ITestOutputHelper output;
+    public DevicesTests(ITestOutputHelper output) { this.output = output; }
     const string Cell = "SceneGui/shop/items/ShopCell(Clone)#", Action = "SceneGui/player_actions/ActionButton(Clone)#";
     const string Spot = "Building/flat_01/apartment_01/CameraSpot", Options = "SceneGui/dialogue/container/options_right/option(Clone)#";
 
@@ -34,7 +34,7 @@ public class DevicesTests : Play
         Assert.Equal("Game", Scene);
     }
 
-    // ---------- J22 shop ----------
+    // ---------- shop ----------
 
     [Fact]
     public void TheShopSellsForMoneyOrStatePointsAndItsBuyButtonIsOnOnlyWhileThePriceCanBePaid()
@@ -68,7 +68,7 @@ public class DevicesTests : Play
         NoErrors();
     }
 
-    // ---------- J23 dealer ----------
+    // ---------- dealer ----------
 
     [Fact]
     public void TheDealersWaresOpenFromHisDialogueSellAtTheCoefficientsAndNeedTheMoney()
@@ -109,7 +109,7 @@ public class DevicesTests : Play
         NoErrors();
     }
 
-    // ---------- J24 spy cameras and dark zones ----------
+    // ---------- spy cameras and dark zones ----------
 
     [Fact]
     public void ASpyCameraInAnEmptyFlatLightsItsDarkZoneAndShowsWhatItsTenantDoesBackHome()
@@ -160,11 +160,11 @@ public class DevicesTests : Play
         Assert.True(Host.Find("Building/flat_02/apartment_02/DarkZone").transform.Find("light_zone").gameObject.activeSelf);
         var broken = GameObject.Find("Building/flat_03/apartment_03").transform.Find("CameraSpot").GetComponent<CameraDeviceController>();
         Assert.Equal(-1, broken.CurrentLevel());
-        o.WriteLine(string.Join("\n", Errors));
+        output.WriteLine(string.Join("\n", Errors));
         Assert.Equal(new[] { "Cannot load camera device camera_lvl9" }, Errors);
     }
 
-    // ---------- J25 mailbox ----------
+    // ---------- mailbox ----------
 
     [Fact]
     public void TheMailboxTurnsItsPagesCountsTheLetterReadPopsUpNewMailAndSavesTheNewspaper()
@@ -201,7 +201,7 @@ public class DevicesTests : Play
         NoErrors();
     }
 
-    // ---------- J26 telegrams ----------
+    // ---------- telegrams ----------
 
     [Fact]
     public void AfterThePhonesOrderATelegramComesEachDayAndTheToolsSentHomeEndTheGame()
@@ -247,7 +247,7 @@ public class DevicesTests : Play
         NoErrors();
     }
 
-    // ---------- J27 posters and the phone ----------
+    // ---------- posters and the phone ----------
 
     void Call() => Run("click Building/flat_00/PlayerStuff/phone", "wait 1", "click " + Action + "1", "wait 5");
 
