@@ -370,14 +370,14 @@ namespace UnityEngine
         {
             smoothTime = Max(0.0001f, smoothTime);
             float omega = 2f / smoothTime, x = omega * deltaTime;
-            float exp = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
-            float change = current - target, originalTo = target, maxChange = maxSpeed * smoothTime;
+            float decay = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
+            float change = current - target, goal = target, maxChange = maxSpeed * smoothTime;
             change = Clamp(change, -maxChange, maxChange); target = current - change;
-            float temp = (velocity + omega * change) * deltaTime;
-            velocity = (velocity - omega * temp) * exp;
-            float output = target + (change + temp) * exp;
-            if (originalTo - current > 0f == output > originalTo) { output = originalTo; velocity = (output - originalTo) / deltaTime; }
-            return output;
+            float step = (velocity + omega * change) * deltaTime;
+            velocity = (velocity - omega * step) * decay;
+            float result = target + (change + step) * decay;
+            if (goal - current > 0f == result > goal) { result = goal; velocity = (result - goal) / deltaTime; }
+            return result;
         }
         public static float SmoothDamp(float c, float t, ref float v, float st) => SmoothDamp(c, t, ref v, st, Infinity, Time.deltaTime);
         public static float SmoothDamp(float c, float t, ref float v, float st, float maxSpeed) => SmoothDamp(c, t, ref v, st, maxSpeed, Time.deltaTime);
